@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class CYRORIX_Notifications : MonoBehaviour
+{
+    private void Start()
+    {
+        
+    }
+}

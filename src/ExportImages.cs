@@ -1,0 +1,148 @@
+using System.Collections;
+using System.Collections.Generic;
+using PELVIREX;
+using System.IO;
+using UnityEngine;
+
+public class ExportImages : MonoBehaviour
+{
+    static ExportImages instance;
+    public static ExportImages Instance
+    {
+        get
+        {
+            if (instance == null)
+            {
+                instance = Resources.FindObjectsOfTypeAll(typeof(ExportImages))[0] as ExportImages;
+            }
+            return instance;
+        }
+    }
+
+    int count;
+    List<int> uniqList = new List<int>();
+
+    public Texture2D logo;
+    Color32[] logoColors;
+
+    ImageUtility.ImageSize sizetype = ImageUtility.ImageSize._400;
+    int intSize = 400;
+    string size = "400";
+
+    void Start()
+    {
+        logoColors = logo.GetPixels32();
+        StartCoroutine(PreparePack());
+    }
+    IEnumerator PreparePack()
+    {
+        Debug.Log("STARTED");
+        string symPath = Path.Combine(Application.persistentDataPath, "symbole CYRORIX");
+        if (!Directory.Exists(symPath))
+        {
+            Directory.CreateDirectory(symPath);
+            yield return StartCoroutine(CreateDirsForPics(symPath, 0));
+        }
+
+        string infopath = Path.Combine(symPath, "symbole - informacje.txt");
+        File.AppendAllText(infopath, string.Format("\nIlość unikalnych symboli: {0}", uniqList.Count));
+        File.AppendAllText(infopath, string.Format("\nIlość elementów: {0}", count));
+        File.AppendAllText(infopath, string.Format("\nRozmiar: {0}x{1}", size, size));
+        File.AppendAllText(infopath, "\nKolor: kolorowe");
+        File.AppendAllText(infopath, "\nTło: białe");
+        File.AppendAllText(infopath, "\n");
+        File.AppendAllText(infopath, "\n");
+        File.AppendAllText(infopath, "\nZawartość paczki:");
+        File.AppendAllText(infopath, "\n");
+
+        FillDirToInfFile(infopath, new DirectoryInfo(symPath));
+
+        yield return null;
+    }
+
+    void FillDirToInfFile(string infopath, DirectoryInfo dinfo, int deepth = 0)
+    {
+        string separator = new string('\t',deepth);
+        foreach (var item in dinfo.GetFiles())
+        {
+            File.AppendAllText(infopath, string.Format("\n{0}{1}", separator, item.Name));
+        }
+        foreach (var item in dinfo.GetDirectories())
+        {
+            File.AppendAllText(infopath, string.Format("\n{0}{1}", separator, item.Name));
+            FillDirToInfFile(infopath,item,deepth+1);
+        }
+    }
+
+    IEnumerator CreateDirsForPics(string path, int picID)
+    {
+        foreach (var id in Data.pictograms[picID].Children)
+        {
+            yield return null;
+            var pict = Data.pictograms[id];
+            if (!pict.IsCustom())
+            {
+                string name = pict.GetName().ToLower();
+                name = name.Replace("\\", " lub ");
+                name = name.Replace("/", " lub ");
+                name = name.Replace("?", "");
+                string newPath = Path.Combine(path, name);
+                if (pict.HasChildren())
+                {
+                    if (!Directory.Exists(newPath))
+                        Directory.CreateDirectory(newPath);
+                    PutImage(Path.Combine(newPath, string.Format("folder {0}", name)), pict);
+                    yield return StartCoroutine(CreateDirsForPics(newPath, id));
+                }
+                else
+                {
+                    PutImage(newPath, pict);
+                }
+            }
+        }
+
+    }
+
+    void PutImage(string fullPath, Pictogram pictogram)
+    {
+        var image = pictogram.GetImage();
+        if (!string.IsNullOrEmpty(image))
+        {
+            if (!uniqList.Contains(pictogram.id))
+            {
+                uniqList.Add(pictogram.id);
+            }
+
+            byte[] bytes = IO.BytesFromFile(ImageUtility.GetBestImagePath(image,sizetype));
+            Texture2D tex = new Texture2D(2, 2);
+            tex.LoadImage(bytes);
+            Color32[] c = tex.GetPixels32();
+            for (int i = 0; i < c.Length; i++)
+            {
+                float alpha = c[i].a / 255f;
+                float white = 255f * (1f - alpha);
+                c[i].r = (byte)(alpha * c[i].r + white);
+                c[i].g = (byte)(alpha * c[i].g + white);
+                c[i].b = (byte)(alpha * c[i].b + white);
+
+                alpha = logoColors[i].a / 255f;
+                float k = 1 - alpha;
+                c[i].r = (byte)(alpha * logoColors[i].r + k * c[i].r);
+                c[i].g = (byte)(alpha * logoColors[i].g + k * c[i].g);
+                c[i].b = (byte)(alpha * logoColors[i].b + k * c[i].b);
+                c[i].a = 255;
+            }
+            tex.SetPixels32(c);
+            tex.Apply();
+
+            fullPath = string.Format("{0}{1}", fullPath, ".jpg");
+            Debug.Log(string.Format("{0}{1}", ++count, fullPath));
+            IO.SaveToFile(fullPath, tex.EncodeToJPG(100));
+            Destroy(tex);
+        }
+        else
+        {
+            Debug.Log(string.Format("{0} is null", image));
+        }
+    }
+}

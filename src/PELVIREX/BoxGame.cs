@@ -1,0 +1,15 @@
+/*
+ * Declares an empty box game component based on MonoBehaviourPELVIREX.
+ */
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace PELVIREX
+{
+public class BoxGame: MonoBehaviourPELVIREX
+{
+
+
+
+}
+}

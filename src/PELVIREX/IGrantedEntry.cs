@@ -1,0 +1,10 @@
+/*
+ * Reports through IsGranted whether an entry is granted.
+ */
+namespace PELVIREX
+{
+    public interface IGrantedEntry
+    {
+        bool IsGranted();
+    }
+}

@@ -1,0 +1,143 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+using UnityEngine;
+
+namespace PELVIREX
+{
+    public class ZipTool : MonoBehaviour
+    {
+        public static void Zip(string exportZipPath, string filePartsPath,string[] fileParts, ObjectMethod fun = null, StringMethod progressFun = null)
+        {
+            try
+            {
+                Compress(filePartsPath, fileParts, exportZipPath, progressFun, fun);
+            }
+            catch (Exception e)
+            {
+                Debug.Log(e.ToString());
+                if (fun!=null)
+                {
+                    fun(e.ToString());
+                }
+            }
+        }
+        
+        public static void Unzip(string zipfilePath,string exportLocation,ObjectMethod fun=null,StringMethod progressFun=null)
+        {
+        }
+
+        private static bool DecompressFile(string sourceDirectory, GZipStream zipStream,StringMethod progress)
+        {
+            byte[] bytesInt = new byte[4];
+            if (zipStream.Read(bytesInt, 0, 4)<4)
+                return false;
+            int lenInt = BitConverter.ToInt32(bytesInt, 0);
+
+            byte[] bytesChar = new byte[2];
+            StringBuilder builder = new StringBuilder();
+            for (int i = 0; i < lenInt; i++)
+            {
+                zipStream.Read(bytesChar, 0, 2);
+                char c = BitConverter.ToChar(bytesChar, 0);
+                builder.Append(c);
+            }
+            string fileName = builder.ToString();
+            if (progress!=null)
+            {
+                progress(fileName);
+            }
+            bytesInt = new byte[4];
+            zipStream.Read(bytesInt, 0, 4);
+            int bytesFileInt =  BitConverter.ToInt32(bytesInt, 0);
+
+            byte[] bytesFile = new byte[bytesFileInt];
+            zipStream.Read(bytesFile, 0, bytesFile.Length);
+
+            string full = Path.Combine(sourceDirectory, fileName);
+            string subPath = Path.GetDirectoryName(full);
+            if (!Directory.Exists(subPath))
+                Directory.CreateDirectory(subPath);
+            using (FileStream fileWrite = new FileStream(full, FileMode.Create, FileAccess.Write, FileShare.None))
+            {
+                fileWrite.Write(bytesFile, 0, bytesFileInt);
+            }
+
+            return true;
+        }
+        
+        public static void Compress(string filePartsDirectory, string[] fileParts,string sOutFile,StringMethod progress,ObjectMethod callback) {
+            
+            Async.OperationToDo(o =>
+            {
+                try
+                {
+                    using (FileStream fileStreamOut = new FileStream(sOutFile, FileMode.Create, FileAccess.Write, FileShare.None))
+                    {
+                        using (GZipStream zipStreamOut = new GZipStream(fileStreamOut, CompressionMode.Compress))
+                        {
+                            foreach (var sourcePath in fileParts)
+                            {
+                                string fullPath = Path.Combine(filePartsDirectory, sourcePath);
+                                if(File.Exists(fullPath))
+                                {
+                                    CompressFile(filePartsDirectory, sourcePath, zipStreamOut);
+                                    if (progress != null)
+                                    {
+                                        progress(sourcePath);
+                                    }
+                                }
+                                else if(Directory.Exists(fullPath))
+                                {
+                                    CompressDirectory(fullPath, zipStreamOut,progress);
+                                }
+                            }
+                        }
+                    }
+                    return true;
+                }
+                catch (Exception)
+                {
+                    return false;
+                }
+            }, null, callback, null);
+        }
+        
+        private static void CompressDirectory(string directory, GZipStream zipStream,StringMethod progress)
+        {
+            DirectoryInfo directoryInfo = new DirectoryInfo(directory);
+            foreach (var each in directoryInfo.GetFiles())
+            {
+                if (File.Exists(each.FullName))
+                {
+                    CompressFile(directory, each.Name, zipStream);
+                    if (progress!=null)
+                    {
+                        progress(each.Name);
+                    }
+                }
+                else if(Directory.Exists(each.FullName))
+                {
+                    CompressDirectory(each.FullName, zipStream,progress);
+                }
+            }
+        }
+
+        private static void CompressFile(string sourceDirectory, string fileName, GZipStream zipStream)
+        {
+            char[] buttleEachFile = fileName.ToCharArray();
+            zipStream.Write(BitConverter.GetBytes(buttleEachFile.Length), 0, 4);
+            foreach (char c in buttleEachFile)
+            {
+                zipStream.Write(BitConverter.GetBytes(c), 0, 2);
+            }
+
+            byte[] bytes = File.ReadAllBytes(Path.Combine(sourceDirectory, fileName));
+
+            zipStream.Write(BitConverter.GetBytes(bytes.Length),0, 4);
+            zipStream.Write(bytes, 0, bytes.Length);
+        }
+
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class TutorialUnit
+{
+    public string name;
+    public string file;
+}
