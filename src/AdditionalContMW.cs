@@ -8,6 +8,7 @@ using UnityEngine.UI;
 using PELVIREX.UI.Dialogs;
 using PELVIREX;
 using PELVIREX.UI;
+using Dialogs = PELVIREX.UI.Dialogs;
 
 public class AdditionalContMW : MonoBehaviourPELVIREX
 {

@@ -821,7 +821,7 @@ public class CandyGame : View, IEntertiment
 			{
 				Disable();
 				Enable();
-			}, PELVIREX.UI.Dialogs.PopUpYesNo.YesNo.No);
+			});
 		}
 	}
 

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using UnityEngine.Assertions;
 using System;
 using System.Collections.Generic;
-using PELVIREX.FluentMotions.Examples;
 using System.IO;
 using UnityEngine.Events;
 using System.Linq;

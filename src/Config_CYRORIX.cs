@@ -4,9 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using UnityEngine.SceneManagement;
-using PELVIREX.Encryption;
 using PELVIREX;
-using PELVIREX.Units;
 using System.IO;
 using UnityEngine.Events;
 

@@ -1,4 +1,5 @@
 using PELVIREX;
+using PELVIREX.UI.Dialogs;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -231,7 +232,7 @@ public class ContainerCascade : MonoBehaviour
                 containers[name].Init("catType_" + name, (i) =>
                 {
                     return dicLists[name];
-                }, textSize: GridContainer.SpacingSize.small, onClick: ElementClick, fix: true);
+                }, 0, 3, 1, GridContainer.SpacingSize.small, ElementClick, forceInit: true);
             }
         }
 

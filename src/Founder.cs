@@ -52,7 +52,7 @@ public class Founder : MonoBehaviourPELVIREX
             PlayerPrefs.DeleteKey("founder");
             File.Delete(imageName);
             clickText.gameObject.SetActive(false);
-        }, PopUpYesNo.DefaultType.No);
+        });
     }
 
     void SetImage()

@@ -5,8 +5,9 @@ using UnityEngine.UI;
 using Sentry;
 using System.IO;
 using PELVIREX;
+using UI = PELVIREX.UI;
 
-using Debug = PELVIREX.Debug;
+using Debug = UnityEngine.Debug;
 
 
 /// <summary>

@@ -250,7 +250,7 @@ public class MailComposer : SubView
                     currentSentence = new List<int>(_temp);
                     sentenceList = _temp;
                 }
-            }, staticPictograms: true, pictogramsViewMode: false, oneElementMode: false, message: "Wybierz wyrażenie (max. 10 piktogramów)", picogramsCounter: true, recLimitationInfo: true, remove: false, 10
+            }, multiselect: true, showMainCatalog: false, allowEditAndDelete: false, title: "Wybierz wyrażenie (max. 10 piktogramów)", catalogMode: true, pictogramMode: true, addCatalogs: false, 10
             );
 
         View_PickElements.Instance.ReturnTextureOnAccept(
@@ -381,7 +381,7 @@ public class MailComposer : SubView
                         os.Add(go);
                     }
 
-                    ListController.Create("Zasoby w chmurze", os, playSound: false);
+                    ListController.Create("Zasoby w chmurze", os);
                 }
             }
             else

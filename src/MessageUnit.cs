@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using PELVIREX;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;

@@ -13,6 +13,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using PELVIREX;
+using UI = PELVIREX.UI;
 
 public class SentenceController : MonoBehaviour
 {

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using PELVIREX;
+using UI = PELVIREX.UI;
 using UnityEngine;
 
 /// <summary>

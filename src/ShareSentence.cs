@@ -10,7 +10,7 @@ public class ShareSentence : DropArea
 	
 	public void Share()
 	{
-		PELVIREX.UI.Dialogs.Information.Create(MyExtensions.LangGet("information"),"Funkcja dostępna w systemie Android.",onAccept: null, type: PELVIREX.UI.Dialogs.Information.InfoType.Info);
+		PELVIREX.UI.Dialogs.Information.Create(MyExtensions.LangGet("information"),"Funkcja dostępna w systemie Android.",_acceptCallback: null, type: PELVIREX.UI.Dialogs.Information.InfoType.Info);
 		return;
 	}
 	void ShareReady(Texture2D tex)

@@ -5,8 +5,6 @@ using PELVIREX.UI.Dialogs;
 using UnityEngine;
 using UnityEngine.UI;
 using PELVIREX;
-using Ionic.Zlib.CF;
-using SA.Android.Utilities;
 using UnityEngine.Networking;
 
 public class BackupElement : MonoBehaviour

@@ -3,9 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using PELVIREX;
 using PELVIREX.UI;
-using PELVIREX.Managers;
 using PELVIREX.UI.Dialogs;
-using PELVIREX.Datalogger;
 using System.Linq;
 
 public class View_Book : ViewContainer {

@@ -1,5 +1,5 @@
 using PELVIREX;
-using PELVIREX.IO;
+using static PELVIREX.IO;
 using PELVIREX.UI;
 using PELVIREX.UI.Dialogs;
 using System;
@@ -57,7 +57,7 @@ public class View_Communicate : ViewContainer
 	private ulong? leftImage;
 	private ulong? centerImage;
 	private ulong? rightImage;
-	private Coroutine readingCoroutine;
+	private UnityEngine.Coroutine readingCoroutine;
 
 	public static View_Communicate Instance { get { if (instance == null) { instance = (View_Communicate)Resources.FindObjectsOfTypeAll(typeof(View_Communicate))[0]; } return instance; } }
 

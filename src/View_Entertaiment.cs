@@ -231,7 +231,7 @@ public class View_Entertaiment : View {
 
                   IO.SaveToFile(Path.Combine(savesPath, ent.name + currentLevelID.ToString()), json.ToString());
                   OpenLevel(currentLevelID);
-              }, inp != null ? inp.value : "", 30, contentType: InputField.ContentType.Standard);
+              }, inp != null ? inp.value : "", _characterLimit: 30, _contentType: InputField.ContentType.Standard);
         }
     }
     #endregion

@@ -548,7 +548,7 @@ public class View_Main : ViewContainer
         }
         else
         {
-            UI.Dialogs.PopUpYesNo.Create(string.Format("Usunąć widok: {0}?", Data.GetView(view_id).Name), response: () =>
+            UI.Dialogs.PopUpYesNo.Create(string.Format("Usunąć widok: {0}?", Data.GetView(view_id).Name), _acceptCallback: () =>
             {
                 Data.RemoveView(view_id);
 
@@ -597,7 +597,7 @@ public class View_Main : ViewContainer
             return;
         }
 
-        UI.Dialogs.PopUpYesNo.Create(string.Format(TextTranslationModule.GetWord("Usunąć {0} element/-y?"), selectedReferences.Count),response:
+        UI.Dialogs.PopUpYesNo.Create(string.Format(TextTranslationModule.GetWord("Usunąć {0} element/-y?"), selectedReferences.Count),_acceptCallback:
         () =>
         {
             foreach (var item in selectedReferences)
@@ -981,7 +981,7 @@ public class View_Main : ViewContainer
                     }
                 }
 
-                UserConfig.AddStatistic(ge.pictogram.GetPictogramID());
+                UserConfig.AddStatistic(ge.pictogram.GetPictogramID(), 1);
 
                 UserConfig.lastPictogram = ge.pictogram.GetPictogramID();
             }
@@ -993,7 +993,7 @@ public class View_Main : ViewContainer
         UI.Dialogs.PopUpText.Create("Podaj treść...", "Podaj treść...", null, (s) => {
             if (!string.IsNullOrEmpty(s))
             {
-                PictogramReference t = new PictogramReference(0, 0);
+                PictogramReference t = new PictogramReference(0, 0, null);
                 t.Rename(s);
 
                 sentenceBar.AddToBar(t, true);
@@ -1063,7 +1063,7 @@ public class View_Main : ViewContainer
             UI.Dialogs.Toast.Create("Zapisano obraz");
 
             UnityEngine.Object.Destroy(tex);
-        });
+        }, false);
     }
 
     IEnumerator PrntScr(RectTransform g)

@@ -5,7 +5,6 @@ using System.Security.Cryptography.X509Certificates;
 using PELVIREX;
 using PELVIREX.UI;
 using PELVIREX.UI.Dialogs;
-using UI.Elements;
 using UnityEngine;
 using UnityEngine.UI;
 

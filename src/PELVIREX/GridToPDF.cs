@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using Crosstales.FB;
 using UnityEngine;
 using UnityEngine.UI;
-using VoxelBusters.NativePlugins.Internal;
 
 namespace PELVIREX
 {
@@ -251,7 +250,7 @@ namespace PELVIREX
 					obj.GetComponent<GridElement> ().imageSize = printedSize;
 					obj.GetComponent<GridElement> ().loaded.AddListener (colllect.Increment);
 					obj.SetActive (true);
-					script.Init (initList [i]);
+					script.Init (initList [i], null, null);
 					obj.transform.SetParent (layoutsTF [j].transform, false);
 					RectTransform sc = obj.GetComponent<RectTransform> ();
 					// Stretches the card over its whole cell.

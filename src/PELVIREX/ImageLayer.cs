@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using PathologicalGames;
 
 namespace PELVIREX{
 	public class ImageLayer : MonoBehaviour {

@@ -272,7 +272,7 @@ namespace PELVIREX
 
                 if (refreshMode)
                 {
-                    float tempID = gridContainer.ClearTemporaryElements();
+                    float tempID = (float)gridContainer.ClearTemporaryElements();
                     gridContainer.content.parent.GetComponent<ScrollRect>().normalizedPosition = horizontal ? new Vector2(tempID, 0) : new Vector2(0, tempID);
                 }
             }

@@ -1,4 +1,3 @@
-using PELVIREX.Data;
 using PELVIREX.UI;
 using PELVIREX.UI.Dialogs;
 using System;

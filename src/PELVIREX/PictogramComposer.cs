@@ -1,8 +1,6 @@
-using PELVIREX.Data;
-using PELVIREX.IO;
+using static PELVIREX.IO;
 using PELVIREX.UI;
 using PELVIREX.UI.Dialogs;
-using PathologicalGames;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -99,14 +97,14 @@ namespace PELVIREX{
 					}
 				}
 				if(layers.Count == 0){ self.SetMerged(true); }
-			}, POPUPMESSAGETYPE.YES_NO);
+			});
 		}
 		bool used;
 		public static bool HasChanges() { return self.used; }
 		public void Accept(){
 			if(Callback != null) {
 				if(HasChanges()) {
-					PopUpYesNo.Create(MyExtensions.LangGet("acceptChanges", Lang.CaseType.original), null, Acceped, POPUPMESSAGETYPE.YES_NO);
+					PopUpYesNo.Create(MyExtensions.LangGet("acceptChanges", Lang.CaseType.original), null, Acceped);
 				} else {
 					Callback(null, null);
 				}
@@ -128,7 +126,7 @@ namespace PELVIREX{
 		}
 		public void Cancel() {
 			if(HasChanges()) {
-				PopUpYesNo.Create(MyExtensions.LangGet("dismiss", Lang.CaseType.original), null, Canceled, POPUPMESSAGETYPE.YES_NO);
+				PopUpYesNo.Create(MyExtensions.LangGet("dismiss", Lang.CaseType.original), null, Canceled);
 			} else {
 				Canceled();
 			}

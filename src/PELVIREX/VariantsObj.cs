@@ -22,6 +22,7 @@ namespace PELVIREX {
             current = Mathf.Clamp(current, 0, variants.Count - 1);
         }
 
+        public VariantsObj(string name, List<string> variants) : this(name, variants, 0, new ExpectedParent[0]) { }
         public VariantsObj(string name, List<string> variants, int current, params ExpectedParent[] parents) : base(name, parents) {
             if (variants == null) {
                 Debug.LogError("Created variants list " + name + " is null");
