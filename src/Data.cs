@@ -4,7 +4,7 @@ using System.IO;
 using PELVIREX;
 using UnityEngine;
 
-/// Official pictograms, their language data and the user's custom data (CustomData) with its views.
+// Official pictograms, their language data and the user's custom data (CustomData) with its views.
 public class Data : MonoBehaviour
 {
     public static Data self;
@@ -176,8 +176,8 @@ public class Data : MonoBehaviour
             return false;
 
         pictograms.Add(pictogram.id, pictogram);
-        if (pictogram.IsCustom())
-            customData.customPictograms[pictogram.id] = pictogram;
+        if (pictogram.IsCustom() && !customData.customPictograms.ContainsKey(pictogram.id))
+            customData.customPictograms.Add(pictogram.id, pictogram);
 
         foreach (int parent in pictogram.Parents)
         {

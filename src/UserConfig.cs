@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine.SceneManagement;
 using PELVIREX;
-using NativeGalleryNamespace;
 using UnityEngine.UI;
 using UnityEngine.Networking;
 using System.Security.Cryptography;
@@ -302,16 +301,59 @@ public class UserConfig : MonoBehaviour
         return maxKey;
     }
 
-    public static void AddStatistic(int pictogramID, int source)
+    public static void AddStatistic(int pictogramID, int source = 1)
     {
+        if (!statistics.ContainsKey(pictogramID))
+        {
+            statistics.Add(pictogramID, new List<PictogramStatistic>());
+        }
+        statistics[pictogramID].Add(new PictogramStatistic(DateTime.Now, source));
+        SaveStatistics();
     }
 
     public static void LoadStatistics()
     {
+        JSONObject j = new JSONObject(File.ReadAllText(statisticsPath));
+
+        if (j.list == null)
+        {
+            return;
+        }
+
+        foreach (JSONObject obj in j.list)
+        {
+            List<PictogramStatistic> list = new List<PictogramStatistic>();
+            foreach (JSONObject s in obj["Array"].list)
+            {
+                DateTime time = DateTime.ParseExact(s["time"].str, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.CurrentCulture);
+                list.Add(new PictogramStatistic(time, (int)s["source"].f));
+            }
+            statistics[(int)obj["ID"].f] = list;
+        }
     }
 
     public static void SaveStatistics()
     {
+        JSONObject j = new JSONObject();
+        foreach (int id in statistics.Keys)
+        {
+            JSONObject obj = new JSONObject();
+            obj.AddField("ID", id);
+
+            JSONObject arr = new JSONObject();
+            foreach (PictogramStatistic stat in statistics[id])
+            {
+                JSONObject s = new JSONObject();
+                s.AddField("time", stat.time.ToString("yyyy-MM-dd HH:mm:ss"));
+                s.AddField("source", stat.source);
+                arr.Add(s);
+            }
+
+            obj.AddField("Array", arr);
+            j.Add(obj);
+        }
+
+        File.WriteAllText(statisticsPath, j.ToString());
     }
 
     public static void LoadVisibles()
@@ -503,6 +545,7 @@ public class UserConfig : MonoBehaviour
         {
             JSONObject j = new JSONObject(textReader.ReadToEnd());
 
+            favourites.Clear();
             if (j.list == null)
             {
                 return;

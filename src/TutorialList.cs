@@ -1,0 +1,8 @@
+/*
+ * A screen's list of tutorials, referenced from View.tutorialList.
+ */
+using UnityEngine;
+
+public class TutorialList : MonoBehaviour
+{
+}
