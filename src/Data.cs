@@ -255,4 +255,134 @@ public class Data : MonoBehaviour
     }
 
     #endregion
+
+    #region Packages
+
+    // A book or table package is an Archivizer archive laid out as persistentDataPath is: books in
+    // Views/<file> (DataReferenceTree JSON), tables in Commands/views (a JSON list of tables), the
+    // custom pictograms they use in CustomAppStruct ({"Pictograms":[...]}), their images in
+    // CustomImages/<size>/<image> and the tables' recordings in Audios/<file>. The header is not read.
+    // done gets the (last) imported book or table, or null on failure.
+    public static void ImportDrtPackage(string gzipFile, ObjectMethod done, StringMethod log, bool newAuthor)
+    {
+        ImportPackage(gzipFile, done, log, (folder) =>
+        {
+            List<JSONObject> books = new List<JSONObject>();
+            List<int> used = new List<int>();
+            foreach (string file in Directory.GetFiles(Path.Combine(folder, "Views")))
+            {
+                JSONObject json = new JSONObject(File.ReadAllText(file), -2, false, false);
+                books.Add(json);
+                foreach (JSONObject reference in json["References"].list)
+                    used.Add((int)reference["pictogramID"].f);
+            }
+
+            Dictionary<int, int> ids = ImportPictograms(folder, used, newAuthor);
+            DataReferenceTree view = null;
+            foreach (JSONObject json in books)
+            {
+                string category = json["Category"] != null && !string.IsNullOrEmpty(json["Category"].str) ? json["Category"].str : "Views";
+                view = AddNewView(json, json["Name"] != null ? json["Name"].str : "", category);
+                foreach (PictogramReference reference in view.references.Values)
+                {
+                    if (ids.ContainsKey(reference.pictogramID))
+                        reference.pictogramID = ids[reference.pictogramID];
+                }
+            }
+            return view;
+        });
+    }
+
+    public static void ImportCmdPackage(string gzipFile, ObjectMethod done, StringMethod log, bool newAuthor)
+    {
+        ImportPackage(gzipFile, done, log, (folder) =>
+        {
+            List<CommandView> tables = new List<CommandView>();
+            List<int> used = new List<int>();
+            foreach (JSONObject json in new JSONObject(File.ReadAllText(Path.Combine(folder, "Commands", "views"))).list)
+            {
+                CommandView table = new CommandView(json);
+                tables.Add(table);
+                foreach (CommandPictogram command in table.commands)
+                    used.Add(command.pictogramID);
+            }
+
+            Dictionary<int, int> ids = ImportPictograms(folder, used, newAuthor);
+            CommandView result = null;
+            foreach (CommandView table in tables)
+            {
+                foreach (CommandPictogram command in table.commands)
+                {
+                    if (ids.ContainsKey(command.pictogramID))
+                        command.pictogramID = ids[command.pictogramID];
+
+                    string audio = string.IsNullOrEmpty(command.audioPath) ? null : Path.Combine(folder, "Audios", Path.GetFileName(command.audioPath.Replace('\\', '/')));
+                    if (audio != null && File.Exists(audio))
+                    {
+                        command.audioPath = Path.Combine(Application.persistentDataPath, "Audios", CommonManager.GetUniqueString() + Path.GetExtension(audio));
+                        IO.CopyFile(audio, command.audioPath);
+                    }
+                }
+                View_Communicate.Instance.AddTableExternaly(table);
+                result = table;
+            }
+            return result;
+        });
+    }
+
+    static void ImportPackage(string gzipFile, ObjectMethod done, StringMethod log, Func<string, object> import)
+    {
+        string folder = Path.Combine(Application.persistentDataPath, "tempPackage_" + CommonManager.GetUniqueString());
+        Archivizer.UnpackArchive(gzipFile, folder, log, (header) =>
+        {
+            object result = null;
+            try
+            {
+                if (header != null)
+                    result = import(folder);
+            }
+            catch (Exception e)
+            {
+                Debug.LogError(e.ToString());
+            }
+            if (Directory.Exists(folder))
+                Directory.Delete(folder, true);
+            done(result);
+        }, null);
+    }
+
+    // The package's custom pictograms that are used become new custom pictograms under the root, as a
+    // downloaded pictogram does; gives back old id -> new id.
+    static Dictionary<int, int> ImportPictograms(string folder, List<int> used, bool newAuthor)
+    {
+        Dictionary<int, int> ids = new Dictionary<int, int>();
+        string structFile = Path.Combine(folder, "CustomAppStruct");
+        if (!File.Exists(structFile))
+            return ids;
+
+        foreach (JSONObject json in new JSONObject(File.ReadAllText(structFile), -2, false, false)["Pictograms"].list)
+        {
+            int oldID = (int)json["id"].f;
+            if (!used.Contains(oldID) || ids.ContainsKey(oldID))
+                continue;
+
+            Pictogram p = pictograms[pictograms[0].AddNewChild(json, null, newAuthor)];
+            ids.Add(oldID, p.id);
+            if (!string.IsNullOrEmpty(p.image) && !ImageUtility.ServerImagesReco(p.image))
+            {
+                string image = p.id + ".jpg";
+                for (int i = 0; i < ImageUtility.ImageSizesPaths.Length; i++)
+                {
+                    string source = Path.Combine(folder, "CustomImages", ImageUtility.ImageSizesPaths[i], p.image);
+                    if (File.Exists(source))
+                        IO.CopyFile(source, ImageUtility.GetCustomImagePath(image, (ImageUtility.ImageSize)i));
+                }
+                p.image = image;
+            }
+        }
+        Save();
+        return ids;
+    }
+
+    #endregion
 }

@@ -125,11 +125,12 @@ public class ExportImages : MonoBehaviour
                 c[i].g = (byte)(alpha * c[i].g + white);
                 c[i].b = (byte)(alpha * c[i].b + white);
 
-                alpha = logoColors[i].a / 255f;
+                Color32 logoColor = logoColors[i % tex.width * logo.width / tex.width + i / tex.width * logo.height / tex.height * logo.width];
+                alpha = logoColor.a / 255f;
                 float k = 1 - alpha;
-                c[i].r = (byte)(alpha * logoColors[i].r + k * c[i].r);
-                c[i].g = (byte)(alpha * logoColors[i].g + k * c[i].g);
-                c[i].b = (byte)(alpha * logoColors[i].b + k * c[i].b);
+                c[i].r = (byte)(alpha * logoColor.r + k * c[i].r);
+                c[i].g = (byte)(alpha * logoColor.g + k * c[i].g);
+                c[i].b = (byte)(alpha * logoColor.b + k * c[i].b);
                 c[i].a = 255;
             }
             tex.SetPixels32(c);

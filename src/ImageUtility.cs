@@ -245,13 +245,14 @@ public class ImageUtility:MonoBehaviour
 	{
 		if (ID != null)
 		{
+			if (temp.imgFromServ) self.ChangeImageColors(temp);
+			else temp.image.color = Color.white;
 			imageObjects.Add(ID, temp);
 			string path = temp.image_name + temp.size;
 			textureObjects[path].Increment();
 			Texture2D t = textureObjects[path].texture;
 			temp.image.sprite = Sprite.Create(t, new Rect(0f, 0f, t.width, t.height), new Vector2(0.5f, 0.5f));
 			ImageEndConfig(temp, ID);
-			self.ChangeImageColors(temp);
 		}
 	}
 	

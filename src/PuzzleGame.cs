@@ -97,7 +97,7 @@ public class PuzzleGame : View, IEntertiment
     private void EndGame(int result)
     {
         puzzle.ClearPlacesBackground();
-        p_callback(result);    //Callback
+        if (result > 0) p_callback(result);    //Callback
         if (EndCallback != null)
         {
             EndCallback((float)result, false, "s");

@@ -213,7 +213,7 @@ public class PuzzleManager : MonoBehaviour
             yield return new WaitForSeconds(2f);
         }
         yield return new WaitForEndOfFrame();
-        g_callback((int)myTimer);
+        g_callback(result ? (int)myTimer : 0);
         ClearGame();
         placeContainer.parent.GetComponent<Image>().overrideSprite = Sprite.Create(myTexture, new Rect(0, 0, myTexture.width, myTexture.height), new Vector2(0, 0));
         enabled = false;

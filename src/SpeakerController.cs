@@ -130,12 +130,12 @@ public class SpeakerController : MonoBehaviour
                 currentId = GetAutoLanguageId();
             }
 
-            Settings.AddVariantsObj(new VariantsObj("voices", names, currentId), "voiceSettings");
+            Settings.AddVariantsObj(new VariantsObj("voices", names, currentId), "voiceSettings", true);
             SetAndroidButton();
         }
         else
         {
-            Settings.AddVariantsObj(new VariantsObj("voices", names, GetAutoLanguageId()), "voiceSettings");
+            Settings.AddVariantsObj(new VariantsObj("voices", names, GetAutoLanguageId()), "voiceSettings", true);
             SetAndroidButton();
         }
         Initialize();
@@ -385,9 +385,9 @@ public class SpeakerController : MonoBehaviour
                     }
                     else
                     {
+                        Silencio();
                         isReading = true;
                         wrapp.Text = ttr;
-                        Silencio();
                         TryToSpeak();
                     }
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using PELVIREX;
 using PELVIREX.UI;
 using UnityEngine;
 using UnityEngine.Serialization;

@@ -548,7 +548,7 @@ public class View_Main : ViewContainer
         }
         else
         {
-            UI.Dialogs.PopUpYesNo.Create(string.Format("Usunąć widok: {0}?", Data.GetView(view_id).Name), _acceptCallback: () =>
+            UI.Dialogs.PopUpYesNo.Create(string.Format("Usunąć widok: {0}?", Data.GetView(view_id).Name), _backCallback: null, _acceptCallback: () =>
             {
                 Data.RemoveView(view_id);
 
@@ -597,7 +597,7 @@ public class View_Main : ViewContainer
             return;
         }
 
-        UI.Dialogs.PopUpYesNo.Create(string.Format(TextTranslationModule.GetWord("Usunąć {0} element/-y?"), selectedReferences.Count),_acceptCallback:
+        UI.Dialogs.PopUpYesNo.Create(string.Format(TextTranslationModule.GetWord("Usunąć {0} element/-y?"), selectedReferences.Count), _backCallback: null, _acceptCallback:
         () =>
         {
             foreach (var item in selectedReferences)

@@ -49,7 +49,7 @@ public class View_TaskManager : View
         templates.Clear();
         currentCategory = containerID;
         LoadFromFile();
-        ChangeCategory(0);
+        ChangeCategory(containerID);
     }
 
     public void ChangeCategory(int containerID)
@@ -112,9 +112,9 @@ public class View_TaskManager : View
 
         foreach (var VARIABLE in templates)
         {
-            if (VARIABLE.currentDay != DateTime.Now.Day)
+            if (VARIABLE.currentDay != (DateTime.Today - DateTime.MinValue).Days)
             {
-                VARIABLE.currentDay = DateTime.Now.Day;
+                VARIABLE.currentDay = (DateTime.Today - DateTime.MinValue).Days;
                 VARIABLE.ResetTask();
             }
         }

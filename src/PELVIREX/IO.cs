@@ -156,17 +156,21 @@ namespace PELVIREX
 
             public static string GetDirectory()
             {
-                return null;
+                return Crosstales.FB.FileBrowser.OpenSingleFolder("Wybierz folder", "");
             }
 
             public static string SaveSingleFile(Crosstales.FB.ExtensionFilter[] extensions, string name)
             {
-                return null;
+                return Crosstales.FB.FileBrowser.SaveFile("Zapisz plik", "", name, extensions);
             }
 
             static string[] OpenFiles(bool multiselect)
             {
-                return null;
+                Crosstales.FB.ExtensionFilter images = new Crosstales.FB.ExtensionFilter("Obrazy", "png", "jpg", "jpeg");
+                if (multiselect)
+                    return Crosstales.FB.FileBrowser.OpenFiles("Wybierz obrazy", "", images);
+                string path = Crosstales.FB.FileBrowser.OpenSingleFile("Wybierz obraz", "", images);
+                return path == null ? new string[0] : new[] { path };
             }
         }
     }

@@ -2,8 +2,8 @@
  * A sliceable picture for the game. Initialize cuts a texture into four quarter sprites, samples
  * its centre colour and starts a timed launch, and the drop removes itself after six seconds
  * unless it is slashed first. A slash scores two points, frees the left and right containers as
- * separate dynamic bodies flung along the sword direction, and leaves a scratch and usually a
- * coloured splash.
+ * separate dynamic bodies flung opposite ways along the sword direction, and leaves a scratch and
+ * usually a coloured splash.
  */
 using System.Collections;
 using System.Collections.Generic;
@@ -114,7 +114,7 @@ namespace PELVIREX
             // Setting the body to Dynamic lets gravity and the added force move it.
             rig.bodyType = RigidbodyType2D.Dynamic;
 
-            if (reverse) rig.AddForce(SwordPointer.Instance.direction.normalized * UnityEngine.Random.Range(minForce, maxForce) * forceMultipier, ForceMode2D.Force);
+            if (reverse) rig.AddForce(-SwordPointer.Instance.direction.normalized * UnityEngine.Random.Range(minForce, maxForce) * forceMultipier, ForceMode2D.Force);
             else
                 rig.AddForce(SwordPointer.Instance.direction.normalized * UnityEngine.Random.Range(minForce, maxForce) * forceMultipier, ForceMode2D.Force);
         }

@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 namespace PELVIREX{
-	public class NinjaGame : View{
+	public class NinjaGame : View, IEntertiment{
 
 		[Header("Variables")]
 		public float startForce = 2000.0f;
@@ -47,6 +47,20 @@ namespace PELVIREX{
 					instance = Resources.FindObjectsOfTypeAll(typeof(NinjaGame))[0] as NinjaGame;
 				return instance;
 			}
+		}
+		public void StartGame(int value, ParamsMethod EndCallback) {
+			View_PickElements.Instance.Enable(new List<PickerCategory>{ new PickerCategory(new List<Pictogram>(Data.pictograms.Values).FindAll(x => x.GetImage() != null), "Piktogramy", ColorsController.Instance.picotgramColor) }, null, (o) => {
+				List<int> ids = o as List<int> ?? new List<int>();
+				List<Texture2D> loaded = new List<Texture2D>();
+				int answered = 0;
+				if(ids.Count < 1){ StartGame(value, EndCallback, loaded); }
+				foreach(int id in ids){
+					ImageUtility.GetTextureSeparated(Data.pictograms[id], (b, ob) => {
+						if(b != null){ Texture2D tex = new Texture2D(2, 2); tex.LoadImage(b); loaded.Add(tex); }
+						if(++answered == ids.Count){ StartGame(value, EndCallback, loaded); }
+					}, ImageUtility.ImageSize._400);
+				}
+			}, true, false, true, "Wybierz piktogramy");
 		}
 		public void StartGame(int value, ParamsMethod EndCallback, List<Texture2D> textures) {
 			this.EndCallback = EndCallback;

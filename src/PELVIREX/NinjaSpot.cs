@@ -22,7 +22,7 @@ public class NinjaSpot : MonoBehaviour,IClearable
         // A multiplier of 0.8 to 1.2 makes a full-alpha splash vanish after about 1.9 to 2.9
         // seconds.
         timeMultiplier = Random.Range(0.8f, 1.2f);
-        _image.sprite = NinjaGame.Instance.spots[UnityEngine.Random.Range(0, NinjaGame.Instance.spots.Length - 1)];
+        _image.sprite = NinjaGame.Instance.spots[UnityEngine.Random.Range(0, NinjaGame.Instance.spots.Length)];
     }
 
     public void Initalize()

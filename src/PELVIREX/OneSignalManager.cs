@@ -91,6 +91,17 @@ namespace PELVIREX {
 			Sound sound = Sound.NotSet,
 			string ledColor = "00FF00FF")
 		{
+			Dictionary<string, object> data = new Dictionary<string, object>(parameters);
+			data["type"] = type.ToString();
+			Dictionary<string, object> notification = new Dictionary<string, object>() {
+				{ "contents", content }, { "include_player_ids", toUsers }, { "data", data }, { "android_led_color", ledColor } };
+			if (smallIcon != Picture.NotSet) notification["small_icon"] = smallIcon.ToString().ToLower();
+			if (largeIcon != Picture.NotSet) notification["large_icon"] = largeIcon.ToString().ToLower();
+			if (bigPicture != Picture.NotSet) notification["big_picture"] = bigPicture.ToString().ToLower();
+			if (sound != Sound.NotSet) notification["android_sound"] = sound.ToString().ToLower();
+			OneSignal.PostNotification(notification,
+				response => { if (Log != null) Log(true, response); },
+				response => { if (Log != null) Log(false, response); });
 		}
 	}
 }

@@ -45,6 +45,23 @@ namespace UnityEngine
                 && !typeof(Delegate).IsAssignableFrom(type) && type.Assembly != typeof(object).Assembly;
         }
 
+        // As the serializer does for a new component: serialized strings, lists, arrays and plain classes are never null.
+        internal static void FillNulls(object target, int depth)
+        {
+            if (depth > MaxDepth)
+                return;
+            foreach (FieldInfo f in Of(target.GetType()))
+            {
+                Type t = f.FieldType;
+                if (f.GetValue(target) != null || t.IsValueType || typeof(Object).IsAssignableFrom(t))
+                    continue;
+                object value = t == typeof(string) ? "" : t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : New(t);
+                f.SetValue(target, value);
+                if (!t.IsArray && !IsList(t) && t != typeof(string))
+                    FillNulls(value, depth + 1);
+            }
+        }
+
         internal static bool IsList(Type type) { return type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>); }
 
         internal static Type ElementType(Type type) { return type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0]; }

@@ -79,6 +79,7 @@ namespace UnityEngine
                     if (needed != null && GetComponent(needed) == null)
                         AddComponent(needed);
             Component c = (Component)Activator.CreateInstance(componentType, true);
+            SerializedFields.FillNulls(c, 0);
             c.m_GameObject = this;
             m_Components.Add(c);
             EngineHost.Register(c);

@@ -66,6 +66,8 @@ namespace UnityEngine
             return new Vector3(Mathf.Clamp(point.x, lo.x, hi.x), Mathf.Clamp(point.y, lo.y, hi.y), Mathf.Clamp(point.z, lo.z, hi.z));
         }
 
+        public float SqrDistance(Vector3 point) => (ClosestPoint(point) - point).sqrMagnitude;
+
         public static bool operator ==(Bounds lhs, Bounds rhs) => lhs.m_Center == rhs.m_Center && lhs.m_Extents == rhs.m_Extents;
         public static bool operator !=(Bounds lhs, Bounds rhs) => !(lhs == rhs);
 
