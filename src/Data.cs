@@ -77,9 +77,11 @@ public class Data : MonoBehaviour
         catch (Exception e)
         {
             Debug.LogError(e.ToString());
+            LoadBar.Stop();
             callback(false);
             return;
         }
+        LoadBar.Stop();
         callback(true);
     }
 

@@ -1,0 +1,53 @@
+// Test helper: each test gets a fresh engine, its own data folder and, when asked, the server stand-in.
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public abstract class AppTest : IDisposable
+{
+    protected readonly string data;
+    protected AppServer server;
+
+    protected AppTest()
+    {
+        EngineHost.Reset();
+        data = Path.Combine(Path.GetTempPath(), "app-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(data);
+        Directory.SetCurrentDirectory(data);
+        EngineHost.PersistentDataPath = Path.Combine(data, "app");
+        EngineHost.ServerUrl = null;
+        Environment.SetEnvironmentVariable("APP_FILE_DIALOG", null);
+    }
+
+    protected void StartServer()
+    {
+        server = new AppServer();
+        server.Start();
+        EngineHost.ServerUrl = server.Url;
+    }
+
+    /// <summary>Loads the start scene as the player does and runs frames until the app settles.</summary>
+    protected void StartApp(bool demo, Action extraScene = null)
+    {
+        EngineHost.RegisterScene("Main", 0, () => { Scene.Build(demo); if (extraScene != null) extraScene(); });
+        SceneManager.LoadScene(0);
+        EngineHost.Step();
+        Frames(() => (View_Menu.Instance.gameObject.activeSelf && !LoadBar.IsActive()) || RegisterSerial.Instance.gameObject.activeSelf);
+    }
+
+    protected static void Frames(Func<bool> until, int max = 600)
+    {
+        if (!EngineHost.RunUntil(until, max)) throw new TimeoutException("the app did not reach the expected state");
+    }
+
+    protected string PathOf(params string[] parts) { return Path.Combine(Application.persistentDataPath, Path.Combine(parts)); }
+
+    public virtual void Dispose()
+    {
+        EngineHost.Reset();
+        if (server != null) server.Stop();
+        Directory.SetCurrentDirectory(Path.GetTempPath());
+        try { Directory.Delete(data, true); } catch (IOException) { }
+    }
+}
