@@ -15,6 +15,14 @@ public static partial class Scene
         Core(demo);
         SettingsPanel();
         StartScreens();
+        Shared();
+        Board();
+        Database();
+        Communicator();
+        OtherScreens();
+        Games();
+        Devices();
+        Messenger();
     }
 
     /// <summary>The managers every job needs, the main canvas and the event system.</summary>
@@ -179,18 +187,7 @@ public static partial class Scene
         View_Backups backups = Ui.Add<View_Backups>("View_Backups", canvas.transform, false);
         backups.container = Ui.Go("Container", backups.transform).transform;
 
-        View_Main main = Ui.Add<View_Main>("View_Main", canvas.transform, false);
-        main.readBtnBig = Ui.Go("ReadBig", main.transform).GetComponent<RectTransform>();
-        main.readBtnSmall = Ui.Go("ReadSmall", main.transform).GetComponent<RectTransform>();
-        main.sentencePanel = Ui.Go("SentencePanel", main.transform).GetComponent<RectTransform>();
-
-        Ui.Add<View_TaskManager>("View_TaskManager", canvas.transform, false);
-
         Camera camera = new GameObject("MainCamera").AddComponent<Camera>();
         camera.tag = "MainCamera";
-        VirtualMouse mouse = Ui.Add<VirtualMouse>("VirtualMouse", canvas.transform);
-        mouse.canvas = canvas;
-        mouse.fillImage0 = Ui.Image("Fill0", mouse.transform);
-        mouse.fillImage1 = Ui.Image("Fill1", mouse.transform);
     }
 }
