@@ -32,6 +32,7 @@ public class MailComposer : SubView
     {
         base.Enable();
         sentenceImage.enabled = false;
+        plus_client.interactable = plus_resource.interactable = true;
     }
     public void EnableWrite(JSONObject client)
     {

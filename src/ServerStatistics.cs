@@ -153,7 +153,7 @@ public class ServerStatistics : MonoBehaviour {
 
     /// <summary>
     /// Rebuilds the queue from the file. Anything other than a JSON array leaves the queue empty.
-    /// Array messages are restored as JSON and all others as text.
+    /// Text messages are restored as text and all others (arrays, objects) as JSON.
     /// </summary>
     void Load()
     {
@@ -169,7 +169,7 @@ public class ServerStatistics : MonoBehaviour {
             unit.action = j["action"].str;
             unit.time = j["time"].str;
             unit.user = (int)j["user"].f;
-            if (j["message"].IsArray)
+            if (j["message"].str == null)
             {
                 unit.jsonMessage = j["message"];
             }

@@ -24,10 +24,6 @@ public class Sub_Mailer : SubView
     public override void Enable()
     {
         base.Enable();
-
-
-        currentConversations.Clear();
-        markedNewConversations.Clear();
         GetReceived();
     }
 
@@ -58,6 +54,9 @@ public class Sub_Mailer : SubView
     public void GetReceived(bool enableFirst=true, string enableOnuser="")
     {
         Garbage.Instance.ClearCategory("myConversations");
+        currentConversations.Clear();
+        markedNewConversations.Clear();
+        containerList.Clear();
         StaticElements.Instance.cornerLoader.SetActive(true);
         ServerManager.SendField("id", UserConfig.USER_ID.ToString(), "http://server.example/app/api/get?method=GetMyConversations", false, delegate (bool success, object data)
         {

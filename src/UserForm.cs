@@ -275,7 +275,7 @@ public class UserForm : View
         if (SubmitBtnAct())
         {
             WWWForm form = new WWWForm();
-            form.AddField("id", Settings.GetInputFieldObj("USER_ID").value);
+            form.AddField("id", PlayerPrefs.GetString("USER_ID"));
             form.AddField("name", nameField.text);
             ServerManager.SendForm(form, "http://www.wim.example/api/get?method=AddDataAfterRegister", callBackFunc: ResponseRegistrySubmit);
             LoadBar.Run(Lang.Get("pleaseWait") + Lang.Get("sending"));

@@ -185,10 +185,10 @@ public class View_Passport : View
     void PickLikeCallback(object o)
     {
         Show();
-        contentLike.CompleteClear(true);
         var ids = o as List<int>;
         if (ids != null)
         {
+            contentLike.CompleteClear(true);
             if (ids.Count > 0)
             {
                 foreach (var id in ids)
@@ -206,10 +206,10 @@ public class View_Passport : View
     void PickNotLikeCallback(object o)
     {
         Show();
-        contentNotLike.CompleteClear(true);
         var ids = o as List<int>;
         if (ids != null)
         {
+            contentNotLike.CompleteClear(true);
             if (ids.Count > 0)
             {
                 foreach (var id in ids)
@@ -359,13 +359,13 @@ public class View_Passport : View
 
     void AddAvatarCallback(Texture2D texture)
     {
-        if (File.Exists(UserConfig.avatarPath + UserConfig.USER_ID.ToString() + ".png"))
-        {
-            File.Delete(UserConfig.avatarPath + UserConfig.USER_ID.ToString() + ".png");
-        }
-
         if(texture != null && texture.width != 0 && texture.height != 0)
         {
+            if (File.Exists(UserConfig.avatarPath + UserConfig.USER_ID.ToString() + ".png"))
+            {
+                File.Delete(UserConfig.avatarPath + UserConfig.USER_ID.ToString() + ".png");
+            }
+
             var size = UICalc.MatchAspectUpToWidth(texture.width, texture.height, 200);
             CommonManager.Coroutine(() =>
             {

@@ -43,7 +43,12 @@ public class View_SendMessage : View
     public void GetClientsCallback(bool b, object s1)
     {
         Extensions.Log(s1.ToString());
-        
+        if (!b)
+        {
+            Information.Create("Błąd", s1.ToString());
+            return;
+        }
+
         JSONObject j = new JSONObject(s1.ToString());
 
         List<object> buttons = new List<object>();
