@@ -153,6 +153,8 @@ public static partial class Scene
         left.titleText = Ui.Text("Title", left.transform);
         left.wideMenu = Ui.Go("WideMenu", left.transform);
         left.subMenus = new GameObject[0];
+        Ui.Add<Tutorial_PopUp>("Tutorial_PopUp", canvas.transform, false);
+        Ui.Add<Tutorial>("Tutorial", canvas.transform, false);
 
         View_Login login = Ui.Add<View_Login>("View_Login", canvas.transform);
         login.loginBtn = Ui.Button("Login", login.transform);
@@ -189,5 +191,6 @@ public static partial class Scene
 
         Camera camera = new GameObject("MainCamera").AddComponent<Camera>();
         camera.tag = "MainCamera";
+        camera.orthographic = true;
     }
 }

@@ -31,6 +31,7 @@ public static class Ui
     public static InputField Input(string name, Transform parent)
     {
         InputField field = Add<InputField>(name, parent);
+        field.targetGraphic = field.gameObject.AddComponent<Image>();
         field.textComponent = Text("Text", field.transform);
         field.placeholder = Text("Placeholder", field.transform);
         return field;

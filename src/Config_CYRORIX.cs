@@ -392,7 +392,7 @@ public class Config_CYRORIX : MonoBehaviour
         if (PlayerPrefs.HasKey("hash")) headerParams.Add("hash", PlayerPrefs.GetString("hash"));
         if (PlayerPrefs.HasKey("USER_FK")) headerParams.Add("USER_FK", PlayerPrefs.GetString("USER_FK"));
         if (PlayerPrefs.HasKey("USER_ID")) headerParams.Add("USER_ID", PlayerPrefs.GetString("USER_ID"));
-        if (PlayerPrefs.HasKey("authorization")) headerParams.Add("authorization", PlayerPrefs.GetString("authorization"));
+        if (PlayerPrefs.HasKey("authorization")) headerParams.Add("authorization", PlayerPrefs.GetInt("authorization"));
         if (PlayerPrefs.HasKey("password")) headerParams.Add("password", PlayerPrefs.GetString("password"));
 
         return headerParams;
@@ -408,7 +408,7 @@ public class Config_CYRORIX : MonoBehaviour
         if (headerParams.ContainsKey("CurrentView")) PlayerPrefs.SetString("CurrentView", headerParams["CurrentView"].ToString());
         if (headerParams.ContainsKey("hash")) PlayerPrefs.SetString("hash", headerParams["hash"].ToString());
         if (headerParams.ContainsKey("USER_FK")) PlayerPrefs.SetString("USER_FK", headerParams["USER_FK"].ToString());
-        if (headerParams.ContainsKey("authorization")) PlayerPrefs.SetString("authorization", headerParams["authorization"].ToString());
+        if (headerParams.ContainsKey("authorization")) PlayerPrefs.SetInt("authorization", (int)headerParams["authorization"]);
         if (headerParams.ContainsKey("password")) PlayerPrefs.SetString("password", headerParams["password"].ToString());
     }
     #endregion

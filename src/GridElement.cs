@@ -104,6 +104,12 @@ public class GridElement : MonoBehaviour, IGridElement, IPointerClickHandler
 
     public void OnPointerClick(PointerEventData eventData)
     {
+        Click();
+    }
+
+    // Also the target of a Button on cells that are disabled between presses (View_MainElement).
+    public void Click()
+    {
         if (onClick != null)
             onClick(this);
     }

@@ -28,7 +28,7 @@ public class Pictogram : IPictogramElement, IInitData
 		set { altImagePic = value; }
 	}
 
-	private List<string> Synonyms = new List<string>();
+	[SerializeField] private List<string> Synonyms = new List<string>();
 	public Dictionary<int, int> Suggestions = new Dictionary<int, int>();
 	public List<int> Parents = new List<int>();
 	public List<int> Children = new List<int>();
@@ -565,7 +565,7 @@ public class Pictogram : IPictogramElement, IInitData
 
 					for (int i = 0; i < keys.Count; i++)
 					{
-						Data.customData.Verbs[id].Conjugations[keys[i]] = newName;
+						SetConjugation(keys[i], newName);
 					}
 				}
 
@@ -575,7 +575,7 @@ public class Pictogram : IPictogramElement, IInitData
 
 					for (int i = 0; i < keys.Count; i++)
 					{
-						Data.customData.Adjectives[id].Values[keys[i]] = newName;
+						SetAdjectiveForm(keys[i], newName);
 					}
 				}
 			}
@@ -632,7 +632,7 @@ public class Pictogram : IPictogramElement, IInitData
 
 	public bool RemoveSynonym(string synonym)
 	{
-		if (Synonyms != null)
+		if (IsCustom())
 		{
 			version = CommonManager.GetUniqueString();
 

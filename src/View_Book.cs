@@ -125,47 +125,20 @@ public class View_Book : ViewContainer {
     }
     public void SelectAll()
     {
-        if (catalogsMode)
+        if (selectedUnits.Count == container.initList.Count)
         {
-            if (selectedUnits.Count == Data.pictograms[container.GetCurrentID()].Children.Count)
-            {
-                selectedUnits.Clear();
-            }
-            else
-            {
-                List<IPictogramElement> temp = new List<IPictogramElement>();
-                foreach (var item in Data.pictograms[container.GetCurrentID()].Children)
-                {
-                    temp.Add(Data.pictograms[item]);
-                }
-
-                foreach (var item in temp)
-                {
-                    if (!selectedUnits.Contains(item))
-                    {
-                        selectedUnits.Add(item);
-                    }
-                }
-            }
+            selectedUnits.Clear();
         }
         else
         {
-            if (selectedUnits.Count == Data.pictograms.Count)
+            foreach (IPictogramElement item in container.initList)
             {
-                selectedUnits.Clear();
-            }
-            else
-            {
-                foreach (var item in Data.pictograms.Values)
+                if (!selectedUnits.Contains(item))
                 {
-                    if (!selectedUnits.Contains(item))
-                    {
-                        selectedUnits.Add(item);
-                    }
+                    selectedUnits.Add(item);
                 }
             }
         }
-        
 
         container.Refresh();
         ActualizeEditMenuObjects();
@@ -233,7 +206,7 @@ public class View_Book : ViewContainer {
         if (!catalogsMode || !string.IsNullOrEmpty(searchInput.text))
         {
             List<object> temp = new List<object>();
-            foreach (var item in Data.pictograms.Values)
+            foreach (var item in catalogsMode ? Data.pictograms.Values.ToList() : currentProbe)
             {
                 if (item.Parents.Count > 0)
                 {
@@ -268,7 +241,7 @@ public class View_Book : ViewContainer {
         if (!catalogsMode || !string.IsNullOrEmpty(searchInput.text))
         {
             List<object> temp = new List<object>();
-            foreach (var item in Data.pictograms.Values.OrderBy(x => x.GetName()))
+            foreach (var item in (catalogsMode ? Data.pictograms.Values.ToList() : currentProbe).OrderBy(x => x.GetName()))
             {
                 if (item.Parents.Count > 0)
                 {
@@ -300,7 +273,7 @@ public class View_Book : ViewContainer {
         if (!catalogsMode || !string.IsNullOrEmpty(searchInput.text))
         {
             List<object> temp = new List<object>();
-            foreach (var item in Data.pictograms.Values.OrderByDescending(x => x.GetName()))
+            foreach (var item in (catalogsMode ? Data.pictograms.Values.ToList() : currentProbe).OrderByDescending(x => x.GetName()))
             {
                 if (item.Parents.Count > 0)
                 {

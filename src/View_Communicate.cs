@@ -485,6 +485,8 @@ public class View_Communicate : ViewContainer
 
 	public void ReadStory()
 	{
+		StopCoroutine("ReadStoryCoroutine");
+		readingCoroutine = StartCoroutine("ReadStoryCoroutine");
 	}
 	private IEnumerator ReadStoryCoroutine()
 	{

@@ -145,8 +145,9 @@ public class View_EditElement : View
                     }
                 }
         }
+        if (o != null)
+            currentPictogram.Suggestions = new Dictionary<int, int>(tmpDictionary);
         UserConfig.SaveSuggestions();
-        currentPictogram.Suggestions = new Dictionary<int, int>(tmpDictionary);
         suggestionText.text = currentPictogram.Suggestions.Count.ToString() + " Sugestie";
         base.Enable();
     }

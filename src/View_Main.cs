@@ -503,7 +503,7 @@ public class View_Main : ViewContainer
         UI.Dialogs.PopUpText.Create("Dodaj widok.", "Podaj nazwę widoku", null, (text) =>
         {
 
-            if (Data.ContainsView(text))
+            if (Data.customData.views.Values.Any(v => v.Name == text))
             {
                 UI.Dialogs.Information.Create("Uwaga!", "Widok o podanej nazwie już istnieje.", null, UI.Dialogs.Information.InfoType.Info);
             }
@@ -1098,7 +1098,7 @@ public class View_Main : ViewContainer
 
             var result = SentenceMakerModuleInitialize(the);
 
-            if(result.Count == 0)
+            if(result.All(r => r.Count == 0))
             {
                 UI.Dialogs.Information.Create("Informacja", "Nie znaleziono pasujących symboli.", null, UI.Dialogs.Information.InfoType.Info);
             }

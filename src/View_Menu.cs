@@ -227,7 +227,7 @@ public class View_Menu : View
     /// </summary>
     public override void Enable()
     {
-        if (gameObject.activeInHierarchy && secondPanel.gameObject.activeInHierarchy)
+        if (secondPanel.gameObject.activeSelf)
         {
             secondPanel.gameObject.SetActive(false);
             mainPanel.gameObject.SetActive(true);
@@ -299,11 +299,11 @@ public class View_Menu : View
         Extensions.Log("Second view check");
         menuItems.ForEach(m =>
         {
-            Extensions.Log(m.parentObject.name);
             if (!m.applyCondition)
                 return;
             if (m.parentObject == null)
                 return;
+            Extensions.Log(m.parentObject.name);
             m.parentObject.SetActive(m.childrenObject.Find(o => o.activeSelf) != null);
         });
 

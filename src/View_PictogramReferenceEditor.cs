@@ -98,12 +98,12 @@ public class View_PictogramReferenceEditor : MonoBehaviour {
     }
 
     private void SetActiveButtons() {
-        if (colorsFont_buttons.Count > myReference.fontColor) {
+        if (colorsFont_buttons.Count > currentFontColorID) {
             colorsFont_buttons[currentFontColorID].image.sprite = buttonSelected;
             pictogramText_text.color = ColorsController.Instance.colors[currentFontColorID];
         }
 
-        if (colorsSymbols_buttons.Count > myReference.bgColor) {
+        if (colorsSymbols_buttons.Count > currentBackgroundColorID) {
             colorsSymbols_buttons[currentBackgroundColorID].image.sprite = buttonSelected;
             pictogramBackground_image.color = ColorsController.Instance.colors[currentBackgroundColorID];
             Shadow s = pictogramBackground_image.GetComponent<Shadow>();

@@ -108,6 +108,7 @@ namespace PELVIREX
                     arrowRight.SetActive(v > 0 && horizontal);
                     arrowLeft.SetActive(v < 0 && horizontal);
                     transform.SetParent(firstParent);
+                    boundTimer += Time.deltaTime;
                     return;
                 }
                 return;

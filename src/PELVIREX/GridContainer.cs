@@ -945,7 +945,7 @@ namespace PELVIREX
 
                 PrevNextInteractable(pageNumber);
 
-                if (paginationStyle != PaginationStyle.none)
+                if (paginationStyle != PaginationStyle.none && !CheckInitListLengthZero(initList))
                 {
                     buttons[currentPage - 1].interactable = true;
                     buttons[pageNumber - 1].interactable = false;

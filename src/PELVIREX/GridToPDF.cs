@@ -160,6 +160,7 @@ namespace PELVIREX
 			horBtnImg.color = unselected;
 			verBtnImg.color = selected;
 			aspect.aspectRatio = aspectVertical;
+			horizontal = false;
 		}
 
 		public void SetHorizontal ()
@@ -167,6 +168,7 @@ namespace PELVIREX
 			horBtnImg.color = selected;
 			verBtnImg.color = unselected;
 			aspect.aspectRatio = aspectHorizontal;
+			horizontal = true;
 		}
 
 		void CalculatePages ()

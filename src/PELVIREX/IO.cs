@@ -124,8 +124,9 @@ namespace PELVIREX
         }
 
         /// <summary>
-        /// The system file dialogs. Until a dialog is plugged in every dialog is cancelled: the
-        /// getters return null and nothing is saved.
+        /// The system file dialogs, through the Crosstales.FB stand-in (it answers from the
+        /// APP_FILE_DIALOG environment variable). A cancelled dialog gives no path and no texture,
+        /// and nothing is saved.
         /// </summary>
         public static class FileBrowser
         {

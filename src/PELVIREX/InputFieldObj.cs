@@ -77,14 +77,6 @@ namespace PELVIREX {
             return value;
         }
 
-        /// <summary>
-        /// Gets the InputFieldObj
-        /// </summary>
-        /// <returns></returns>
-        public override string GetJson() {
-            return JsonUtility.ToJson(this);
-        }
-
         public override bool CheckExpected(List<string> expecteds) {
             return expecteds.Contains(value);
         }

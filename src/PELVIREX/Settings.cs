@@ -254,9 +254,9 @@ namespace PELVIREX {
                     if (catBtns.ContainsKey(categoryName)) {
                         Destroy(catBtns[categoryName].gameObject);
                     }
-                    currentCategory = null;
                     if (currentCategory == categoryName) {
-                        ShowCategory(categories.Keys.First());
+                        currentCategory = null;
+                        ShowCategory(catPanels.Keys.First(k => k != categoryName));
                     }
 
                 }
@@ -668,7 +668,7 @@ namespace PELVIREX {
                             } else {
                                 int v;
                                 if (int.TryParse(value, out v)) {
-                                    variantsObj.current = v;
+                                    variantsObj.Set(v);
                                     AddVariantsObj(variantsObj, categoryName, true, -1);
                                     ValueChanged(name);
                                 } else Debug.Log(string.Format("Wrong syntax or no such variant in: {0}", name));
