@@ -1,7 +1,10 @@
 // Test helper: each test gets a fresh engine, its own data folder and, when asked, the server stand-in.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
 public abstract class AppTest : IDisposable
@@ -39,6 +42,26 @@ public abstract class AppTest : IDisposable
     protected static void Frames(Func<bool> until, int max = 600)
     {
         if (!EngineHost.RunUntil(until, max)) throw new TimeoutException("the app did not reach the expected state");
+    }
+
+    /// <summary>A tap on the object, as the event system sends it, and one frame.</summary>
+    protected static void Tap(Component c)
+    {
+        ExecuteEvents.Execute(c.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        EngineHost.Step();
+    }
+
+    /// <summary>Taps the first pictograms of the picker's grid and accepts them.</summary>
+    protected static List<int> Pick(int count)
+    {
+        View_PickElements picker = View_PickElements.Instance;
+        Frames(() => picker.gameObject.activeSelf && picker.container.Elements.Count(e => e != null) >= count);
+        List<GridElement> cells = picker.container.Elements.Where(e => e != null).Select(e => e.GetComponent<GridElement>()).Take(count).ToList();
+        foreach (GridElement cell in cells)
+            Tap(cell);
+        picker.Complete();
+        EngineHost.Step();
+        return cells.Select(c => c.pictogramElement.GetID()).ToList();
     }
 
     protected string PathOf(params string[] parts) { return Path.Combine(Application.persistentDataPath, Path.Combine(parts)); }

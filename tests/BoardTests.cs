@@ -54,11 +54,6 @@ public class BoardTests : AppTest
         return grid.Elements.Where(e => e != null).Select(e => e.GetComponent<GridElement>().iData.GetName()).ToList();
     }
 
-    static void Tap(Component c)
-    {
-        ExecuteEvents.Execute(c.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-        EngineHost.Step();
-    }
 
     static void SetVariant(string name, int value)
     {

@@ -87,11 +87,6 @@ public class CommunicatorTests : AppTest
         return UnityEngine.Object.FindObjectsOfType<T>().Single();
     }
 
-    static void Tap(Component c)
-    {
-        ExecuteEvents.Execute(c.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-        EngineHost.Step();
-    }
 
     static void Answer(string text)
     {
@@ -117,18 +112,6 @@ public class CommunicatorTests : AppTest
         Shown();
     }
 
-    // Picks the first pictograms of the picker's grid and accepts them.
-    static List<int> Pick(int count)
-    {
-        View_PickElements picker = View_PickElements.Instance;
-        Frames(() => picker.container.Elements.Count(e => e != null) >= count);
-        List<GridElement> cells = picker.container.Elements.Where(e => e != null).Select(e => e.GetComponent<GridElement>()).Take(count).ToList();
-        foreach (GridElement cell in cells)
-            Tap(cell);
-        picker.Complete();
-        EngineHost.Step();
-        return cells.Select(c => c.pictogramElement.GetID()).ToList();
-    }
 
     static bool DemoNoticeShown()
     {

@@ -114,7 +114,7 @@ public class DatabaseTests : AppTest
     }
 
     // Picks one pictogram in the picker: searched by name and tapped, then accepted.
-    static void Pick(int pictogramID)
+    static void PickByName(int pictogramID)
     {
         View_PickElements picker = View_PickElements.Instance;
         picker.searchInput.text = Data.pictograms[pictogramID].GetName();
@@ -383,7 +383,7 @@ public class DatabaseTests : AppTest
         Object.FindObjectOfType<WebCamera>().Capture();
         CropAccept();
         composer.GetImageFromPictograms();
-        Pick(1072);
+        PickByName(1072);
         Frames(() => Panel<PictogramCrop>().gameObject.activeSelf);
         CropAccept();
         Assert.Equal(new[] { 200, 1024, 64, 4 }, composer.layers.Select(l => l.GetComponent<Image>().sprite.texture.width));
@@ -501,7 +501,7 @@ public class DatabaseTests : AppTest
         Assert.StartsWith("1 ", edit.synonimsText.text);
 
         edit.AddSugestions();
-        Pick(1072);
+        PickByName(1072);
         Assert.Equal(new[] { 1072 }, Data.pictograms[id].Suggestions.Keys);
         Assert.Contains("\"ID\":1072", File.ReadAllText(PathOf("CONFIG", "suggestions.cfg")));
         edit.AddSugestions();
@@ -548,7 +548,7 @@ public class DatabaseTests : AppTest
         bool closed = false;
         View_NewPictogramType.Instance.EnableFromContainer(() => closed = true, 1230);
         View_NewPictogramType.Instance.Duplicate();
-        Pick(1072);
+        PickByName(1072);
         Assert.True(closed);
         Pictogram copy = Data.pictograms[1230].GetChildren().Single(p => p.IsCustom());
         Assert.Equal(Data.pictograms[1072].GetName(), copy.GetName());

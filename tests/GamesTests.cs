@@ -45,11 +45,6 @@ public class GamesTests : AppTest
         EngineHost.Step();
     }
 
-    static void Tap(Component c)
-    {
-        ExecuteEvents.Execute(c.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-    }
-
     static void Drag(Component piece, Component place)
     {
         PointerEventData data = new PointerEventData(EventSystem.current);
@@ -57,17 +52,6 @@ public class GamesTests : AppTest
         ExecuteEvents.Execute(piece.gameObject, data, ExecuteEvents.dragHandler);
         ExecuteEvents.Execute(place.gameObject, data, ExecuteEvents.dropHandler);
         ExecuteEvents.Execute(piece.gameObject, data, ExecuteEvents.endDragHandler);
-    }
-
-    // Picks the first pictograms of the picker's grid and accepts them.
-    static void Pick(int count)
-    {
-        View_PickElements picker = View_PickElements.Instance;
-        Frames(() => picker.gameObject.activeSelf && picker.container.Elements.Count(e => e != null) >= count);
-        foreach (GridElement cell in picker.container.Elements.Where(e => e != null).Select(e => e.GetComponent<GridElement>()).Take(count).ToList())
-            Tap(cell);
-        picker.Complete();
-        EngineHost.Step();
     }
 
     static PopUpText NicknameDialog()

@@ -63,24 +63,7 @@ public class ServerTests : AppTest
         EngineHost.Step();
     }
 
-    static void Tap(Component c)
-    {
-        ExecuteEvents.Execute(c.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-        EngineHost.Step();
-    }
 
-    // Taps the first pictograms of the picker's grid and accepts them.
-    static List<int> Pick(int count)
-    {
-        View_PickElements picker = View_PickElements.Instance;
-        Frames(() => picker.container.Elements.Count(e => e != null) >= count);
-        List<GridElement> cells = picker.container.Elements.Where(e => e != null).Select(e => e.GetComponent<GridElement>()).Take(count).ToList();
-        foreach (GridElement cell in cells)
-            Tap(cell);
-        picker.Complete();
-        EngineHost.Step();
-        return cells.Select(c => c.pictogramElement.GetID()).ToList();
-    }
 
     // Finds each pictogram in the picker by its name, taps it and accepts.
     static void PickNamed(params int[] ids)
