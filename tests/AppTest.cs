@@ -11,6 +11,8 @@ public abstract class AppTest : IDisposable
 {
     protected readonly string data;
     protected AppServer server;
+    /// <summary>Errors and exceptions the app logged during the test.</summary>
+    protected readonly List<string> errors = new List<string>();
 
     protected AppTest()
     {
@@ -21,6 +23,13 @@ public abstract class AppTest : IDisposable
         EngineHost.PersistentDataPath = Path.Combine(data, "app");
         EngineHost.ServerUrl = null;
         Environment.SetEnvironmentVariable("APP_FILE_DIALOG", null);
+        EngineHost.LogMessage += OnLog;
+    }
+
+    void OnLog(string message, LogType type)
+    {
+        if (type == LogType.Error || type == LogType.Exception)
+            errors.Add(message);
     }
 
     protected void StartServer()
@@ -68,6 +77,7 @@ public abstract class AppTest : IDisposable
 
     public virtual void Dispose()
     {
+        EngineHost.LogMessage -= OnLog;
         EngineHost.Reset();
         if (server != null) server.Stop();
         Directory.SetCurrentDirectory(Path.GetTempPath());

@@ -12,24 +12,6 @@ using Xunit;
 public class BoardTests : AppTest
 {
     View_Main main;
-    readonly List<string> errors = new List<string>();
-
-    public BoardTests()
-    {
-        EngineHost.LogMessage += OnLog;
-    }
-
-    void OnLog(string message, LogType type)
-    {
-        if (type == LogType.Error || type == LogType.Exception)
-            errors.Add(message);
-    }
-
-    public override void Dispose()
-    {
-        EngineHost.LogMessage -= OnLog;
-        base.Dispose();
-    }
 
     // The board as the menu opens it, once the speech voices are ready.
     void OpenBoard()

@@ -12,22 +12,8 @@ using Object = UnityEngine.Object;
 
 public class DatabaseTests : AppTest
 {
-    readonly List<string> errors = new List<string>();
-
-    public DatabaseTests()
-    {
-        EngineHost.LogMessage += OnLog;
-    }
-
-    void OnLog(string message, LogType type)
-    {
-        if (type == LogType.Error || type == LogType.Exception)
-            errors.Add(message);
-    }
-
     public override void Dispose()
     {
-        EngineHost.LogMessage -= OnLog;
         WebCamTexture.HostDevices.Clear();
         base.Dispose();
     }
