@@ -14,11 +14,6 @@ public static partial class Scene
 
         View_Settings settings = ClosedScreen<View_Settings>("View_Settings");
         settings.settings = Object.FindObjectOfType<Settings>();
-        // The rows' controls call their rows, as the row prefabs' inspector listeners do.
-        SliderSet slider = settings.settings.sliderSetPrefab.GetComponent<SliderSet>();
-        UnityEventTools.AddPersistentListener(slider.slider.onValueChanged, slider.OnValueChange);
-        SwitchSet switchSet = settings.settings.switchSetPrefab.GetComponent<SwitchSet>();
-        Click(switchSet.switchImg.gameObject.AddComponent<Button>(), switchSet.OnClick);
 
         View_Statistics statistics = ClosedScreen<View_Statistics>("View_Statistics");
         statistics.mainText = Ui.Text("Text", Ui.Go("Content", statistics.transform).transform);

@@ -1,6 +1,7 @@
 // The start's scene part: what the app's scene and prefab files would hold, built in code, one part per area.
 using PELVIREX;
 using PELVIREX.UI.Dialogs;
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -123,6 +124,7 @@ public static partial class Scene
             d.dropdown = Ui.Add<Dropdown>("Dropdown", go.transform);
             d.switchImg = Ui.Image("Switch", go.transform);
             d.clicker = Ui.Go("Clicker", d.switchImg.transform).GetComponent<RectTransform>();
+            Click(d.switchImg.gameObject.AddComponent<Button>(), d.OnClick);
         });
         settings.sliderSetPrefab = Ui.Prefab("Settings/Slider", go =>
         {
@@ -130,6 +132,7 @@ public static partial class Scene
             d.nameText = Ui.Text("Name", go.transform);
             d.valueText = Ui.Text("Value", go.transform);
             d.slider = Ui.Add<Slider>("Slider", go.transform);
+            UnityEventTools.AddPersistentListener(d.slider.onValueChanged, d.OnValueChange);
         });
         settings.inputFieldSetPrefab = Ui.Prefab("Settings/InputField", go =>
         {
