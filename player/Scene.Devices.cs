@@ -28,7 +28,6 @@ public static partial class Scene
 
         Object.FindObjectOfType<TimeButtonsSelector>().outlineSprite = BlankSprite();
 
-        Resources.Load<GameObject>("Dialogs/TextPopUp").GetComponent<PopUpText>().iField.gameObject.AddComponent<KeyboardField>();
         KeyboardPrefab();
     }
 

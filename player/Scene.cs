@@ -87,6 +87,7 @@ public static partial class Scene
             PopUpText d = go.AddComponent<PopUpText>();
             d.title = Ui.Text("Title", go.transform);
             d.iField = Ui.Input("Input", go.transform);
+            d.iField.gameObject.AddComponent<Cyrorix.KeyboardField>();
             d.placeholder = (Text)d.iField.placeholder;
         });
         Ui.Prefab("Dialogs/Toast", go =>
