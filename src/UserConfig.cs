@@ -301,7 +301,7 @@ public class UserConfig : MonoBehaviour
         return maxKey;
     }
 
-    public static void AddStatistic(int pictogramID, int source = 1)
+    public static void AddStatistic(int pictogramID, int source)
     {
         if (!statistics.ContainsKey(pictogramID))
         {
