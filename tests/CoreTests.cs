@@ -364,8 +364,8 @@ public class CoreTests : AppTest
     {
         StartApp(demo: true);
         Pictogram pictogram = Pictograms(1)[0];
-        UserConfig.AddStatistic(pictogram.id);
-        UserConfig.AddStatistic(pictogram.id);
+        UserConfig.AddStatistic(pictogram.id, 1);
+        UserConfig.AddStatistic(pictogram.id, 1);
         UserConfig.AddStatistic(pictogram.id, 2);
         UserConfig.AddStatistic(-999, 3);
         Restart();
