@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using PELVIREX;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -46,6 +47,29 @@ public abstract class AppTest : IDisposable
         SceneManager.LoadScene(0);
         EngineHost.Step();
         Frames(() => (View_Menu.Instance.gameObject.activeSelf && !LoadBar.IsActive()) || RegisterSerial.Instance.gameObject.activeSelf);
+    }
+
+    /// <summary>The state a registration leaves (RegisterSerial and UserForm): the serial and the name in the settings
+    /// and the user's id in PlayerPrefs; then the app starts again as the user would start it.</summary>
+    protected void StartRegistered(string serial)
+    {
+        StartServer();
+        StartApp(demo: false);
+        Settings.AddInputFieldObj(new InputFieldObj("serial", serial, InputFieldObj.InputFieldType.Password), "hidden", true);
+        Settings.AddInputFieldObj(new InputFieldObj("name", "Ala", InputFieldObj.InputFieldType.Name), "hidden", true);
+        PlayerPrefs.SetString("USER_ID", "7");
+        PlayerPrefs.SetString("USER_FK", "fk-7");
+        Settings.self.SaveAndClose();
+        Restart();
+    }
+
+    /// <summary>The app's own restart (a reload of the scene), run until the menu shows again.</summary>
+    protected static void Restart()
+    {
+        Config_CYRORIX.ReloadScene();
+        EngineHost.Step();
+        Frames(() => View_Menu.Instance.gameObject.activeSelf && !LoadBar.IsActive());
+        EngineHost.Step(3);
     }
 
     protected static void Frames(Func<bool> until, int max = 600)

@@ -8,7 +8,6 @@ using PELVIREX.UI;
 using PELVIREX.UI.Dialogs;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -31,23 +30,6 @@ public class CommunicatorTests : AppTest
         foreach (Information info in UnityEngine.Object.FindObjectsOfType<Information>())
             info.AcceptAction();
         EngineHost.Step();
-    }
-
-    // The full edition of a registered user: the serial, name and id the registration leaves behind.
-    void StartRegistered()
-    {
-        StartServer();
-        StartApp(demo: false);
-        Settings.AddInputFieldObj(new InputFieldObj("serial", "PL-1234-5678", InputFieldObj.InputFieldType.Password), "hidden");
-        Settings.AddInputFieldObj(new InputFieldObj("name", "Ala", InputFieldObj.InputFieldType.Name), "hidden");
-        Settings.Save();
-        PlayerPrefs.SetString("USER_ID", "7");
-        EngineHost.Step((int)(1.5f / EngineHost.DeltaTime));
-        SceneManager.LoadScene(0);
-        EngineHost.Step();
-        Frames(() => View_Menu.Instance.gameObject.activeSelf && !LoadBar.IsActive());
-        Frames(() => Settings.GetVariantsObj("voices") != null);
-        EngineHost.Step(2);
     }
 
     void OpenCommunicator()
@@ -446,7 +428,8 @@ public class CommunicatorTests : AppTest
     [Fact]
     public void ThePresetStructureAddsSixTablesInTheFullEdition()
     {
-        StartRegistered();
+        StartRegistered("PL-1234-5678-9012");
+        Frames(() => Settings.GetVariantsObj("voices") != null);
         View_Menu.Instance.Communicator();
         com = View_Communicate.Instance;
 
@@ -768,9 +751,7 @@ public class CommunicatorTests : AppTest
         Environment.SetEnvironmentVariable("APP_FILE_DIALOG", null);
         Assert.True(File.Exists(PathOf("Founder", "fImage")));
 
-        SceneManager.LoadScene(0);
-        EngineHost.Step();
-        Frames(() => View_Menu.Instance.gameObject.activeSelf && !LoadBar.IsActive());
+        Restart();
         Founder founder = Resources.FindObjectsOfTypeAll<Founder>().Single();
         Assert.Equal("Fundator aplikacji: Fundacja Słońce", founder.clickText.text);
         Assert.True(founder.clickText.gameObject.activeSelf);

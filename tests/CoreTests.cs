@@ -41,34 +41,11 @@ public class CoreTests : AppTest
         EngineHost.Step();
     }
 
-    // The app's own restart (a reload of the scene), run until the menu shows again.
-    static void Restart()
-    {
-        Config_CYRORIX.ReloadScene();
-        EngineHost.Step();
-        Frames(() => View_Menu.Instance.gameObject.activeSelf && !LoadBar.IsActive());
-        EngineHost.Step(3);
-    }
-
     // The settings panel closes itself a few frames after the start; a user opens the settings later.
     static void OpenSettings()
     {
         EngineHost.Step(3);
         View_Menu.Instance.GoToSettings();
-    }
-
-    // The state a registration leaves (RegisterSerial and UserForm): the serial and the name in the settings and
-    // the user's id in PlayerPrefs; then the app starts again as the user would start it.
-    void StartRegistered(string serial)
-    {
-        StartServer();
-        StartApp(demo: false);
-        Settings.AddInputFieldObj(new InputFieldObj("serial", serial, InputFieldObj.InputFieldType.Password), "hidden", true);
-        Settings.AddInputFieldObj(new InputFieldObj("name", "Ala", InputFieldObj.InputFieldType.Name), "hidden", true);
-        PlayerPrefs.SetString("USER_ID", "7");
-        PlayerPrefs.SetString("USER_FK", "fk-7");
-        Settings.self.SaveAndClose();
-        Restart();
     }
 
     [Fact]
