@@ -12,7 +12,7 @@ public class CustomData
     #region Variables
 
     [SerializeField]
-    private string[] parts = new string[] { "Config", "CustomAppStruct", "GridsConfig", "Views", "Messanger", "Passport", "Statistics", "Tasks", "Views", "PDF", "Commands", "Audios" };
+    private string[] parts = new string[] { "Config", "CONFIG", "CustomAppStruct", "GridsConfig", "Views", "Messanger", "Passport", "Statistics", "Tasks", "Views", "PDF", "Commands", "Audios" };
     [SerializeField]
     private string[] imagesParts = new string[] { "CustomImages" };
     public string viewsPath = "Views";

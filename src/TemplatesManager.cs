@@ -2,6 +2,7 @@
  * The templates tab of View_TaskManager: one TemplateElement per template. AddTemplate asks for a
  * name and the pictograms of a new template and saves it.
  */
+using System;
 using System.Collections.Generic;
 using PELVIREX.UI.Dialogs;
 using UnityEngine;
@@ -50,6 +51,7 @@ public class TemplatesManager : SubView
                     return;
                 Task task = new Task();
                 task.name = name;
+                task.currentDay = (DateTime.Today - DateTime.MinValue).Days;
                 foreach (int id in ids)
                 {
                     task.pictograms.Add(new TaskPictogram(Data.pictograms[id]));

@@ -18,6 +18,11 @@ public static class TextTranslationModule
     /// </summary>
     static Dictionary<string, string> keys;
 
+    /// <summary>
+    /// Tables read from those copies, by language; emptied with keys.
+    /// </summary>
+    static Dictionary<string, Language> tables = new Dictionary<string, Language>();
+
     public static string GetWord(string text)
     {
         if (Lang.self == null)
@@ -34,7 +39,7 @@ public static class TextTranslationModule
             return text;
         string translated = Lang.GetFromOldDictionary(key, Lang.CaseType.original, language);
         // A table without the key gives the key back: the text is then kept.
-        if (translated == key && key != text)
+        if (translated == key && key != text && !Table(language).HasKey(key))
             return text;
         return translated;
     }
@@ -45,16 +50,30 @@ public static class TextTranslationModule
     public static void ChangeLanguage()
     {
         keys = null;
+        tables.Clear();
+    }
+
+    static Language Table(string language)
+    {
+        Language table;
+        if (!tables.TryGetValue(language, out table))
+        {
+            string path = Path.Combine(Application.persistentDataPath, "Languages", language);
+            if (!File.Exists(path))
+                return null;
+            table = tables[language] = new Language(path);
+        }
+        return table;
     }
 
     static string FindKey(string text)
     {
         if (keys == null)
         {
-            string path = Path.Combine(Application.persistentDataPath, "Languages", sourceLanguage);
-            if (!File.Exists(path))
+            Language source = Table(sourceLanguage);
+            if (source == null)
                 return null;
-            Dictionary<string, string> sentences = new Language(path).GetAll();
+            Dictionary<string, string> sentences = source.GetAll();
             keys = new Dictionary<string, string>();
             foreach (KeyValuePair<string, string> item in sentences)
                 if (!string.IsNullOrEmpty(item.Value) && !keys.ContainsKey(item.Value))

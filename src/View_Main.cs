@@ -240,8 +240,8 @@ public class View_Main : ViewContainer
         }
         else
         {
-            helpContainer.Close();
-            cascadeContainers.Close();
+            helpContainer.Close(true);
+            cascadeContainers.Close(true);
         }
 
         container.Refresh();

@@ -60,7 +60,7 @@ public class View_Passport : View
 
     public void ReadTitle()
     {
-        SpeakerController.Read(TextTranslationModule.GetWord("Witaj, nazywam się") + UserConfig.USER_NAME);
+        SpeakerController.Read(TextTranslationModule.GetWord("Witaj, nazywam się") + " " + UserConfig.USER_NAME);
     }
 
     public void ReadTopBar()
@@ -68,7 +68,7 @@ public class View_Passport : View
         string textToRead = "";
         foreach(var id in actualListLike)
         {
-            textToRead += Data.pictograms[id].GetName();
+            textToRead += " " + Data.pictograms[id].GetName();
         }
         if (actualListLike.Count > 0)
         {
@@ -85,7 +85,7 @@ public class View_Passport : View
         string textToRead = "";
         foreach (var id in actualListNotLike)
         {
-            textToRead += Data.pictograms[id].GetName();
+            textToRead += " " + Data.pictograms[id].GetName();
         }
         if (actualListNotLike.Count > 0)
         {

@@ -188,6 +188,8 @@ public class View_Resources : View
                                 {
                                     string s = data.ToObjectDeserialize().ToString();
                                     Extensions.Log(s, "");
+                                    View_TaskManager.Instance.templates.Add(new Task(new JSONObject(s)));
+                                    View_TaskManager.Instance.SaveToFile();
                                 }
                                 else
                                 {

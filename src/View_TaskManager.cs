@@ -32,9 +32,15 @@ public class View_TaskManager : View
         }
     }
 
+    /// <summary>
+    /// Today's planned templates (as the schedule lists them) not done yet; the saved tasks are
+    /// read when the lists are not loaded.
+    /// </summary>
     public int GetTodaysTasks()
     {
-        return 0;
+        if (templates.Count == 0 && tasks.Count == 0)
+            LoadFromFile();
+        return templates.FindAll(t => t.days[(int)DateTime.Now.DayOfWeek] && !t.IsDone()).Count;
     }
 
     public override void Enable()

@@ -61,6 +61,8 @@ public class BackupTaskTests : AppTest
         DataReferenceTree book = Data.AddView("Kopia", "Views");
         Data.SetView(book.StructID);
         PlayerPrefs.SetInt("authorization", 1);
+        UserConfig.favourites.Add(new List<int> { 1101 });
+        UserConfig.SaveFavourites();
         EngineHost.Step(40);
 
         View_Backups.Open();
@@ -80,6 +82,7 @@ public class BackupTaskTests : AppTest
         Frames(() => BookNames().Contains("Kopia") && View_Menu.Instance.gameObject.activeSelf && !LoadBar.IsActive(), Worker);
 
         Assert.Equal(book.StructID, Data.CurrentView);
+        Assert.Equal(new[] { 1101 }, UserConfig.favourites.Single());
         View_Backups.Open();
         View_Backups.self.container.GetComponentInChildren<BackupElement>().transform.Find("Delete").GetComponent<Button>().onClick.Invoke();
         Yes();
@@ -137,6 +140,8 @@ public class BackupTaskTests : AppTest
         List<Pictogram> pictograms = Pictograms(2);
         WriteTemplate("Poranek", Today, true, false, pictograms.ToArray());
         View_TaskManager manager = View_TaskManager.Instance;
+        View_Menu.Instance.Enable();
+        Assert.Equal("1", View_Menu.Instance.taskCount.text);
 
         View_Menu.Instance.ShowTasks();
         Assert.True(manager.tasksManager.gameObject.activeSelf);
@@ -192,6 +197,23 @@ public class BackupTaskTests : AppTest
         Assert.Equal("07:00:00", saved[0]["startTime"].str);
         Assert.Equal("09:59:00", saved[0]["endTime"].str);
         Assert.True(saved[0]["days"][1].b);
+    }
+
+    [Fact]
+    public void ANewTemplateIsSavedAsMadeToday()
+    {
+        StartApp(demo: true);
+        View_TaskManager.Instance.Enable(2);
+        View_TaskManager.Instance.templatesManager.AddTemplate();
+        PopUpText name = Dialog<PopUpText>();
+        name.iField.text = "Wieczór";
+        name.AcceptAction();
+        EngineHost.Step();
+        Pick(1);
+
+        JSONObject saved = new JSONObject(File.ReadAllText(PathOf("Tasks", "templates")));
+        Assert.Equal("Wieczór", saved[0]["name"].str);
+        Assert.Equal(Today, (int)saved[0]["currentDay"].f);
     }
 
     [Fact]

@@ -567,6 +567,10 @@ public class BoardTests : AppTest
         Assert.Empty(main.cascadeContainers.content.GetComponentsInChildren<GridContainer>());
         main.cascadeContainers.OpenClose();
         Assert.NotNull(Dialog<Information>());
+
+        View_LeftMenu.Instance.EditButton();
+        EngineHost.Step(3);
+        Assert.NotEmpty(main.cascadeContainers.content.GetComponentsInChildren<GridContainer>());
     }
 
     [Fact]

@@ -146,6 +146,7 @@ public class CoreTests : AppTest
         Lang.SetLanguage("English");
         Assert.Equal("Attention", Lang.Get("attention"));
         Assert.Equal("Attention", TextTranslationModule.GetWord("Uwaga"));
+        Assert.Equal("slow", TextTranslationModule.GetWord("wolno"));
         Assert.Equal("Nie ma mnie w tabelach", TextTranslationModule.GetWord("Nie ma mnie w tabelach"));
         Assert.Equal("Volume", volumeLabel.text);
 

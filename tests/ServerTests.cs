@@ -242,7 +242,7 @@ public class ServerTests : AppTest
         Assert.Equal("Lubię spacery.", passport.description.text);
         SpeechReady();
         passport.ReadBottomBar();
-        Assert.Contains(Data.pictograms[disliked[0]].GetName(), Spoken());
+        Assert.Equal(TextTranslationModule.GetWord("Nie lubię") + " " + Data.pictograms[disliked[0]].GetName(), Spoken());
     }
 
     [Fact]
@@ -277,7 +277,7 @@ public class ServerTests : AppTest
         Assert.EndsWith("Ola Nowak", passport.title.text);
         SpeechReady();
         passport.ReadTitle();
-        Assert.EndsWith("Ola Nowak", Spoken());
+        Assert.EndsWith(" Ola Nowak", Spoken());
     }
 
     string Picture(int width, int height)
@@ -414,7 +414,9 @@ public class ServerTests : AppTest
         ServerResource table = Upload("Tablica", 2, new ResourceFileServer(File.ReadAllBytes(PathOf("table.gzip")), "table.gzip", "4"));
         ServerResource pictogram = Upload("Piktogram", 4, new ResourceFileServer(new Texture2D(64, 64).EncodeToPNG(), "full.png", "1"),
             new ResourceFileServer(System.Text.Encoding.UTF8.GetBytes(leaf.GetJson().ToString()), "exec.json", "2"));
-        ServerResource task = Upload("Zadanie", 3, new ResourceFileServer(System.Text.Encoding.UTF8.GetBytes("{\"name\":\"Mycie rąk\"}"), "task.json", "2"));
+        Task washing = new Task { name = "Mycie rąk" };
+        washing.pictograms.Add(new TaskPictogram(leaf));
+        ServerResource task = Upload("Zadanie", 3, new ResourceFileServer(System.Text.Encoding.UTF8.GetBytes(washing.GetJson().ToString()), "task.json", "2"));
         int customs = Data.customData.customPictograms.Count;
 
         Download(table);
@@ -426,6 +428,9 @@ public class ServerTests : AppTest
         Assert.Equal(customs + 1, Data.customData.customPictograms.Count);
         Assert.Equal(leaf.GetName(), copy.GetName());
         Frames(() => File.Exists(ImageUtility.GetCustomImagePath(copy.image, ImageUtility.ImageSize._50)));
+        JSONObject templates = new JSONObject(File.ReadAllText(PathOf("Tasks", "templates")));
+        Assert.Equal("Mycie rąk", templates[0]["name"].str);
+        Assert.Equal(leaf.id, (int)templates[0]["pictograms"][0]["pictogram"].f);
     }
 
     [Fact]
