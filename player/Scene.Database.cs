@@ -152,8 +152,8 @@ public static partial class Scene
         pdf.nrTxt = Ui.Text("PageNr", pdf.transform);
         pdf.colsSlider = Ui.Add<Slider>("ColsSlider", pdf.transform);
         pdf.rowsSlider = Ui.Add<Slider>("RowsSlider", pdf.transform);
-        pdf.horBtnImg = Ui.Image("Horizontal", pdf.transform);
-        pdf.verBtnImg = Ui.Image("Vertical", pdf.transform);
+        pdf.horBtnImg = ButtonGo(pdf.transform, "Horizontal", pdf.SetHorizontal).GetComponent<Image>();
+        pdf.verBtnImg = ButtonGo(pdf.transform, "Vertical", pdf.SetVertical).GetComponent<Image>();
         pdf.selected = Color.yellow;
         pdf.unselected = Color.white;
         pdf.gear = Ui.Go("Gear", pdf.transform, false).transform;
@@ -166,6 +166,8 @@ public static partial class Scene
         pdf.samplePage = Ui.Image("SamplePage", pdf.transform).rectTransform;
         pdf.samplePage.sizeDelta = new Vector2(707, 500);
         pdf.aspect = pdf.samplePage.gameObject.AddComponent<AspectRatioFitter>();
+        pdf.aspect.aspectRatio = pdf.aspectHorizontal;
+        pdf.aspect.aspectMode = AspectRatioFitter.AspectMode.HeightControlsWidth;
         Transform rows = Stretch(Ui.Add<VerticalLayoutGroup>("Rows", pdf.samplePage)).transform;
         const int maxRows = 10, maxCols = 10;
         List<GameObject> cells = new List<GameObject>();

@@ -18,23 +18,24 @@ public static partial class Scene
         v.viewTitle = "Rozrywka";
         v.selectedColor = new Color(0.4f, 0.8f, 0.4f);
         v.unselectedColor = Color.white;
-        v.firstView = Ui.Go("Games", v.transform);
-        v.firstView.AddComponent<HorizontalLayoutGroup>();
+        v.firstView = Stretch(Ui.Go("Games", v.transform).AddComponent<HorizontalLayoutGroup>()).gameObject;
         GameTile(v.firstView.transform, "Candy", "Cukierki", "Zamieniaj sąsiednie obrazki, aby ułożyć trzy takie same w rzędzie lub w kolumnie.", candy.gameObject,
-            new[] { "Plansza 5 x 5", "Plansza 6 x 6", "Plansza 7 x 7" }, new[] { 5, 6, 7 });
+            new[] { "Plansza 5 x 5", "Plansza 6 x 6", "Plansza 7 x 7" }, new[] { 5, 6, 7 }, 0.25f);
         GameTile(v.firstView.transform, "Puzzle", "Puzzle", "Wybierz piktogram i ułóż jego obrazek z kawałków.", puzzle.gameObject,
-            new[] { "3 x 3", "4 x 4", "5 x 5" }, new[] { 3, 4, 5 });
+            new[] { "3 x 3", "4 x 4", "5 x 5" }, new[] { 3, 4, 5 }, 0.5f);
         GameTile(v.firstView.transform, "Ninja", "Ninja", "Wybierz piktogramy i tnij wylatujące obrazki, omijając bomby.", ninja.gameObject,
-            new[] { "Łatwy", "Średni", "Trudny" }, new[] { 1, 2, 3 });
+            new[] { "Łatwy", "Średni", "Trudny" }, new[] { 1, 2, 3 }, 0.75f);
 
         v.infoView = Ui.Go("Info", v.transform, false);
+        Stretch(v.infoView.GetComponent<RectTransform>());
         v.titleTxt = Ui.Text("Title", v.infoView.transform);
         v.descriptionTxt = Ui.Text("Description", v.infoView.transform);
-        ButtonGo(v.infoView.transform, "Back", v.OpenSelf);
-        GameObject levels = Ui.Go("Levels", v.infoView.transform);
+        ScanButton(v.infoView.transform, "Back", v.OpenSelf, 0.2f, 0.15f);
+        GameObject levels = Stretch(Ui.Go("Levels", v.infoView.transform).GetComponent<RectTransform>()).gameObject;
         for (int i = 0; i < 4; i++)
         {
             Button b = Ui.Button("Level" + i, levels.transform);
+            Place(b, 0.2f + 0.2f * i, 0.35f);
             EntertaimentLvlBtn level = b.gameObject.AddComponent<EntertaimentLvlBtn>();
             level.btn = b;
             level.descriptionTxt = Ui.Text("Text", b.transform);
@@ -42,6 +43,7 @@ public static partial class Scene
             v.levelsBtns.Add(level);
         }
         v.playBtn = Ui.Button("Play", v.infoView.transform);
+        Place(v.playBtn, 0.8f, 0.15f);
         Click(v.playBtn, v.Play);
         GameObject table = Ui.Go("HighScores", v.infoView.transform);
         table.AddComponent<VerticalLayoutGroup>();
@@ -57,10 +59,12 @@ public static partial class Scene
     }
 
     // A game's tile on the entertainment screen; its name prefixes the game's score files.
-    static void GameTile(Transform parent, string name, string title, string description, GameObject game, string[] levels, int[] values)
+    static void GameTile(Transform parent, string name, string title, string description, GameObject game, string[] levels, int[] values, float x)
     {
         EntertaimentElement e = Ui.Add<EntertaimentElement>(name, parent);
-        e.gameObject.AddComponent<Image>();
+        Button tile = e.gameObject.AddComponent<Button>();
+        tile.targetGraphic = e.gameObject.AddComponent<Image>();
+        Place(tile, x, 0.5f);
         Ui.Text("Title", e.transform).text = title;
         e.title = title;
         e.description = description;

@@ -37,6 +37,7 @@ public static partial class Scene
     {
         View_Menu menu = canvas.transform.Find("View_Menu").GetComponent<View_Menu>();
         Button settings = Ui.Button("Settings", menu.mainPanel);
+        Place(settings, 0.6f, 0.25f);
         AuthorizedEntry settingsEntry = settings.gameObject.AddComponent<AuthorizedEntry>();
         UnityEventTools.AddPersistentListener(settingsEntry.OnClick, menu.GoToSettings);
         Click(settings, settingsEntry.Click);

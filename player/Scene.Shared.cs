@@ -293,6 +293,24 @@ public static partial class Scene
         UnityEventTools.AddPersistentListener(button.onClick, action);
     }
 
+    /// <summary>A button that calls action, tagged for switch scanning and placed as Place does.</summary>
+    public static Button ScanButton(Transform parent, string name, UnityAction action, float x, float y)
+    {
+        Button b = Ui.Button(name, parent);
+        Click(b, action);
+        Place(b, x, y);
+        return b;
+    }
+
+    /// <summary>Tags the button for switch scanning and places it, 200 × 100, at the point (x, y) of its parent.</summary>
+    public static void Place(Button b, float x, float y)
+    {
+        b.tag = "selectableButton";
+        RectTransform rt = b.GetComponent<RectTransform>();
+        rt.anchorMin = rt.anchorMax = new Vector2(x, y);
+        rt.sizeDelta = new Vector2(200, 100);
+    }
+
     public static T Stretch<T>(T c) where T : Component
     {
         Stretch(c.GetComponent<RectTransform>(), 0f, 0f, 1f, 1f);

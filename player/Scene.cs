@@ -3,6 +3,7 @@ using PELVIREX;
 using PELVIREX.UI.Dialogs;
 using UnityEditor.Events;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -75,12 +76,15 @@ public static partial class Scene
             d.message = Ui.Text("Message", go.transform);
             d.colorBar = Ui.Image("ColorBar", go.transform);
             d.colorTypes = new[] { Color.white, Color.yellow, Color.red };
+            ScanButton(go.transform, "Accept", d.AcceptAction, 0.5f, 0.2f);
         });
         Ui.Prefab("Dialogs/PopUpYesNo", go =>
         {
             PopUpYesNo d = go.AddComponent<PopUpYesNo>();
             d.title = Ui.Text("Title", go.transform);
             d.placeholder = Ui.Text("Placeholder", go.transform);
+            ScanButton(go.transform, "Accept", d.AcceptAction, 0.65f, 0.2f);
+            ScanButton(go.transform, "Back", d.BackAction, 0.35f, 0.2f);
         });
         Ui.Prefab("Dialogs/TextPopUp", go =>
         {
@@ -89,6 +93,8 @@ public static partial class Scene
             d.iField = Ui.Input("Input", go.transform);
             d.iField.gameObject.AddComponent<Cyrorix.KeyboardField>();
             d.placeholder = (Text)d.iField.placeholder;
+            ScanButton(go.transform, "Accept", d.AcceptAction, 0.65f, 0.2f);
+            ScanButton(go.transform, "Back", d.BackAction, 0.35f, 0.2f);
         });
         Ui.Prefab("Dialogs/Toast", go =>
         {
@@ -165,13 +171,18 @@ public static partial class Scene
         login.exitBtn = Ui.Button("Exit", login.transform);
         login.userID = Ui.Input("UserID", login.transform);
 
-        View_Menu menu = Ui.Add<View_Menu>("View_Menu", canvas.transform, false);
-        menu.mainPanel = Ui.Go("MainPanel", menu.transform).GetComponent<RectTransform>();
+        View_Menu menu = Stretch(Ui.Add<View_Menu>("View_Menu", canvas.transform, false));
+        menu.mainPanel = Stretch(Ui.Go("MainPanel", menu.transform).GetComponent<RectTransform>());
         menu.secondPanel = Ui.Go("SecondPanel", menu.transform, false).GetComponent<RectTransform>();
         menu.loginAs = Ui.Text("LoginAs", menu.transform);
         menu.taskCount = Ui.Text("TaskCount", menu.transform);
         menu.avatar = Ui.Image("Avatar", menu.transform);
-        menu.keyboardButton = Ui.Go("Keyboard", menu.transform);
+        menu.loginAs.raycastTarget = menu.taskCount.raycastTarget = menu.avatar.raycastTarget = false;
+        UnityAction[] handlers = { menu.SentenceMaker, menu.Book, menu.ShowBook, menu.Communicator, menu.GoToPassport,
+            menu.GoToEnterteinment, menu.ShowTasks, menu.GoToResources, menu.Help, menu.Exit };
+        for (int i = 0; i < handlers.Length; i++)
+            ScanButton(menu.mainPanel, handlers[i].Method.Name, handlers[i], 0.2f + 0.2f * (i % 4), 0.75f - 0.25f * (i / 4));
+        menu.keyboardButton = ScanButton(menu.transform, "Keyboard", menu.ShowKeyboard, 0.8f, 0.25f).gameObject;
 
         RegisterSerial register = Ui.Add<RegisterSerial>("RegisterSerial", canvas.transform, false);
         register.serialField = Ui.Input("Serial", register.transform);

@@ -3,13 +3,16 @@
  * buttons every switch_speed seconds and a press of the switch (Space or Enter for "button", a
  * joystick button for "joystick") clicks the outlined button. With reversed_switch the roles swap:
  * each press moves the outline, and the outlined button is clicked after switch_speed seconds
- * without a press.
+ * without a press. A dialog put over the screens takes the scan with its buttons tagged
+ * "selectableButton"; when the scanned buttons are gone (the dialog closed, the screen changed)
+ * the scan goes over the current screen's selectables.
  */
 using System;
 using System.Collections.Generic;
 using PELVIREX;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 public class TimeButtonsSelector : MonoBehaviour
 {
@@ -30,6 +33,8 @@ public class TimeButtonsSelector : MonoBehaviour
     OutlineObject outline;
     float timer;
     bool stepped;
+    // Set when the screen changed or its scanned buttons went away.
+    bool rescan;
 
     private static TimeButtonsSelector instance;
 
@@ -53,6 +58,7 @@ public class TimeButtonsSelector : MonoBehaviour
 
         buttons = new List<GameObject>(list);
         Next();
+        rescan = false;
     }
 
     public void Clear()
@@ -64,16 +70,30 @@ public class TimeButtonsSelector : MonoBehaviour
         currentID = -1;
         timer = 0;
         stepped = false;
+        rescan = true;
     }
 
     void Update()
     {
-        if (currentID < 0)
-            return;
-
         if (!VirtualMouse.IfSwitch())
         {
-            Clear();
+            if (currentID >= 0)
+                Clear();
+            return;
+        }
+
+        List<GameObject> dialog = DialogButtons();
+        if (dialog.Count > 0 && !buttons.Contains(dialog[0]))
+        {
+            StartSelector(dialog);
+            return;
+        }
+
+        if (currentID < 0)
+        {
+            View current = View_LeftMenu.Instance.GetCurrentView();
+            if (rescan && current != null)
+                StartSelector(current.GetSelectables());
             return;
         }
 
@@ -162,6 +182,23 @@ public class TimeButtonsSelector : MonoBehaviour
     {
         timer = 0;
         ExecuteEvents.Execute(buttons[currentID], new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+    }
+
+    // Dialogs are put last on the main canvas, after every screen.
+    List<GameObject> DialogButtons()
+    {
+        List<GameObject> list = new List<GameObject>();
+        Transform canvas = StaticElements.Instance.mainCanvas.transform;
+        for (int i = canvas.childCount - 1; i >= 0 && list.Count == 0; i--)
+        {
+            Transform child = canvas.GetChild(i);
+            if (child.GetComponent<View>() != null)
+                break;
+            foreach (Button button in child.GetComponentsInChildren<Button>())
+                if (button.CompareTag("selectableButton"))
+                    list.Add(button.gameObject);
+        }
+        return list;
     }
 
     bool IsSelectable(GameObject button)

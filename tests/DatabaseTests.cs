@@ -597,15 +597,22 @@ public class DatabaseTests : AppTest
         pdf.rowsSlider.value = 2;
         pdf.colsSlider.value = 2;
         Assert.Equal("2", pdf.pagesTxt.text);
-        pdf.Generate();
         string file = Path.Combine(data, "cyrorixPDF.pdf");
-        Frames(() => pdf.openBtn.interactable);
-
-        using (PdfSharp.Pdf.PdfDocument document = PdfSharp.Pdf.IO.PdfReader.Open(file, PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import))
+        foreach (bool vertical in new[] { true, false })
         {
-            Assert.Equal(2, document.PageCount);
-            foreach (PdfSharp.Pdf.PdfPage page in document.Pages)
-                Assert.Single(page.Resources.Elements.GetDictionary("/XObject").Elements);
+            Tap(pdf.transform.Find(vertical ? "Vertical" : "Horizontal"));
+            pdf.Generate();
+            Frames(() => pdf.openBtn.interactable);
+
+            using (PdfSharp.Pdf.PdfDocument document = PdfSharp.Pdf.IO.PdfReader.Open(file, PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import))
+            {
+                Assert.Equal(2, document.PageCount);
+                foreach (PdfSharp.Pdf.PdfPage page in document.Pages)
+                {
+                    Assert.Single(page.Resources.Elements.GetDictionary("/XObject").Elements);
+                    Assert.Equal(vertical, page.Height.Point > page.Width.Point);
+                }
+            }
         }
         Assert.Contains(file, EngineHost.OpenedUrls);
         Assert.Empty(errors);

@@ -251,35 +251,39 @@ public class DevicesTests : AppTest
         return buttons.FindIndex(b => b.GetComponent<OutlineObject>() != null);
     }
 
-    // Job 45: the outline moves over the buttons every switch_speed seconds and the switch clicks the outlined one.
+    static string Outlined()
+    {
+        OutlineObject outline = Object.FindObjectOfType<OutlineObject>();
+        return outline == null ? null : outline.name;
+    }
+
+    // Job 45 from the start: the dialog over the menu takes the scan and the switch answers it; then the outline moves
+    // over the menu's buttons every switch_speed seconds, passing hidden ones, and the switch opens the outlined screen.
     [Fact]
-    public void SwitchScanningClicksTheHighlightedButton()
+    public void SwitchScanningAnswersTheDialogAndOpensAScreenFromTheMenu()
     {
         StartApp(demo: true);
-        List<int> clicks = new List<int>();
-        List<Button> buttons = ScanButtons(clicks);
         Choose("virtualMouse", 2);
         Choose("switch_color", 1);
+        EngineHost.Step(2);
 
-        TimeButtonsSelector.Instance.StartSelector(buttons.ConvertAll(b => b.gameObject));
-        EngineHost.Step();
-        Assert.Equal(0, Outlined(buttons));
-        Transform outline = buttons[0].transform.Find("outline_image");
+        Transform outline = Object.FindObjectOfType<Information>().transform.Find("Accept/outline_image");
         Assert.Equal(Color.green, outline.GetComponent<Image>().color);
         Assert.Equal(new Vector2(2, 2), outline.GetComponent<Outline>().effectDistance);
-
-        EngineHost.Step(28);
-        Assert.Equal(0, Outlined(buttons));
-        EngineHost.Step(2);
-        Assert.Equal(1, Outlined(buttons));
-        Assert.Null(buttons[0].transform.Find("outline_image"));
-
-        buttons[2].gameObject.SetActive(false);
-        EngineHost.Step(30);
-        Assert.Equal(0, Outlined(buttons));
-        EngineHost.Step(10);
         Hold(KeyCode.Space, 1);
-        Assert.Equal(new List<int> { 0 }, clicks);
+        Assert.Null(Object.FindObjectOfType<Information>());
+
+        EngineHost.Step();
+        Assert.Equal("SentenceMaker", Outlined());
+        View_Menu.Instance.mainPanel.Find("Book").gameObject.SetActive(false);
+        EngineHost.Step(28);
+        Assert.Equal("SentenceMaker", Outlined());
+        EngineHost.Step(2);
+        Assert.Equal("ShowBook", Outlined());
+        Frames(() => Outlined() == "ShowTasks", 200);
+        Hold(KeyCode.Space, 1);
+        Assert.True(View_TaskManager.Instance.gameObject.activeSelf);
+        Assert.False(View_Menu.Instance.gameObject.activeSelf);
     }
 
     // Job 45: with the reversed switch each press moves the outline and a pause of switch_speed clicks.
@@ -287,6 +291,8 @@ public class DevicesTests : AppTest
     public void ReversedSwitchMovesOnPressAndClicksOnPause()
     {
         StartApp(demo: true);
+        Object.FindObjectOfType<Information>().AcceptAction();
+        EngineHost.Step();
         List<int> clicks = new List<int>();
         List<Button> buttons = ScanButtons(clicks);
         Choose("virtualMouse", 2);

@@ -115,7 +115,19 @@ namespace UnityEngine.UI
         [SerializeField] private AspectMode m_AspectMode = AspectMode.None;
         [SerializeField] private float m_AspectRatio = 1;
 
-        public AspectMode aspectMode { get { return m_AspectMode; } set { m_AspectMode = value; } }
-        public float aspectRatio { get { return m_AspectRatio; } set { m_AspectRatio = value; } }
+        public AspectMode aspectMode { get { return m_AspectMode; } set { m_AspectMode = value; Apply(); } }
+        public float aspectRatio { get { return m_AspectRatio; } set { m_AspectRatio = value; Apply(); } }
+
+        // The modes in which one side of the rect sizes the other; the parent modes need a layout
+        // pass, which is not rebuilt.
+        private void Apply()
+        {
+            RectTransform rt = (RectTransform)transform;
+            Vector2 size = rt.rect.size;
+            if (m_AspectMode == AspectMode.HeightControlsWidth)
+                rt.sizeDelta += new Vector2(size.y * m_AspectRatio - size.x, 0f);
+            else if (m_AspectMode == AspectMode.WidthControlsHeight)
+                rt.sizeDelta += new Vector2(0f, size.x / m_AspectRatio - size.y);
+        }
     }
 }
