@@ -246,11 +246,6 @@ public class DevicesTests : AppTest
         return buttons;
     }
 
-    static int Outlined(List<Button> buttons)
-    {
-        return buttons.FindIndex(b => b.GetComponent<OutlineObject>() != null);
-    }
-
     static string Outlined()
     {
         OutlineObject outline = Object.FindObjectOfType<OutlineObject>();
@@ -300,12 +295,12 @@ public class DevicesTests : AppTest
 
         TimeButtonsSelector.Instance.StartSelector(buttons.ConvertAll(b => b.gameObject));
         EngineHost.Step(60);
-        Assert.Equal(0, Outlined(buttons));
+        Assert.Equal("Scan0", Outlined());
         Assert.Empty(clicks);
 
         Hold(KeyCode.Space, 1);
         Hold(KeyCode.Space, 1);
-        Assert.Equal(2, Outlined(buttons));
+        Assert.Equal("Scan2", Outlined());
         EngineHost.Step(20);
         Assert.Empty(clicks);
         EngineHost.Step(15);
