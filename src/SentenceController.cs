@@ -274,8 +274,8 @@ public class SentenceController : MonoBehaviour
 
     #region Button
     /// <summary>
-    /// Removes the final tile and refreshes the suggestions. The bar must not be empty when this is
-    /// called. The placeholder and the sentence label are left as they are.
+    /// Removes the final tile and refreshes the suggestions, the placeholder and the sentence label.
+    /// The bar must not be empty when this is called.
     /// </summary>
     public void RemoveLast()
     {
@@ -292,6 +292,9 @@ public class SentenceController : MonoBehaviour
             SuggestionsController.Instance.Reload(content[content.Count - 1].GetComponent<ContainerElement>().pictogram.Suggestions);
         else
             SuggestionsController.Instance.Clear();
+
+        CheckPlaceholder();
+        ProcessSentence();
 
         lastAddedPictogram = int.MinValue;
     }

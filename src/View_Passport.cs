@@ -195,9 +195,9 @@ public class View_Passport : View
                 {
                     AddToLikeBar(Data.pictograms[id]);
                 }
-                ActualizeIntList(actualListLike, contentLike);
-                Config_CYRORIX.MarkChanges();
             }
+            ActualizeIntList(actualListLike, contentLike);
+            Config_CYRORIX.MarkChanges();
         }
         View_LeftMenu.Instance.SetActiveMenu(this);
         SaveContent();
@@ -216,9 +216,9 @@ public class View_Passport : View
                 {
                     AddToNotLikeBar(Data.pictograms[id]);
                 }
-                ActualizeIntList(actualListNotLike, contentNotLike);
-                Config_CYRORIX.MarkChanges();
             }
+            ActualizeIntList(actualListNotLike, contentNotLike);
+            Config_CYRORIX.MarkChanges();
         }
         View_LeftMenu.Instance.SetActiveMenu(this);
         SaveContent();

@@ -684,4 +684,17 @@ public class BoardTests : AppTest
         main.readBtnBig.GetComponent<Button>().onClick.Invoke();
         Assert.Equal(new[] { " ja" }, Said());
     }
+
+    [Fact]
+    public void RemoveLastRefreshesTheSentenceAndPlaceholder()
+    {
+        OpenBoard();
+        Add(1071, 1072);
+
+        main.sentenceBar.RemoveLast();
+        Assert.Equal(" ja", main.sentenceBar.currentSentence.text);
+        main.sentenceBar.RemoveLast();
+        Assert.Equal("", main.sentenceBar.currentSentence.text);
+        Assert.True(main.sentenceBar.placeholderText.activeSelf);
+    }
 }

@@ -633,4 +633,24 @@ public class ServerTests : AppTest
         Information info = Dialog<Information>();
         Assert.Equal(TextTranslationModule.GetWord("Błąd"), info.title.text);
     }
+
+    [Fact]
+    public void PickerEmptiedOfLikesAndDislikesLeavesNoneToRead()
+    {
+        StartRegistered();
+        View_Menu.Instance.GoToPassport();
+        View_Passport passport = View_Passport.Instance;
+        View_PickElements picker = View_PickElements.Instance;
+        foreach (System.Action add in new System.Action[] { passport.AddLikeElement, passport.AddNotLikeElement })
+        {
+            add();
+            Pick(1);
+            add();
+            Tap(picker.choosenGO[0].GetComponent<ContainerElement>());
+            picker.Complete();
+            add();
+            Assert.Empty(picker.choosenGO);
+            picker.Decline();
+        }
+    }
 }
