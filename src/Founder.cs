@@ -51,6 +51,7 @@ public class Founder : MonoBehaviourPELVIREX
             image.DestroySprite();
             PlayerPrefs.DeleteKey("founder");
             File.Delete(imageName);
+            SetString("");
             clickText.gameObject.SetActive(false);
         });
     }

@@ -890,6 +890,7 @@ public class View_Communicate : ViewContainer
 		yield return www;
 		try
 		{
+			Destroy(currentAudio);
 			currentAudio = www.GetAudioClip();
 			aSource.clip = currentAudio;
 			aSource.Play();
@@ -897,6 +898,7 @@ public class View_Communicate : ViewContainer
 		catch (Exception) {
 			SpeakerController.Read(readText, false);
 		}
+		www.Dispose();
 	}
 	public void ReplaceElements(PCommand pc1, PCommand pc2)
 	{

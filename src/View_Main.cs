@@ -528,7 +528,7 @@ public class View_Main : ViewContainer
 
         string bookID = listElement.data as string;
 
-        if (Data.CurrentView != listElement.title.text)
+        if (Data.CurrentView != bookID)
         {
             Data.SetView(bookID);
             Initialize(true);
