@@ -111,6 +111,7 @@ public class ChatController : SubView
 
         form.AddField("from_user", UserConfig.USER_ID);
         form.AddField("to_user[]", int.Parse(currentAddress["id"].str));
+        JSONObject address = currentAddress;
 
 
         if (sprite != null)
@@ -127,12 +128,18 @@ public class ChatController : SubView
 
                  if (answer.code == 200)
                  {
-                     Reload(); SendPush(currentAddress["onesignal"].str);
+                     // The chat may have been closed meanwhile: the push still goes to the addressee.
+                     if (currentAddress != null) { Reload(); }
+                     SendPush(address["onesignal"].str);
                  }
                  else if (answer.code == -1)
                  {
                      Information.Create("Uwaga", "Brak wolnego miejsca w chmurze. Zwolnij zasoby.", null, Information.InfoType.Info);
                  }
+             }
+             else
+             {
+                 Information.Create("Uwaga", "Chmura niedostępna", null, Information.InfoType.Info);
              }
          }, "cloud");
 

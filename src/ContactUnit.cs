@@ -50,7 +50,7 @@ public class ContactUnit : MonoBehaviour, IClear, IMessangerUnit
             {
                 IO.AddRequest(UserConfig.avatarPath + json["avatar"].str, (bytes, o) =>
                 {
-                    if (avatar.gameObject != null)
+                    if (avatar != null)
                     {
                         avatarGenerated = true;
                         Texture2D t = new Texture2D(1, 1, TextureFormat.RGBA32, false); t.LoadImage(bytes);

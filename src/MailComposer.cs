@@ -326,15 +326,17 @@ public class MailComposer : SubView
 
         ServerManager.SendForm(form, "http://server.example/wim/api/get?method=AddMessage", false, (success, data) =>
         {
-            if (success)
+            // Closed only once the server took the message: after a failure it stays here to send again.
+            if (success && new ServerAnswer(data.ToString()).code == 200)
             {
                 View_Resources.Instance.mailer.GetComponent<Sub_Mailer>().chat.Reload();
+                Disable();
             }
             else
             {
                 Extensions.Log("Server-Error");
+                Information.Create("Uwaga", "Nie udało się wysłać wiadomości.", null, Information.InfoType.Info);
             }
-            Disable();
 
         }, transactionID: "cloud");
     }

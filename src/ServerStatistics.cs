@@ -2,8 +2,8 @@
  * Collects usage events and uploads them to the server in batches. Events are kept in
  * statisticsList, which is loaded at start from statistics.cfg in the persistent data folder. A
  * loop runs SendStatistics every five seconds. Below minimalAmount it only waits again; in
- * development mode it only saves; otherwise it posts the batch, clears the list on success and
- * saves either way. Each path restarts exactly one SyncedSend, so only one cycle is pending at a
+ * development mode it only saves; otherwise it posts the batch, removes the sent events on success
+ * and saves either way. Each path restarts exactly one SyncedSend, so only one cycle is pending at a
  * time. SendInstantStatistics posts one event straight away, outside the batch.
  */
 using UnityEngine;
@@ -204,12 +204,13 @@ public class ServerStatistics : MonoBehaviour {
             return;
         }
 
+        int sent = statisticsList.Count;
         ServerManager.SendField("statistics", GetJson().ToString(), Data.self.serverURL + "/api/get?method=Statistics", false, (success, data) =>
         {
             // The batch is removed only on success. After a failed upload the batch stays in the
-            // list and is saved for the next cycle.
+            // list and is saved for the next cycle. Events added while it was on its way stay queued.
             if (success)
-                statisticsList.Clear();
+                statisticsList.RemoveRange(0, Math.Min(sent, statisticsList.Count));
             Save();
             StartCoroutine("SyncedSend");
         });

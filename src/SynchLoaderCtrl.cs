@@ -25,7 +25,7 @@ public class SynchLoaderCtrl : MonoBehaviour {
 
         Instance.message.text = msg;
         Instance.percentage.text = string.Format("{0}%", all > 0 ? count * 100 / all : 0);
-        if (count > 0 && all > 0)
+        if (all > 0)
         {
             float progress = (float)count / all;
             Instance.circle.fillAmount = progress;

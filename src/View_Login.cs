@@ -278,7 +278,8 @@ public class View_Login : View
     /// b reports whether the request succeeded. On success, a response Code of 200 fills the user
     /// from the "Data" object. Any other code shows the server's Message and does not sync. On a
     /// failed request, the stored USER_ID and friend key are used with placeholder login and name,
-    /// and sync still starts.
+    /// and sync still starts; with no USER_ID stored yet the cloud is reported unavailable and sync
+    /// does not start, as EnableContinue sends such a device to registration.
     /// </summary>
     public void LoginCallback(bool b, object o)
     {
@@ -298,13 +299,17 @@ public class View_Login : View
                 Information.Create("Błąd bazy!", js["Message"].str, null, Information.InfoType.Info);
             }
         }
-        else
+        else if (PlayerPrefs.HasKey("USER_ID"))
         {
             UserConfig.USER_ID = int.Parse(PlayerPrefs.GetString("USER_ID"));
             UserConfig.USER_LOGIN = "LOGIN";
             UserConfig.USER_NAME = "NAME";
             UserConfig.USER_FRIEND_KEY = PlayerPrefs.GetString("USER_FK");
             StartCoroutine(AppSync());
+        }
+        else
+        {
+            Information.Create("Uwaga", "Chmura niedostępna", null, Information.InfoType.Info);
         }
         loginBtn.interactable = true;
         exitBtn.interactable = true;

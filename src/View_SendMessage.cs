@@ -50,6 +50,11 @@ public class View_SendMessage : View
         }
 
         JSONObject j = new JSONObject(s1.ToString());
+        if (j["Code"].i != 100)
+        {
+            Information.Create("Błąd", j["Message"].str);
+            return;
+        }
 
         List<object> buttons = new List<object>();
         

@@ -633,4 +633,106 @@ public class ServerTests : AppTest
         Information info = Dialog<Information>();
         Assert.Equal(TextTranslationModule.GetWord("Błąd"), info.title.text);
     }
+
+    // --- Messenger, login and statistics when the server fails or answers late ---
+
+    [Fact]
+    public void ChatClosedBeforeTheAnswerStillSendsThePush()
+    {
+        StartRegistered();
+        Post("AddMessage", "from_user", "8", "to_user[]", "7", "content", "Cześć Ola");
+        ChatController chat = OpenMailer().chat;
+        Frames(() => Units(chat).Length == 1);
+        OneSignal.Posted.Clear();
+        chat.fastResponseIF.text = "Pa";
+        chat.SendText();
+        chat.Disable();
+
+        Frames(() => OneSignal.Posted.Count == 1);
+        Assert.Equal(new List<string>() { "os-8" }, OneSignal.Posted[0]["include_player_ids"]);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void ComposerKeepsAMessageThatFailedToSend()
+    {
+        StartRegistered();
+        Sub_Mailer mailer = OpenMailer();
+        Frames(() => mailer.chat.currentAddress != null && !StaticElements.Instance.cornerLoader.activeSelf);
+        mailer.chat.OpenComposer();
+        MailComposer composer = mailer.mailComposer;
+        composer.contentIF.text = "Nowa tablica";
+        server.Stop();
+        composer.Accept();
+
+        Dialog<Information>();
+        Assert.True(composer.gameObject.activeSelf);
+        Assert.Equal(new[] { "8" }, composer.contacts);
+        Assert.Equal("Nowa tablica", composer.contentIF.text);
+    }
+
+    [Fact]
+    public void ClientListRefusedByTheServerIsReported()
+    {
+        StartRegistered();
+        server.Users.Remove(7);
+        View_SendMessage.Instance.Accept();
+
+        Assert.Equal("Nie ma takiego użytkownika.", Dialog<Information>().message.text);
+    }
+
+    [Fact]
+    public void FailedLoginOnANewDeviceFreesTheButtons()
+    {
+        StartAtRegistration();
+        RegisterSerial.Instance.Disable();
+        View_Login.Instance.Show();
+        server.Stop();
+        View_Login.Instance.LoginButton();
+        Accept("jan");
+
+        Dialog<Information>();
+        Assert.True(View_Login.Instance.loginBtn.interactable);
+        Assert.True(View_Login.Instance.exitBtn.interactable);
+    }
+
+    [Fact]
+    public void StatisticAddedDuringAnUploadIsKept()
+    {
+        StartServer();
+        StartApp(demo: true);
+        ServerStatistics statistics = ServerStatistics.Instance;
+        // The test takes the place of the five-second timer.
+        statistics.StopCoroutine("SyncedSend");
+        for (int i = 0; i < 10; i++)
+            statistics.AddStatistic("pictogram_add", "p" + i);
+        statistics.SendStatistics();
+        statistics.AddStatistic("pictogram_add", "late");
+
+        Frames(() => statistics.statisticsList.Count <= 1);
+        Assert.Equal(10, server.Statistics.Count(s => s.Action == "pictogram_add"));
+        Assert.Equal(new[] { "late" }, statistics.statisticsList.Select(u => u.message));
+    }
+
+    [Fact]
+    public void MessageDateIsReadOnAnyCalendar()
+    {
+        StartApp(demo: true);
+        System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("ar-SA");
+        try
+        {
+            GameObject go = new GameObject("Message", typeof(RectTransform), typeof(Image), typeof(LayoutElement));
+            MessageUnit unit = go.AddComponent<MessageUnit>();
+            unit.date = new GameObject("Date").AddComponent<Text>();
+            unit.message = new GameObject("Text").AddComponent<Text>();
+            unit.Initialize(new JSONObject("{\"date\":\"2024-05-01 10:20:30\",\"content\":\"Hej\"}"), true);
+
+            Assert.Equal(new System.DateTime(2024, 5, 1, 10, 20, 30).ToString("MMMM dd, yyyy HH:mm:ss") + ".", unit.date.text);
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+    }
 }
