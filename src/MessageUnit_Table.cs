@@ -24,7 +24,7 @@ public class MessageUnit_Table : MonoBehaviour, IClear
     public void Initialize(JSONObject j, bool received)
     {
         this.received = received;
-        DateTime _temp = DateTime.ParseExact(j["date"].str, "yyyy-MM-dd HH:mm:ss", CultureInfo.CurrentCulture);
+        DateTime _temp = DateTime.ParseExact(j["date"].str, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         date.text = _temp.ToString("MMMM dd, yyyy HH:mm:ss") + ".";
 
         command = new CommandView(j["content"]);
