@@ -188,6 +188,7 @@ namespace PELVIREX
                     if (levels[j].level>lastLevel||(levels[j].level == lastLevel && d < distance))
                     {
                         scroll = levels[j].scroll;
+                        lastLevel = levels[j].level;
                         distance = d;
                     }
                 }

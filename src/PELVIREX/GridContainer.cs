@@ -416,7 +416,7 @@ namespace PELVIREX
                 {
                     parameters["rowsNumber"] = rows.ToString();
                     parameters["colsNumber"] = cols.ToString();
-                    parameters["spacing"] = spacing.x.ToString();
+                    parameters["spacing"] = GetSpacingPercentage().ToString();
                     parameters["style"] = ((int)paginationStyle).ToString();
                     parameters["sorting"] = "none";
                 }
@@ -947,8 +947,8 @@ namespace PELVIREX
 
                 if (paginationStyle != PaginationStyle.none && !CheckInitListLengthZero(initList))
                 {
-                    buttons[currentPage - 1].interactable = true;
-                    buttons[pageNumber - 1].interactable = false;
+                    if (currentPage <= buttons.Count) buttons[currentPage - 1].interactable = true;
+                    if (pageNumber <= buttons.Count) buttons[pageNumber - 1].interactable = false;
                 }
 
                 int backBtnActive = backBtnAsElement.activeSelf ? 1 : 0;

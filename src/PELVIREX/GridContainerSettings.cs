@@ -78,7 +78,7 @@ namespace PELVIREX
 			self.rowsValueTxt.text = parameters["rowsNumber"];
 
 			//Rest
-			self.PrepareRowsForCols ();
+			self.PrepareRowsForCols (int.Parse (parameters["rowsNumber"]));
 
 			self.ChooseStyle (int.Parse (parameters["style"]));
 
@@ -165,13 +165,14 @@ namespace PELVIREX
 			this.style = style;
 		}
 			
-		private void PrepareRowsForCols ()
+		// Sets the rows slider's range for the columns chosen, and rows in it (kept within the range).
+		private void PrepareRowsForCols (float rows)
 		{
 			Vector2int vi = container.GetRowsForColsMinMax ((int)colsSlider.value);
 
 			rowsSlider.minValue = Mathf.Clamp(vi.x, 1, container.maxRows);
 			rowsSlider.maxValue = Mathf.Clamp(vi.y, 1, container.maxRows);
-			rowsSlider.value = (rowsSlider.minValue + rowsSlider.maxValue) / 2;
+			rowsSlider.value = Mathf.Clamp(rows, rowsSlider.minValue, rowsSlider.maxValue);
 
 			rowsSlider.interactable = rowsSlider.minValue != rowsSlider.maxValue;
 			rowsSlider.handleRect.gameObject.SetActive (rowsSlider.minValue != rowsSlider.maxValue);
@@ -193,13 +194,14 @@ namespace PELVIREX
 		}
 
 		public void OnColsChange() {
+			float rows = rowsSlider.value;
 			if (connected) {
-				rowsSlider.value = colsSlider.value / proportion;
+				rows = colsSlider.value / proportion;
 			}
 
 			colsValueTxt.text = colsSlider.value.ToString();
 
-			PrepareRowsForCols();
+			PrepareRowsForCols(rows);
 		}
 
 		public void OnRowsChange() {

@@ -38,9 +38,12 @@ namespace PELVIREX
 				jsonMode = true;
 			}
 
-			int i = CompleteIds(json);
-			Debug.Log("Number of rows = " + i);
-			Init(GetInitObjectChildren(json), null, null);
+			if (autocompleteIds)
+			{
+				int i = CompleteIds(json);
+				Debug.Log("Number of rows = " + i);
+			}
+			Init(GetInitObjectChildren(json), onClick, elementPrefab, InitsGenerator);
 		}
 
 		public void Init(List<object> initList, ObjectMethod onClick = null, GameObject elementPrefab = null, ReturnInits_ObjMethod InitsFilter = null)

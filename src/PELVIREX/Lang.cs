@@ -443,7 +443,7 @@ namespace PELVIREX
             {
                 if (!item.Value.HasValue(value))
                 {
-                    Debug.LogWarning("Language " + item.Value + " has not value " + value);
+                    Debug.LogWarning("Language " + item.Key + " has not value " + value);
                     correct = false;
                 }
             }

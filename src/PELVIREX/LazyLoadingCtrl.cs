@@ -177,9 +177,9 @@ namespace PELVIREX
                 else
                     ClearCurrentElements();
 
-                if (!reinitsMode)
+                if (!reinitsMode && coroutinesMode)
                 {
-                    if ((horizontal ? gridContainer.Rows : gridContainer.Cols) != linesPerScreen)
+                    if ((horizontal ? gridContainer.Rows : gridContainer.Cols) != coObj.LineLength)
                     {
                         coObj.Clear();
                         coObj = new LLCoObject(this, currentElements);
@@ -618,6 +618,14 @@ namespace PELVIREX
         {
             get { return listOfMoves.Count; }
         }
+        private int lineLength;
+        /// <summary>
+        /// Elements in a line (across the scroll) that the empty cells were made for
+        /// </summary>
+        public int LineLength
+        {
+            get { return lineLength; }
+        }
         private List<Transform> tmps = new List<Transform>();
         private Transform tmpParent;
         private LazyLoadingCtrl llc;
@@ -628,7 +636,7 @@ namespace PELVIREX
             this.llc = llc;
             this.currentElements = currentElements;
             this.tmpParent = new GameObject("LLtemps").transform;
-            int count = llc.Horizontal ? llc.GridContainerObject.Rows : llc.GridContainerObject.Cols;
+            int count = lineLength = llc.Horizontal ? llc.GridContainerObject.Rows : llc.GridContainerObject.Cols;
             for (int i = 0; i < count - 1; i++)
             {
                 GameObject empty = new GameObject();

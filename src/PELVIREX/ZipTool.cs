@@ -31,7 +31,7 @@ namespace PELVIREX
         private static bool DecompressFile(string sourceDirectory, GZipStream zipStream,StringMethod progress)
         {
             byte[] bytesInt = new byte[4];
-            if (zipStream.Read(bytesInt, 0, 4)<4)
+            if (ReadAll(zipStream, bytesInt)<4)
                 return false;
             int lenInt = BitConverter.ToInt32(bytesInt, 0);
 
@@ -39,7 +39,7 @@ namespace PELVIREX
             StringBuilder builder = new StringBuilder();
             for (int i = 0; i < lenInt; i++)
             {
-                zipStream.Read(bytesChar, 0, 2);
+                ReadAll(zipStream, bytesChar);
                 char c = BitConverter.ToChar(bytesChar, 0);
                 builder.Append(c);
             }
@@ -49,13 +49,16 @@ namespace PELVIREX
                 progress(fileName);
             }
             bytesInt = new byte[4];
-            zipStream.Read(bytesInt, 0, 4);
+            ReadAll(zipStream, bytesInt);
             int bytesFileInt =  BitConverter.ToInt32(bytesInt, 0);
 
             byte[] bytesFile = new byte[bytesFileInt];
-            zipStream.Read(bytesFile, 0, bytesFile.Length);
+            ReadAll(zipStream, bytesFile);
 
-            string full = Path.Combine(sourceDirectory, fileName);
+            // An entry's name must not lead out of the target folder.
+            string full = Path.GetFullPath(Path.Combine(sourceDirectory, fileName));
+            if (!full.StartsWith(Path.GetFullPath(sourceDirectory).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar))
+                throw new IOException("Archive entry outside the target folder: " + fileName);
             string subPath = Path.GetDirectoryName(full);
             if (!Directory.Exists(subPath))
                 Directory.CreateDirectory(subPath);
@@ -65,6 +68,15 @@ namespace PELVIREX
             }
 
             return true;
+        }
+
+        // A GZipStream may hand back fewer bytes than asked for; reads until the buffer is full or the stream ends.
+        private static int ReadAll(GZipStream zipStream, byte[] buffer)
+        {
+            int read = 0, n;
+            while (read < buffer.Length && (n = zipStream.Read(buffer, read, buffer.Length - read)) > 0)
+                read += n;
+            return read;
         }
         
         public static void Compress(string filePartsDirectory, string[] fileParts,string sOutFile,StringMethod progress,ObjectMethod callback) {
@@ -90,7 +102,7 @@ namespace PELVIREX
                                 }
                                 else if(Directory.Exists(fullPath))
                                 {
-                                    CompressDirectory(fullPath, zipStreamOut,progress);
+                                    CompressDirectory(filePartsDirectory, fullPath, zipStreamOut,progress);
                                 }
                             }
                         }
@@ -104,22 +116,24 @@ namespace PELVIREX
             }, null, callback, null);
         }
         
-        private static void CompressDirectory(string directory, GZipStream zipStream,StringMethod progress)
+        // Entries are named by their path from filePartsDirectory ('/' between folders).
+        private static void CompressDirectory(string filePartsDirectory, string directory, GZipStream zipStream,StringMethod progress)
         {
             DirectoryInfo directoryInfo = new DirectoryInfo(directory);
-            foreach (var each in directoryInfo.GetFiles())
+            foreach (var each in directoryInfo.GetFileSystemInfos())
             {
                 if (File.Exists(each.FullName))
                 {
-                    CompressFile(directory, each.Name, zipStream);
+                    string name = Path.GetRelativePath(filePartsDirectory, each.FullName).Replace('\\', '/');
+                    CompressFile(filePartsDirectory, name, zipStream);
                     if (progress!=null)
                     {
-                        progress(each.Name);
+                        progress(name);
                     }
                 }
                 else if(Directory.Exists(each.FullName))
                 {
-                    CompressDirectory(each.FullName, zipStream,progress);
+                    CompressDirectory(filePartsDirectory, each.FullName, zipStream,progress);
                 }
             }
         }

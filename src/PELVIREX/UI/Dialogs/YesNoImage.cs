@@ -1,6 +1,6 @@
 /*
  * Confirm dialog that shows a title and a texture as a sprite, with accept and back actions.
- * Create instantiates the shared prefab, and Enable stores the callbacks and registers Disable as
+ * Create instantiates the shared prefab, and Enable stores the callbacks and registers BackAction as
  * the left menu's return action. Each action runs its callback first, then destroys the dialog,
  * then clears that return action.
  */
@@ -39,7 +39,7 @@ namespace PELVIREX.UI.Dialogs
             backCallback = _backCallback;
             acceptCallback = _acceptCallback;
 
-            View_LeftMenu.Instance.SetReturnMethod(Disable);
+            View_LeftMenu.Instance.SetReturnMethod(BackAction);
         }
 
         public void ReadMessage()
@@ -67,13 +67,13 @@ namespace PELVIREX.UI.Dialogs
 
         void Disable()
         {
-            // Textures built at runtime, and the sprites made from them, belong to this dialog and
-            // are freed here. Asset textures are shared and left alone.
+            // Textures built at runtime belong to this dialog and are freed here, and so is the sprite
+            // made in Enable. Asset textures are shared and left alone.
             if (!assetPicture)
             {
                 Destroy(myTexture);
-                Destroy(image.sprite);
             }
+            Destroy(image.sprite);
             Destroy(this.gameObject);
         }
     }
