@@ -684,4 +684,69 @@ public class BoardTests : AppTest
         main.readBtnBig.GetComponent<Button>().onClick.Invoke();
         Assert.Equal(new[] { " ja" }, Said());
     }
+
+    // A grid of the test's own over the canvas, width x height in the middle.
+    static GridContainer TestGrid(string name, float width, float height)
+    {
+        GridContainer grid = Scene.Grid(name, Scene.canvas.transform, Scene.gridCell);
+        RectTransform rt = grid.GetComponent<RectTransform>();
+        rt.anchorMin = rt.anchorMax = new Vector2(0.5f, 0.5f);
+        rt.sizeDelta = new Vector2(width, height);
+        return grid;
+    }
+
+    // Job 8: on the last page, a list that shrinks to fewer pages falls back to its last page on refresh.
+    [Fact]
+    public void AGridOnALostPageFallsBackToTheLastOne()
+    {
+        StartApp(demo: true);
+        List<object> items = Data.pictograms.Values.Cast<object>().Take(6).ToList();
+        GridContainer grid = TestGrid("PagesGrid", 1280, 720);
+        grid.Init("pagesGrid", id => items.ToList(), 0, 1, 2, GridContainer.SpacingSize.small, o => { });
+        Assert.Equal(3, grid.PagesQuantity);
+        grid.LastPage();
+        Assert.Equal(3, grid.CurrentPage);
+
+        items.RemoveRange(2, 4);
+        grid.Refresh();
+        Assert.Equal(1, grid.CurrentPage);
+        Assert.Equal(2, grid.Elements.Count(e => e != null));
+    }
+
+    // Job 8: a scrolling grid whose rows and columns differ loads without the coroutine helper too.
+    [Fact]
+    public void AScrollingGridLoadsWithoutCoroutines()
+    {
+        StartApp(demo: true);
+        LazyLoadingCtrl.coroutinesMode = false;
+        try
+        {
+            GridContainer grid = TestGrid("ScrollGrid", 1280, 720);
+            grid.Init("scrollGrid", id => Data.pictograms.Values.Cast<object>().Take(30).ToList(), 0, 1, 2, GridContainer.SpacingSize.small, o => { }, 0, false, null, GridContainer.PaginationStyle.scroll);
+            Assert.NotEqual(grid.Rows, grid.Cols);
+            Assert.NotEmpty(grid.Elements.Where(e => e != null));
+        }
+        finally
+        {
+            LazyLoadingCtrl.coroutinesMode = true;
+        }
+    }
+
+    // Job 21: the settings show the grid's rows; with the proportion locked, the rows follow the columns.
+    [Fact]
+    public void GridSettingsShowTheRowsAndKeepALockedProportion()
+    {
+        StartApp(demo: true);
+        GridContainer grid = TestGrid("TallGrid", 400, 720);
+        grid.Init("tallGrid", id => new List<object>(), 0, 2, 6, GridContainer.SpacingSize.small, o => { });
+        Assert.Equal(9, grid.Rows);
+        grid.SettingsOpen();
+        GridContainerSettings settings = GridContainerSettings.self;
+        Assert.Equal(9, settings.rowsSlider.value);
+
+        settings.rowsSlider.value = 8;
+        settings.ConnectOrNot();
+        settings.colsSlider.value = 7;
+        Assert.Equal(9, settings.rowsSlider.value);
+    }
 }

@@ -765,4 +765,23 @@ public class CommunicatorTests : AppTest
         Assert.False(PlayerPrefs.HasKey("founder"));
         Assert.False(File.Exists(PathOf("Founder", "fImage")));
     }
+
+    // Job 46: the left menu's back (Escape) on the image dialog is its back action: the callback runs, the dialog goes.
+    [Fact]
+    public void TheMenuBackClosesTheImageDialogThroughItsBackAction()
+    {
+        StartMenu();
+        int backs = 0;
+        YesNoImage.Create("Obraz", new Texture2D(4, 2), () => backs++, () => { }, true);
+        for (int press = 0; press < 2; press++)
+        {
+            EngineHost.SetKey(KeyCode.Escape, true);
+            EngineHost.Step();
+            EngineHost.SetKey(KeyCode.Escape, false);
+            EngineHost.Step();
+        }
+        Assert.Equal(1, backs);
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<YesNoImage>());
+        Assert.Empty(errors);
+    }
 }

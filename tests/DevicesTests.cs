@@ -410,4 +410,32 @@ public class DevicesTests : AppTest
         Assert.Equal(10000, System.BitConverter.ToInt32(wav, 24));
         Assert.True(popUp == null);
     }
+
+    // Job 43: among the scrolling grids of the highest level, the pointer's edge scrolls the nearest one.
+    [Fact]
+    public void EdgeScrollingTakesTheNearestGridOfTheHighestLevel()
+    {
+        StartApp(demo: true);
+        List<ScrollRect> scrolls = new List<ScrollRect>();
+        foreach ((string name, int order, float y) in new[] { ("Low", 0, 360f), ("Near", 1, 150f), ("Far", 1, 600f) })
+        {
+            GridContainer grid = Scene.Grid(name, Scene.canvas.transform, Scene.gridCell);
+            RectTransform rt = grid.GetComponent<RectTransform>();
+            rt.anchorMin = rt.anchorMax = Vector2.zero;
+            rt.sizeDelta = new Vector2(400, 250);
+            rt.position = new Vector3(640, y, 0);
+            grid.order = order;
+            grid.Init(name, id => Data.pictograms.Values.Cast<object>().Take(60).ToList(), 0, 2, 2, GridContainer.SpacingSize.small, o => { }, 0, false, null, GridContainer.PaginationStyle.scroll);
+            scrolls.Add(grid.content.parent.GetComponent<ScrollRect>());
+        }
+        Settings.self.Set("mouseSelectTime min");
+        Choose("mouseAutoReturn", 2);
+        Choose("virtualMouse", 1);
+
+        EngineHost.SetKey(KeyCode.A, true);
+        Frames(() => scrolls.Any(s => s.verticalNormalizedPosition < 1f), 40);
+        EngineHost.SetKey(KeyCode.A, false);
+        Assert.Equal(new[] { 1f, 1f }, new[] { scrolls[0].verticalNormalizedPosition, scrolls[2].verticalNormalizedPosition });
+        Assert.True(scrolls[1].verticalNormalizedPosition < 1f);
+    }
 }
