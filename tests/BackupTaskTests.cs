@@ -230,4 +230,32 @@ public class BackupTaskTests : AppTest
         Assert.Equal(Today, (int)saved[0]["currentDay"].f);
         Assert.False(saved[0]["pictograms"][0]["isDone"].b);
     }
+
+    // ZipTool (no screen packs with it yet): a packed folder keeps everything under it, each file under its path from the packed root.
+    [Fact]
+    public void ZipToolPacksAFolderWithItsSubfolders()
+    {
+        StartApp(demo: true);
+        string root = PathOf("ZipRoot"), zip = PathOf("parts.gz");
+        Directory.CreateDirectory(Path.Combine(root, "Dir", "Sub"));
+        File.WriteAllText(Path.Combine(root, "Dir", "a.txt"), "top");
+        File.WriteAllText(Path.Combine(root, "Dir", "Sub", "a.txt"), "nested");
+        object done = null;
+        ZipTool.Zip(zip, root, new[] { "Dir" }, o => done = o);
+        Frames(() => done != null, Worker);
+        Assert.Equal(true, done);
+
+        MemoryStream stream = new MemoryStream();
+        using (var gzip = new System.IO.Compression.GZipStream(File.OpenRead(zip), System.IO.Compression.CompressionMode.Decompress))
+            gzip.CopyTo(stream);
+        stream.Position = 0;
+        BinaryReader reader = new BinaryReader(stream);
+        Dictionary<string, string> entries = new Dictionary<string, string>();
+        while (stream.Position < stream.Length)
+        {
+            string name = System.Text.Encoding.Unicode.GetString(reader.ReadBytes(reader.ReadInt32() * 2));
+            entries[name] = System.Text.Encoding.UTF8.GetString(reader.ReadBytes(reader.ReadInt32()));
+        }
+        Assert.Equal(new Dictionary<string, string> { { "Dir/a.txt", "top" }, { "Dir/Sub/a.txt", "nested" } }, entries);
+    }
 }
