@@ -749,4 +749,26 @@ public class BoardTests : AppTest
         settings.colsSlider.value = 7;
         Assert.Equal(9, settings.rowsSlider.value);
     }
+
+    // Job 8: a sideways scrolling grid that gets more rows on a refresh (here after it is narrowed) still scrolls.
+    [Fact]
+    public void ASidewaysGridScrollsAfterItsRowsGrow()
+    {
+        StartApp(demo: true);
+        GridContainer grid = TestGrid("SidewaysGrid", 1280, 720);
+        grid.horizontal = true;
+        grid.Init("sidewaysGrid", id => Data.pictograms.Values.Cast<object>().Take(90).ToList(), 0, 2, 3, GridContainer.SpacingSize.small, o => { }, 0, false, null, GridContainer.PaginationStyle.scroll);
+        Assert.Equal(2, grid.Rows);
+        grid.GetComponent<RectTransform>().sizeDelta = new Vector2(700, 720);
+        grid.Refresh();
+        Assert.Equal(3, grid.Rows);
+
+        ScrollRect scroll = grid.content.parent.GetComponent<ScrollRect>();
+        for (int i = 1; i <= 10; i++)
+        {
+            scroll.horizontalNormalizedPosition = i / 10f;
+            EngineHost.Step();
+        }
+        Assert.Empty(errors);
+    }
 }
