@@ -715,7 +715,7 @@ namespace PELVIREX
             currentPage = page;
 
             if (RefreshParameters(true) == false) SetPage(page, true);
-            if (scrollStyle) { scroll.verticalNormalizedPosition = 0; }
+            if (scrollStyle) { if (horizontal) scroll.horizontalNormalizedPosition = 1; else scroll.verticalNormalizedPosition = 0; }
         }
 
 

@@ -53,6 +53,8 @@ namespace PELVIREX
 				initsFilter = InitsFilter;
 
                 this.onClick = onClick;
+				if (defaultElementPrefab == null) defaultElementPrefab = this.elementPrefab;
+				this.elementPrefab = elementPrefab != null ? elementPrefab : defaultElementPrefab;
 				startedPadding = layout.padding.top;
 				currentInitList = initList;
 				for (int i = 0; i < currentInitList.Count; i++)

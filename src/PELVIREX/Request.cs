@@ -35,16 +35,23 @@ namespace PELVIREX
         }
         public void Do()
         {
-            // Exceptions from the read or from the callback are caught and only logged, so after a
-            // failed read the callback is never called.
+            // Exceptions from the read or from the callback are caught and logged; after a failed
+            // read the callback gets null bytes, as after Cancel.
+            bool read = false;
             try
             {
                 if (method != null)
-                    method(IO.BytesFromFile(name), obj);
+                {
+                    byte[] bytes = IO.BytesFromFile(name);
+                    read = true;
+                    method(bytes, obj);
+                }
             }
             catch (Exception e)
             {
                 Debug.Log("Requested object is null! " + e);
+                if (!read)
+                    Cancel();
             }
         }
     }
