@@ -207,6 +207,7 @@ public class PuzzleManager : MonoBehaviour
 
     public System.Collections.IEnumerator EndGame(bool result)
     {
+        enabled = false;
         if (result && Data.pictograms.ContainsKey(pictogramID))
         {
             SpeakerController.Read(Data.pictograms[pictogramID].GetName(), true);

@@ -48,7 +48,7 @@ public class SwordPointer : MonoBehaviour
 
         difference = mousePosition - lastPointerPosition;
 
-        direction = difference / difference.magnitude;
+        direction = difference.normalized;
 
         this.transform.position = Vector3.Scale(mousePosition,new Vector3(1,1,0));
         isMooving = lastPointerPosition != mousePosition;

@@ -86,7 +86,7 @@ public class DevicesTests : AppTest
 
         Hold(KeyCode.D, 10);
         Assert.Equal(new Vector3(50, 720, 0), VirtualMouse.VirtualPosition);
-        Hold(KeyCode.A, 20);
+        Hold(KeyCode.S, 20);
         Assert.Equal(new Vector3(50, 620, 0), VirtualMouse.VirtualPosition);
         Hold(KeyCode.W, 2);
         Assert.Equal(new Vector3(50, 630, 0), VirtualMouse.VirtualPosition);
@@ -134,14 +134,14 @@ public class DevicesTests : AppTest
         Assert.Equal(new Vector3(640, 0, 0), VirtualMouse.VirtualPosition);
         Assert.Equal(1f, scroll.verticalNormalizedPosition);
 
-        EngineHost.SetKey(KeyCode.A, true);
+        EngineHost.SetKey(KeyCode.S, true);
         EngineHost.Step(20);
         Assert.Equal(1f, scroll.verticalNormalizedPosition);
         Frames(() => scroll.verticalNormalizedPosition < 1f, 20);
         float scrolled = scroll.verticalNormalizedPosition;
         EngineHost.Step();
         Assert.True(scroll.verticalNormalizedPosition < scrolled);
-        EngineHost.SetKey(KeyCode.A, false);
+        EngineHost.SetKey(KeyCode.S, false);
         EngineHost.Step(2);
         scrolled = scroll.verticalNormalizedPosition;
         EngineHost.Step(5);
@@ -409,5 +409,61 @@ public class DevicesTests : AppTest
         Assert.Equal("WAVE", Encoding.ASCII.GetString(wav, 8, 4));
         Assert.Equal(10000, System.BitConverter.ToInt32(wav, 24));
         Assert.True(popUp == null);
+    }
+
+    // A control that counts the pointer-ups it gets, as a pressed control needs them to be released.
+    class Lifted : MonoBehaviour, IPointerUpHandler
+    {
+        public int ups;
+        public void OnPointerUp(PointerEventData eventData) { ups++; }
+    }
+
+    // Job 43: S moves the pointer down and A left; a pointer that leaves a button for empty space does not dwell-click
+    // it, and a joystick press slid off the button still lifts it there.
+    [Fact]
+    public void PointerKeysLeavingAButtonAndAPressSlidOffIt()
+    {
+        StartApp(demo: true);
+        int clicks = 0;
+        Lifted button = NewButton("Target", 250, 620, () => clicks++).gameObject.AddComponent<Lifted>();
+        Settings.self.Set("mouseSelectTime min");
+        Choose("virtualMouse", 1);
+
+        Hold(KeyCode.D, 40);
+        Hold(KeyCode.S, 20);
+        Assert.Equal(new Vector3(200, 620, 0), VirtualMouse.VirtualPosition);
+        Hold(KeyCode.A, 40);
+        Assert.Equal(new Vector3(0, 620, 0), VirtualMouse.VirtualPosition);
+        EngineHost.Step(60);
+        Assert.Equal(0, clicks);
+
+        Hold(KeyCode.D, 40);
+        EngineHost.SetKey(KeyCode.Alpha1, true);
+        EngineHost.Step();
+        Hold(KeyCode.A, 10);
+        EngineHost.SetKey(KeyCode.Alpha1, false);
+        EngineHost.Step();
+        Assert.Equal(1, button.ups);
+    }
+
+    // Job 49: a running preview stays while its camera is plugged; unplugged, it closes with one null and one warning.
+    [Fact]
+    public void UnpluggingTheCameraClosesThePreviewOnce()
+    {
+        StartApp(demo: true);
+        foreach (Information info in Object.FindObjectsOfType<Information>())
+            info.AcceptAction();
+        List<Texture2D> given = new List<Texture2D>();
+        WebCamTexture.HostDevices.Add(("Kamera", new Texture2D(8, 6)));
+        GameObject camera = WebCamera.Create(t => given.Add(t));
+        EngineHost.Step(3);
+        Assert.True(camera != null);
+        Assert.Empty(given);
+
+        WebCamTexture.HostDevices.Clear();
+        EngineHost.Step(3);
+        Assert.True(camera == null);
+        Assert.Equal(new List<Texture2D> { null }, given);
+        Assert.Single(Object.FindObjectsOfType<Information>(), i => i.message.text == Lang.Get("noWebCam"));
     }
 }

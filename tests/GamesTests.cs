@@ -236,6 +236,7 @@ public class GamesTests : AppTest
         Drag(pieces[0], PlaceOf(pieces[0]));
         Assert.Null(pieces[1].myPlace);
         Assert.Equal(puzzle.puzzlesContainer, pieces[1].transform.parent);
+        EngineHost.Step(60);
         foreach (PuzzlePiece piece in pieces.Skip(1))
             Drag(piece, PlaceOf(piece));
         Frames(() => NicknameDialog() != null, 200);

@@ -137,7 +137,7 @@ namespace PELVIREX{
 			float scale = UnityEngine.Random.Range(1f, 2f);
 			t.localScale = new Vector3(scale, scale, 0);
 			cSpot.GetComponent<NinjaSpot>().Initialize(c);
-			t.localScale = newSize;
+			t.localScale = newSize * scale;
 			drops.Add(cSpot);
 		}
 		IEnumerator Generating() {
@@ -199,6 +199,7 @@ namespace PELVIREX{
 					StartCoroutine("ClearBonuses");
 				}else{
 					ResumeBonuses();
+					cutLogs.Insert(0, new CutLog(Time.realtimeSinceStartup, SwordPointer.Instance.lastPointerPosition));
 				}
 			}else{
 				cutLogs.Insert(0, new CutLog(Time.realtimeSinceStartup, SwordPointer.Instance.lastPointerPosition));

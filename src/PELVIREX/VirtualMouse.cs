@@ -471,9 +471,9 @@ namespace PELVIREX
                     if (Input.GetKey(KeyCode.W))
                         verInput = 1;
                     else if (Input.GetKey(KeyCode.S))
-                        horInput = -1;
-                    else if (Input.GetKey(KeyCode.A))
                         verInput = -1;
+                    else if (Input.GetKey(KeyCode.A))
+                        horInput = -1;
                     else if (Input.GetKey(KeyCode.D))
                         horInput = 1;
                 }
@@ -828,6 +828,8 @@ namespace PELVIREX
 
                 SetNewTarget(rcgo);
             }
+            else
+                SetNewTarget(null);
             results.Clear();
         }
 
@@ -931,8 +933,8 @@ namespace PELVIREX
                     if (clickTarget == target)
                         ExecuteEvents.Execute<IPointerClickHandler>(target, pointer, ExecuteEvents.pointerClickHandler);
                 }
-                ExecuteEvents.Execute<IPointerUpHandler>(target, pointer, ExecuteEvents.pointerUpHandler);
             }
+            ExecuteEvents.Execute<IPointerUpHandler>(clickTarget, pointer, ExecuteEvents.pointerUpHandler);
 
             drag = false;
             keyDown = false;

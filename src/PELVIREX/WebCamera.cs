@@ -63,7 +63,7 @@ namespace PELVIREX
 			//После запуска проверяем наличие устройства, отключення может поймать только через этот цикл
 			while (true)
 			{
-				if (!IsNoDevice())
+				if (IsNoDevice())
 				{
 					Debug.Log("CAMERA HAS BEEN STOPPED!!!");
 
@@ -115,7 +115,7 @@ namespace PELVIREX
 		{
 			StopPreview();
 
-			WebCamDevice wcd = WebCamTexture.devices[0];
+			wcd = WebCamTexture.devices[0];
 			wct = new WebCamTexture(wcd.name);
 
 			wct.Play();
