@@ -58,9 +58,12 @@ public class CustomData
     {
         // Delete All Folders
         File.Delete(Path.Combine(Application.persistentDataPath, "CustomAppStruct"));
-        Directory.Delete(Path.Combine(Application.persistentDataPath, "CustomImages"), true);
-        Directory.Delete(Path.Combine(Application.persistentDataPath, "GridsConfig"), true);
-        Directory.Delete(Path.Combine(Application.persistentDataPath, "Views"), true);
+        if (Directory.Exists(Path.Combine(Application.persistentDataPath, "CustomImages")))
+            Directory.Delete(Path.Combine(Application.persistentDataPath, "CustomImages"), true);
+        if (Directory.Exists(Path.Combine(Application.persistentDataPath, "GridsConfig")))
+            Directory.Delete(Path.Combine(Application.persistentDataPath, "GridsConfig"), true);
+        if (Directory.Exists(Path.Combine(Application.persistentDataPath, "Views")))
+            Directory.Delete(Path.Combine(Application.persistentDataPath, "Views"), true);
 
         // Reload data
         Config_CYRORIX.ReloadScene();
@@ -371,9 +374,11 @@ public class CustomData
                         fullOrder.Add(pair.Value.children[i]);
                     }
                 }
+                // children not in the stored order keep their place after the ordered ones
+                fullOrder.AddRange(p.Children.Where(child => !fullOrder.Contains(child)));
+                forceSave = forceSave || !pair.Value.children.SequenceEqual(fullOrder);
                 p.Children = fullOrder;
                 pair.Value.children = fullOrder;
-                forceSave = forceSave || pair.Value.children.Count == fullOrder.Count;
             }
         }
         if (forceSave)

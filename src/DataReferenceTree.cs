@@ -80,10 +80,10 @@ public class DataReferenceTree : IInitData
             {
                 if(reference.GetPictogram() != null)
                 {
-                    if (reference.GetPictogram().IsCustom() && !exists.Contains(reference.id))
+                    if (reference.GetPictogram().IsCustom() && !exists.Contains(reference.pictogramID))
 					{
 						size += reference.GetPictogram().GetBgstImgSize();
-						exists.Add(reference.id);
+						exists.Add(reference.pictogramID);
 					}
                 }
                 else

@@ -43,6 +43,7 @@ public class ExportImages : MonoBehaviour
             Directory.CreateDirectory(symPath);
             yield return StartCoroutine(CreateDirsForPics(symPath, 0));
         }
+        else yield break;
 
         string infopath = Path.Combine(symPath, "symbole - informacje.txt");
         File.AppendAllText(infopath, string.Format("\nIlość unikalnych symboli: {0}", uniqList.Count));

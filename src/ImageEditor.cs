@@ -320,7 +320,7 @@ public class ImageEditor : MonoBehaviour
         yield return null;
 
         string[] paths = IO.FileBrowser.GetImagesPaths();
-        OnImagePickedMulti(true, paths);
+        OnImagePickedMulti(true, multiCheck ? paths : paths.Take(1).ToArray());
     }
     #endregion
 

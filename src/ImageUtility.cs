@@ -117,8 +117,9 @@ public class ImageUtility:MonoBehaviour
 			ImageUtilityTempObject temp = new ImageUtilityTempObject(pictogram, image, desiredSize, callback,serverImagesReco);
 			if (!CheckIfTextureExists(temp))
 			{
-				if (AddRequest(temp.image_name, new BytesObjMethod(self.SetImage), temp.size, (object)self.counter, serverImagesReco) == ImageSize.NULL)
+				if (GetBestImagePath(temp.image_name, temp.size) == null)
 						return NoTexture(image, callback);
+				AddRequest(temp.image_name, new BytesObjMethod(self.SetImage), temp.size, (object)self.counter, serverImagesReco);
 				self.temporaries.Add(self.counter, temp);
 			}
 			return self.counter++;
@@ -207,10 +208,13 @@ public class ImageUtility:MonoBehaviour
 	{
 		ulong? ID = (ulong?)o;
 		ImageUtilityTempObject temp = temporaries[ID];
-		if (temp.imgFromServ) self.ChangeImageColors(temp);
-		else temp.image.color = Color.white;
-		temporaries.Remove(ID);
 		bool imageIsDestroyed = (temp.image == null);
+		if (!imageIsDestroyed)
+		{
+			if (temp.imgFromServ) self.ChangeImageColors(temp);
+			else temp.image.color = Color.white;
+		}
+		temporaries.Remove(ID);
 		if (bytes == null || imageIsDestroyed)
 		{
 			if (temp.callback != null) temp.callback(false, 0);

@@ -627,7 +627,7 @@ public class Pictogram : IPictogramElement, IInitData
 			Data.Save();
 		}
 
-		return false;
+		return true;
 	}
 
 	public bool RemoveSynonym(string synonym)
@@ -636,8 +636,8 @@ public class Pictogram : IPictogramElement, IInitData
 		{
 			version = CommonManager.GetUniqueString();
 
-			Data.Save();
 			bool con = Synonyms.Remove(synonym);
+			Data.Save();
 			if (!con) Debug.Log("Wrong in list");
 
 			return con;
@@ -647,10 +647,9 @@ public class Pictogram : IPictogramElement, IInitData
 			Debug.Log("NULL!!");
 			if (Data.customData.changes.ContainsKey(id))
 			{
-				Data.Save();
-
 				bool con = Data.customData.changes[id].Synonyms.Remove(synonym);
 				CheckChangesRemove();
+				Data.Save();
 
 				return con;
 			}

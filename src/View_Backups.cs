@@ -175,7 +175,7 @@ public class View_Backups : MonoBehaviourPELVIREX
     {
         try
         {
-            dataPath = "C:/";
+            dataPath = AndroidJavaUti.ExternalStorage;
             startHeight = container.GetComponent<RectTransform>().rect.height;
             self = this;
             _backupsPath = Path.Combine(dataPath, BACKUPS_DIR_NAME);

@@ -11,6 +11,7 @@ using UnityEngine.SceneManagement;
 public abstract class AppTest : IDisposable
 {
     protected readonly string data;
+    static readonly string home = Environment.GetEnvironmentVariable("HOME");
     protected AppServer server;
     /// <summary>Errors and exceptions the app logged during the test.</summary>
     protected readonly List<string> errors = new List<string>();
@@ -24,6 +25,8 @@ public abstract class AppTest : IDisposable
         EngineHost.PersistentDataPath = Path.Combine(data, "app");
         EngineHost.ServerUrl = null;
         Environment.SetEnvironmentVariable("APP_FILE_DIALOG", null);
+        // The user's own storage (backups are kept there) is the test's folder too.
+        Environment.SetEnvironmentVariable("HOME", data);
         EngineHost.LogMessage += OnLog;
     }
 
@@ -105,6 +108,7 @@ public abstract class AppTest : IDisposable
         EngineHost.Reset();
         if (server != null) server.Stop();
         Directory.SetCurrentDirectory(Path.GetTempPath());
+        Environment.SetEnvironmentVariable("HOME", home);
         try { Directory.Delete(data, true); } catch (IOException) { }
     }
 }

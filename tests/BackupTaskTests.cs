@@ -15,7 +15,7 @@ public class BackupTaskTests : AppTest
     // Packing and unpacking run on worker threads, in real time: the waits for them allow many frames.
     const int Worker = 20000;
 
-    string BackupsFolder { get { return Path.Combine(data, "C:", "CYRORIX_Backups"); } }
+    string BackupsFolder { get { return Path.Combine(data, "CYRORIX_Backups"); } }
 
     static T Dialog<T>() where T : Component
     {
