@@ -117,9 +117,8 @@ public class ImageUtility:MonoBehaviour
 			ImageUtilityTempObject temp = new ImageUtilityTempObject(pictogram, image, desiredSize, callback,serverImagesReco);
 			if (!CheckIfTextureExists(temp))
 			{
-				if (GetBestImagePath(temp.image_name, temp.size) == null)
+				if (AddRequest(temp.image_name, new BytesObjMethod(self.SetImage), temp.size, (object)self.counter, serverImagesReco) == ImageSize.NULL)
 						return NoTexture(image, callback);
-				AddRequest(temp.image_name, new BytesObjMethod(self.SetImage), temp.size, (object)self.counter, serverImagesReco);
 				self.temporaries.Add(self.counter, temp);
 			}
 			return self.counter++;

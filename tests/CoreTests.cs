@@ -387,4 +387,35 @@ public class CoreTests : AppTest
 
         Assert.Equal("czytanko", verb.GetConjugation(verb.GetConjugations().Keys.First()));
     }
+
+    // A folder's stored order (here one stored before its last children came) keeps the children it
+    // does not list, after the listed ones.
+    [Fact]
+    public void StoredOrderKeepsTheChildrenItDoesNotList()
+    {
+        StartApp(demo: true);
+        Pictogram folder = Data.pictograms.Values.First(p => p.Children.Count > 2);
+        List<int> children = new List<int>(folder.Children);
+        folder.ChangeOrder(children[0], children[1]);
+        Data.customData.order[folder.id].children = new List<int> { children[1], children[0] };
+        EngineHost.Step(40);
+        Restart();
+
+        Assert.Equal(new[] { children[1], children[0] }.Concat(children.Skip(2)), Data.pictograms[folder.id].Children);
+    }
+
+    // Clearing the own data with no grid settings ever saved deletes the books and reloads the app.
+    [Fact]
+    public void ClearingOwnDataWithoutGridSettingsReloadsTheApp()
+    {
+        StartApp(demo: true);
+        Data.AddView("Moja", "Views");
+        EngineHost.Step(40);
+
+        Data.customData.ClearCustoms();
+        EngineHost.Step();
+        Frames(() => View_Menu.Instance.gameObject.activeSelf && !LoadBar.IsActive());
+
+        Assert.DoesNotContain("Moja", Data.GetViewsIDs().ConvertAll(id => Data.GetView(id).Name));
+    }
 }
