@@ -374,7 +374,7 @@ public class CustomData
                         fullOrder.Add(pair.Value.children[i]);
                     }
                 }
-                // children not in the stored order keep their place after the ordered ones
+                // children the stored order does not list follow the listed ones
                 fullOrder.AddRange(p.Children.Where(child => !fullOrder.Contains(child)));
                 forceSave = forceSave || !pair.Value.children.SequenceEqual(fullOrder);
                 p.Children = fullOrder;
