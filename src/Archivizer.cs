@@ -168,10 +168,7 @@ namespace PELVIREX
                 {
                     string relative = ReadText(reader);
                     job.step = relative;
-                    // An entry's name must not lead out of the target folder.
-                    string path = Path.GetFullPath(Path.Combine(destFolder, relative));
-                    if (!path.StartsWith(Path.GetFullPath(destFolder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar))
-                        throw new IOException("Archive entry outside the target folder: " + relative);
+                    string path = IO.PathInFolder(destFolder, relative);
                     int length = reader.ReadInt32();
                     if (length < 0)
                     {

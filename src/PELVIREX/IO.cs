@@ -17,6 +17,17 @@ namespace PELVIREX
         static List<Request> requests = new List<Request>();
 
         /// <summary>
+        /// The full path of an archive entry's name in folder: an entry must not lead out of the folder.
+        /// </summary>
+        public static string PathInFolder(string folder, string name)
+        {
+            string path = Path.GetFullPath(Path.Combine(folder, name));
+            if (!path.StartsWith(Path.GetFullPath(folder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar))
+                throw new IOException("Archive entry outside the target folder: " + name);
+            return path;
+        }
+
+        /// <summary>
         /// Returns null when the file does not exist.
         /// </summary>
         public static string ReadFromFile(string path)

@@ -55,10 +55,7 @@ namespace PELVIREX
             byte[] bytesFile = new byte[bytesFileInt];
             ReadAll(zipStream, bytesFile);
 
-            // An entry's name must not lead out of the target folder.
-            string full = Path.GetFullPath(Path.Combine(sourceDirectory, fileName));
-            if (!full.StartsWith(Path.GetFullPath(sourceDirectory).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar))
-                throw new IOException("Archive entry outside the target folder: " + fileName);
+            string full = IO.PathInFolder(sourceDirectory, fileName);
             string subPath = Path.GetDirectoryName(full);
             if (!Directory.Exists(subPath))
                 Directory.CreateDirectory(subPath);
