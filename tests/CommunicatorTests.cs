@@ -569,10 +569,7 @@ public class CommunicatorTests : AppTest
         Assert.Equal("Plik zapisano", info.message.text);
         Assert.Equal(info.colorTypes[1], info.colorBar.color);
 
-        EngineHost.SetKey(KeyCode.Escape, true);
-        EngineHost.Step();
-        EngineHost.SetKey(KeyCode.Escape, false);
-        EngineHost.Step();
+        PressEscape();
 
         Assert.Equal(1, accepted);
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<Information>());
@@ -773,15 +770,19 @@ public class CommunicatorTests : AppTest
         StartMenu();
         int backs = 0;
         YesNoImage.Create("Obraz", new Texture2D(4, 2), () => backs++, () => { }, true);
-        for (int press = 0; press < 2; press++)
-        {
-            EngineHost.SetKey(KeyCode.Escape, true);
-            EngineHost.Step();
-            EngineHost.SetKey(KeyCode.Escape, false);
-            EngineHost.Step();
-        }
+        PressEscape();
+        PressEscape();
         Assert.Equal(1, backs);
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<YesNoImage>());
         Assert.Empty(errors);
+    }
+
+    // The Escape key (the left menu's back), pressed and let go.
+    static void PressEscape()
+    {
+        EngineHost.SetKey(KeyCode.Escape, true);
+        EngineHost.Step();
+        EngineHost.SetKey(KeyCode.Escape, false);
+        EngineHost.Step();
     }
 }
