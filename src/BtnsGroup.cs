@@ -23,9 +23,9 @@ public class BtnsGroup : MonoBehaviour
                 for(int j = 0; j < buttons.Length; j++)
                 {
                     if(buttons[j] != buttons[id])
-                        (buttons[j] as Selectable).image.color = ColorsController.Instance.unselectedButton;
+                        buttons[j].image.color = ColorsController.Instance.unselectedButton;
                     else
-                        (buttons[j] as Selectable).image.color = ColorsController.Instance.selectedButton;
+                        buttons[j].image.color = ColorsController.Instance.selectedButton;
                 }
             });
         }
@@ -38,9 +38,9 @@ public class BtnsGroup : MonoBehaviour
             for(int i = 0; i < buttons.Length; i++)
             {
                 if(i != firstSelected)
-                    (buttons[i] as Selectable).image.color = ColorsController.Instance.unselectedButton;
+                    buttons[i].image.color = ColorsController.Instance.unselectedButton;
                 else
-                    (buttons[i] as Selectable).image.color = ColorsController.Instance.selectedButton;
+                    buttons[i].image.color = ColorsController.Instance.selectedButton;
             }
         }
     }
