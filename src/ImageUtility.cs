@@ -117,7 +117,7 @@ public class ImageUtility:MonoBehaviour
 			ImageUtilityTempObject temp = new ImageUtilityTempObject(pictogram, image, desiredSize, callback,serverImagesReco);
 			if (!CheckIfTextureExists(temp))
 			{
-				if (AddRequest(temp.image_name, new BytesObjMethod(self.SetImage), temp.size, (object)self.counter, serverImagesReco) == ImageSize.NULL)
+				if (AddRequest(temp.image_name, new BytesObjMethod(self.SetImage), temp.size, self.counter, serverImagesReco) == ImageSize.NULL)
 						return NoTexture(image, callback);
 				self.temporaries.Add(self.counter, temp);
 			}
@@ -353,9 +353,9 @@ public class ImageUtility:MonoBehaviour
 	
 	public static int GetColorMode()
 	{
-		var obj = Settings.GetVariantsObj("picsColors");
-		if (obj != null)
-			return obj.current;
+		var picsColors = Settings.GetVariantsObj("picsColors");
+		if (picsColors != null)
+			return picsColors.current;
 		else return 0;
 	}
 	
@@ -471,9 +471,9 @@ public class ImageUtility:MonoBehaviour
 	
 	void ChangeImagesColors()
 	{
-		var pair = Settings.GetVariantsObj("picsColors");
+		var picsColors = Settings.GetVariantsObj("picsColors");
 		Queue missings = new Queue();
-		switch (pair.current)
+		switch (picsColors.current)
 		{
 			case 0:				
 				foreach (var v in imageObjects)
@@ -532,8 +532,8 @@ public class ImageUtility:MonoBehaviour
 			var key = missingsQueue.Dequeue() as ulong?;
 			if (key != null)
 			{
-				var val = imageObjects[key];
-				DestroyRefObjects(val);
+				var imageObject = imageObjects[key];
+				DestroyRefObjects(imageObject);
 				imageObjects.Remove(key);
 			}
 		}
@@ -554,8 +554,8 @@ public class ImageUtility:MonoBehaviour
 		string key = pair.Value.image_name + pair.Value.size;
 		if (textureObjects.ContainsKey(key))
 		{
-			var new1 = textureObjects[key]; if (new1.Decrement())
-			StartCoroutine(TextureKiller(new1, key));
+			var texObj = textureObjects[key]; if (texObj.Decrement())
+			StartCoroutine(TextureKiller(texObj, key));
 		}
 		return pair.Key;
 	}
@@ -563,8 +563,8 @@ public class ImageUtility:MonoBehaviour
 	
 	void ChangeImageColors(ImageUtilityObject value)
 	{
-		int num = Settings.GetVariantsObj("picsColors").current;
-		switch (num)
+		int colorMode = Settings.GetVariantsObj("picsColors").current;
+		switch (colorMode)
 		{
 			case 0: SetMaterial(value, MaterialType.Normal);
                     break;
