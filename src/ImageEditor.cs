@@ -331,9 +331,9 @@ public class ImageEditor : MonoBehaviour
         self.StartCoroutine(self.SetImageFromCameraContinue());
     }
 
-    public static void SetImageFromCamera(Pictogram simpleunit, BoolMethod Callback)
+    public static void SetImageFromCamera(Pictogram pictogram, BoolMethod Callback)
     {
-        self.pictogram = simpleunit;
+        self.pictogram = pictogram;
         self.Callback = Callback;
         self.StartCoroutine(self.SetImageFromCameraContinue());
     }
@@ -510,7 +510,7 @@ public class ImageEditor : MonoBehaviour
     {
         if (texture != null)
         {
-            ImageSetter imgSetter = new ImageSetter(pictogram, texture, null, AcceptImage);
+            new ImageSetter(pictogram, texture, null, AcceptImage);
         }
         else
         {
@@ -522,7 +522,7 @@ public class ImageEditor : MonoBehaviour
     {
         if (texture != null)
         {
-            ImageSetter imgSetter = new ImageSetter(pictogram, texture, pName as string, AcceptImage);
+            new ImageSetter(pictogram, texture, pName as string, AcceptImage);
         }
         else
         {
@@ -540,7 +540,7 @@ public class ImageEditor : MonoBehaviour
     public static void SetImage(Pictogram pictogram, Texture2D texture, VoidMethod callback = null, string orgImgPath = null)
     {
         self.pictogram = pictogram;
-        ImageSetter imgSetter = new ImageSetter(pictogram, texture, null, callback, orgImgPath);
+        new ImageSetter(pictogram, texture, null, callback, orgImgPath);
     }
 
     public class ImageSetter
