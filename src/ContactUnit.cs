@@ -101,13 +101,13 @@ public class ContactUnit : MonoBehaviour, IClear, IMessangerUnit
         });
     }
 
-    private void DeleteCallback(bool b, object o)
+    private void DeleteCallback(bool success, object data)
     {
-        if (b)
+        if (success)
         {
-            JSONObject json = new JSONObject(o.ToString());
+            JSONObject answer = new JSONObject(data.ToString());
 
-            if (json["Code"].i == 200)
+            if (answer["Code"].i == 200)
             {
                 Information.Create("Sukces", "Usunięto przyjaciela", null, Information.InfoType.Info);
 
@@ -115,12 +115,12 @@ public class ContactUnit : MonoBehaviour, IClear, IMessangerUnit
             }
             else
             {
-                Information.Create("Błąd bazy", json["Message"].str, null, Information.InfoType.Info);
+                Information.Create("Błąd bazy", answer["Message"].str, null, Information.InfoType.Info);
             }
         }
         else
         {
-            Information.Create("Błąd serwera!", o.ToString(), null, Information.InfoType.Info);
+            Information.Create("Błąd serwera!", data.ToString(), null, Information.InfoType.Info);
         }
     }
 
