@@ -134,7 +134,7 @@ public class ContainerCascade : MonoBehaviour
 
         int iterations = (colorCode == 0) ? ColorsController.Instance.simpleNames.Length : ColorsController.Instance.extendedNames.Length;
 
-        Dictionary<int, PictogramReference> chosenLetter = Data.GetCurrentView().references;
+        Dictionary<int, PictogramReference> references = Data.GetCurrentView().references;
 
         List<List<object>> lists = new List<List<object>>();
 
@@ -143,7 +143,7 @@ public class ContainerCascade : MonoBehaviour
             lists.Add(new List<object>());
         }
 
-        foreach (KeyValuePair<int, PictogramReference> item in chosenLetter)
+        foreach (KeyValuePair<int, PictogramReference> item in references)
         {
             Pictogram p = item.Value.GetPictogram();
 
@@ -162,9 +162,9 @@ public class ContainerCascade : MonoBehaviour
         {
             if (lists[i].Count > 0)
             {
-                string myName = (colorCode == 0) ? ColorsController.Instance.simpleNames[i] : ColorsController.Instance.extendedNames[i];
+                string typeName = (colorCode == 0) ? ColorsController.Instance.simpleNames[i] : ColorsController.Instance.extendedNames[i];
 
-                dicLists.Add(myName, lists[i]);
+                dicLists.Add(typeName, lists[i]);
 
                 go = Instantiate(prefabContainer, prefabContainer.transform.parent);
                 go.SetActive(true);
@@ -174,7 +174,7 @@ public class ContainerCascade : MonoBehaviour
 
                 gc.content.parent.GetComponent<Image>().color = (colorCode == 0) ? ColorsController.Instance.simpleColors[i] : ColorsController.Instance.extendedColors[i];
 
-                containers.Add(myName, gc);
+                containers.Add(typeName, gc);
 
                 go.GetComponent<RectTransform>().sizeDelta = new Vector2(0, 150);
 
@@ -184,11 +184,11 @@ public class ContainerCascade : MonoBehaviour
 
                 go.GetComponent<Button>().onClick.AddListener(() =>
                 {
-                    SetActive(myName);
+                    SetActive(typeName);
                 });
 
-                buttons.Add(myName, go.GetComponent<Image>());
-                go.GetComponentInChildren<Text>().text = MyExtensions.LangGet(myName);
+                buttons.Add(typeName, go.GetComponent<Image>());
+                go.GetComponentInChildren<Text>().text = MyExtensions.LangGet(typeName);
             }
         }
 
@@ -270,20 +270,20 @@ public class ContainerCascade : MonoBehaviour
 
     public void Clear()
     {
-        List<GridContainer> l1 = containers.Values.ToList<GridContainer>();
+        List<GridContainer> grids = containers.Values.ToList<GridContainer>();
 
-        for (int i = 0; i < l1.Count; i++)
+        for (int i = 0; i < grids.Count; i++)
         {
-            l1[i].Clear();
-            Destroy(l1[i].gameObject);
+            grids[i].Clear();
+            Destroy(grids[i].gameObject);
         }
 
         containers.Clear();
 
-        List<Image> l2 = buttons.Values.ToList<Image>();
-        for (int i = 0; i < l2.Count; i++)
+        List<Image> buttonImages = buttons.Values.ToList<Image>();
+        for (int i = 0; i < buttonImages.Count; i++)
         {
-            Destroy(l2[i].gameObject);
+            Destroy(buttonImages[i].gameObject);
         }
 
         buttons.Clear();
