@@ -225,34 +225,34 @@ public class Config_CYRORIX : MonoBehaviour
 
         if (Settings.CheckIfNotInCategory("displayPassportInMenu", "access"))
         {
-            VariantsObj displayBookInMenu = new VariantsObj("displayPassportInMenu", new List<string>() { "no", "yes" }, 1);
-            displayBookInMenu.externalName = "Wyświetlaj paszport w menu";
-            displayBookInMenu.getExternalTranslation = true;
-            Settings.AddVariantsObj(displayBookInMenu, "access", true, 5);
+            VariantsObj displayPassportInMenu = new VariantsObj("displayPassportInMenu", new List<string>() { "no", "yes" }, 1);
+            displayPassportInMenu.externalName = "Wyświetlaj paszport w menu";
+            displayPassportInMenu.getExternalTranslation = true;
+            Settings.AddVariantsObj(displayPassportInMenu, "access", true, 5);
         }
 
         if (Settings.CheckIfNotInCategory("displayResourcesInMenu", "access"))
         {
-            VariantsObj displayBookInMenu = new VariantsObj("displayResourcesInMenu", new List<string>() { "no", "yes" }, 1);
-            displayBookInMenu.externalName = "Wyświetlaj zasoby w menu";
-            displayBookInMenu.getExternalTranslation = true;
-            Settings.AddVariantsObj(displayBookInMenu, "access", true, 5);
+            VariantsObj displayResourcesInMenu = new VariantsObj("displayResourcesInMenu", new List<string>() { "no", "yes" }, 1);
+            displayResourcesInMenu.externalName = "Wyświetlaj zasoby w menu";
+            displayResourcesInMenu.getExternalTranslation = true;
+            Settings.AddVariantsObj(displayResourcesInMenu, "access", true, 5);
         }
 
         if (Settings.CheckIfNotInCategory("displayGamesInMenu", "access"))
         {
-            VariantsObj displayBookInMenu = new VariantsObj("displayGamesInMenu", new List<string>() { "no", "yes" }, 1);
-            displayBookInMenu.externalName = "Wyświetlaj gry w menu";
-            displayBookInMenu.getExternalTranslation = true;
-            Settings.AddVariantsObj(displayBookInMenu, "access", true, 5);
+            VariantsObj displayGamesInMenu = new VariantsObj("displayGamesInMenu", new List<string>() { "no", "yes" }, 1);
+            displayGamesInMenu.externalName = "Wyświetlaj gry w menu";
+            displayGamesInMenu.getExternalTranslation = true;
+            Settings.AddVariantsObj(displayGamesInMenu, "access", true, 5);
         }
 
         if (Settings.CheckIfNotInCategory("displayTasksInMenu", "access"))
         {
-            VariantsObj displayBookInMenu = new VariantsObj("displayTasksInMenu", new List<string>() { "no", "yes" }, 1);
-            displayBookInMenu.externalName = "Wyświetlaj zadania w menu";
-            displayBookInMenu.getExternalTranslation = true;
-            Settings.AddVariantsObj(displayBookInMenu, "access", true, 5);
+            VariantsObj displayTasksInMenu = new VariantsObj("displayTasksInMenu", new List<string>() { "no", "yes" }, 1);
+            displayTasksInMenu.externalName = "Wyświetlaj zadania w menu";
+            displayTasksInMenu.getExternalTranslation = true;
+            Settings.AddVariantsObj(displayTasksInMenu, "access", true, 5);
         }
 
         Settings.AddChangedEventListener(SetAuthotization, "authorization");
