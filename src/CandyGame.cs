@@ -97,8 +97,8 @@ public class CandyGame : View, IEntertiment
 		pictograms.Clear();
 		moving.Clear();
 
-		int count = UnityEngine.Random.Range(0, categories.Length);
-		foreach (var item in Data.pictograms[categories[count]].Children)
+		int categoryIndex = UnityEngine.Random.Range(0, categories.Length);
+		foreach (var item in Data.pictograms[categories[categoryIndex]].Children)
 		{
 			if (!string.IsNullOrEmpty(Data.pictograms[item].GetImage()) && pictograms.Count < maxObjectsFromOneCategory)
 			{
@@ -146,15 +146,15 @@ public class CandyGame : View, IEntertiment
 		{
 			for (int j = 0; j < columns; j++)
 			{
-				var tempObj = Instantiate(place, placeContainer);
-				tempObj.SetActive(true);
-				tempObj.transform.localScale = Vector3.one;
-				var temp = tempObj.GetComponent<CandyElement>();
-				temp.myVector = new Vector2(i, j);
+				var cell = Instantiate(place, placeContainer);
+				cell.SetActive(true);
+				cell.transform.localScale = Vector3.one;
+				var element = cell.GetComponent<CandyElement>();
+				element.myVector = new Vector2(i, j);
 
-				temp.Initialize(GetPictogramWithTexture(), highlight: false);
+				element.Initialize(GetPictogramWithTexture(), highlight: false);
 
-				elements.Add(new Vector2(i, j), temp);
+				elements.Add(new Vector2(i, j), element);
 			}
 		}
 		yield return new WaitForEndOfFrame();
@@ -493,12 +493,12 @@ public class CandyGame : View, IEntertiment
 	void ActualizePointsText()
 	{
 		pointsText.text = TextTranslationModule.GetWord("Wynik:") + " " + points.ToString();
-		float temp = (points / 6000f);
-		if (temp > 1)
+		float fill = (points / 6000f);
+		if (fill > 1)
 		{
-			temp = 1;
+			fill = 1;
 		}
-		scoreState.fillAmount = temp;
+		scoreState.fillAmount = fill;
 	}
 
 	#region Move-gossip
@@ -770,13 +770,13 @@ public class CandyGame : View, IEntertiment
 		{
 			for (int j = 0; j < rows; j++)
 			{
-				var temp = elements[new Vector2(j, i)];
-				if (temp.isEmpty)
+				var element = elements[new Vector2(j, i)];
+				if (element.isEmpty)
 				{
 					amountTemp++;
 					isFilled = true;
-					temp.Initialize(GetPictogramWithTexture());
-					temp.PlayAnimation();
+					element.Initialize(GetPictogramWithTexture());
+					element.PlayAnimation();
 				}
 			}
 		}
@@ -849,9 +849,9 @@ public class CandyGame : View, IEntertiment
 
 public class Vector2Valid
 {
-	public Vector2Valid(Vector2 v1)
+	public Vector2Valid(Vector2 vector)
 	{
-		this.vector = v1;
+		this.vector = vector;
 	}
 	public bool isSet;
 	public Vector2 vector;
