@@ -80,9 +80,9 @@ public class AdditionalContMW : MonoBehaviourPELVIREX
         List<object> objs = new List<object>();
         foreach(var item in Data.customData.viewsCategories.Keys.ToList())
         {
-            GameObject obj = Instantiate(View_EditElement.Instance.listVerticalPrefab);
-            obj.GetComponent<ListVerticalTextElement>().Initialize(item.GetWord(), null, ClickCattegoryCallback, item);
-            objs.Add(obj);
+            GameObject row = Instantiate(View_EditElement.Instance.listVerticalPrefab);
+            row.GetComponent<ListVerticalTextElement>().Initialize(item.GetWord(), null, ClickCattegoryCallback, item);
+            objs.Add(row);
         }
 
         ListController.Create("Kategorie", objs);
@@ -95,10 +95,10 @@ public class AdditionalContMW : MonoBehaviourPELVIREX
         tempCattegoryName = li.data as string;
         foreach(var item in Data.customData.viewsCategories[li.data as string])
         {
-            GameObject obj = Instantiate(UniversalElements.Instance.listVerticalImage);
+            GameObject row = Instantiate(UniversalElements.Instance.listVerticalImage);
             Pictogram pictogram = Data.GetView(item).GetAvatar();
-            obj.GetComponent<ListVerticalImage>().Initialize(Data.GetView(item).Name, null, pictogram == null ? null : (int?)pictogram.id, ClickViewCallback, item);
-            objs.Add(obj);
+            row.GetComponent<ListVerticalImage>().Initialize(Data.GetView(item).Name, null, pictogram == null ? null : (int?)pictogram.id, ClickViewCallback, item);
+            objs.Add(row);
         }
 
         li.listController.Clear();
