@@ -148,15 +148,15 @@ public class ChatController : SubView
 
     private void SendPush(string toUser)
     {
-        Dictionary<string, string> dic = new Dictionary<string, string>();
+        Dictionary<string, string> contents = new Dictionary<string, string>();
 
         List<string> available = PELVIREX.Lang.GetAvailableLanguages();
 
         for (int i = 0; i < available.Count; i++)
         {
-            if (!dic.ContainsKey(Lang.GetFromOldDictionary("langCode", CaseType.original, available[i])))
+            if (!contents.ContainsKey(Lang.GetFromOldDictionary("langCode", CaseType.original, available[i])))
             {
-                dic.Add(Lang.GetFromOldDictionary("langCode", CaseType.original, available[i]), string.Format("{0} {1}",
+                contents.Add(Lang.GetFromOldDictionary("langCode", CaseType.original, available[i]), string.Format("{0} {1}",
                                                 Lang.Get("Nowa wiadomość od", CaseType.original, available[i]) + " ",
                                                 Settings.GetInputFieldObj("name").GetValue()));
             }
@@ -164,7 +164,7 @@ public class ChatController : SubView
 
         OneSignalManager.SendNotification
             (
-                 dic,
+                 contents,
                  Config_CYRORIX.NotifyType.Message,
                  new List<string>() { toUser },
                  new Dictionary<string, object>() { { "from", UserConfig.USER_ID } },
