@@ -117,24 +117,24 @@ public class ExportImages : MonoBehaviour
             byte[] bytes = IO.BytesFromFile(ImageUtility.GetBestImagePath(image,sizetype));
             Texture2D tex = new Texture2D(2, 2);
             tex.LoadImage(bytes);
-            Color32[] c = tex.GetPixels32();
-            for (int i = 0; i < c.Length; i++)
+            Color32[] pixels = tex.GetPixels32();
+            for (int i = 0; i < pixels.Length; i++)
             {
-                float alpha = c[i].a / 255f;
+                float alpha = pixels[i].a / 255f;
                 float white = 255f * (1f - alpha);
-                c[i].r = (byte)(alpha * c[i].r + white);
-                c[i].g = (byte)(alpha * c[i].g + white);
-                c[i].b = (byte)(alpha * c[i].b + white);
+                pixels[i].r = (byte)(alpha * pixels[i].r + white);
+                pixels[i].g = (byte)(alpha * pixels[i].g + white);
+                pixels[i].b = (byte)(alpha * pixels[i].b + white);
 
                 Color32 logoColor = logoColors[i % tex.width * logo.width / tex.width + i / tex.width * logo.height / tex.height * logo.width];
                 alpha = logoColor.a / 255f;
                 float k = 1 - alpha;
-                c[i].r = (byte)(alpha * logoColor.r + k * c[i].r);
-                c[i].g = (byte)(alpha * logoColor.g + k * c[i].g);
-                c[i].b = (byte)(alpha * logoColor.b + k * c[i].b);
-                c[i].a = 255;
+                pixels[i].r = (byte)(alpha * logoColor.r + k * pixels[i].r);
+                pixels[i].g = (byte)(alpha * logoColor.g + k * pixels[i].g);
+                pixels[i].b = (byte)(alpha * logoColor.b + k * pixels[i].b);
+                pixels[i].a = 255;
             }
-            tex.SetPixels32(c);
+            tex.SetPixels32(pixels);
             tex.Apply();
 
             fullPath = string.Format("{0}{1}", fullPath, ".jpg");
