@@ -310,16 +310,16 @@ public class DataReferenceTree : IInitData
 
 	public void ClearMissings()
 	{
-		Queue<int> mQueue = new Queue<int>();
+		Queue<int> missing = new Queue<int>();
 		foreach(var r in references)
 		{
 			if (!Data.pictograms.ContainsKey(r.Value.pictogramID))
-				mQueue.Enqueue(r.Value.id);
+				missing.Enqueue(r.Value.id);
 		}
-		if (mQueue.Count > 0)	
+		if (missing.Count > 0)	
 			Save();
-		while (mQueue.Count > 0)
-			RemoveReference(mQueue.Dequeue());
+		while (missing.Count > 0)
+			RemoveReference(missing.Dequeue());
 	}
 
 	public JSONObject GetJson(bool withoutMissings = false)
