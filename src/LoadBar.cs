@@ -13,7 +13,7 @@ public class LoadBar : PELVIREX.MonoBehaviourPELVIREX {
     //dots code    
     public Text msgTxt;
 
-    private List<string> list = new List<string>();
+    private List<string> operations = new List<string>();
 
     private string[] dots = new string[] { ".", "..", "..." };
     string currentOperation;
@@ -54,7 +54,7 @@ public class LoadBar : PELVIREX.MonoBehaviourPELVIREX {
     public static void LogOperation(string msg)
     {
         SetCurrentOperation(msg);
-        self.list.Add(msg);
+        self.operations.Add(msg);
     }
     private static void SetCurrentOperation(string msg)
     {
@@ -64,14 +64,14 @@ public class LoadBar : PELVIREX.MonoBehaviourPELVIREX {
     {
         if (msg == null)
         {
-            self.list.Clear();
+            self.operations.Clear();
         }
         else
         {
-            self.list.RemoveAll(x => x == msg);
-            if(self.list.Count > 0)
+            self.operations.RemoveAll(x => x == msg);
+            if(self.operations.Count > 0)
             {
-                SetCurrentOperation(self.list[self.list.Count - 1]);
+                SetCurrentOperation(self.operations[self.operations.Count - 1]);
                 return;
             }
         }
