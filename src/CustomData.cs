@@ -525,8 +525,8 @@ public class CustomData
                     Adjectives = new Dictionary<int, Adjective>(ja.list.Count);
                     for (int i = 0; i < ja.list.Count; i++)
                     {
-                        Adjective c = new Adjective(ja.list[i]);
-                        Adjectives.Add(int.Parse(ja.list[i]["id"].str), c);
+                        Adjective adjective = new Adjective(ja.list[i]);
+                        Adjectives.Add(int.Parse(ja.list[i]["id"].str), adjective);
                     }
                 }
             }
@@ -539,8 +539,8 @@ public class CustomData
                     Nouns = new Dictionary<int, Noun>(ja.list.Count);
                     for (int i = 0; i < ja.list.Count; i++)
                     {
-                        Noun c = new Noun(ja.list[i]);
-                        Nouns.Add(int.Parse(ja.list[i]["id"].str), c);
+                        Noun noun = new Noun(ja.list[i]);
+                        Nouns.Add(int.Parse(ja.list[i]["id"].str), noun);
                     }
                 }
             }
