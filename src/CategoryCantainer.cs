@@ -13,10 +13,10 @@ public class CategoryCantainer : MonoBehaviour {
 		if (gos.Count > 0)
 		{
 			placeholder.enabled = false;
-			gos.ForEach(obj =>
+			gos.ForEach(go =>
 			{
-				obj.transform.SetParent(container);
-				obj.transform.localScale = Vector3.one;
+				go.transform.SetParent(container);
+				go.transform.localScale = Vector3.one;
 			});
 		}
 	}
