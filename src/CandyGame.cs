@@ -736,11 +736,11 @@ public class CandyGame : View, IEntertiment
 
 	public void Reorder()
 	{
-		int a = columns - 1;
+		int last = columns - 1;
 		for (int i = 0; i < rows; i++)
 		{
 
-			for (int j = a; j >= 0; j--)
+			for (int j = last; j >= 0; j--)
 			{
 				if (elements[new Vector2(j, i)].isEmpty)
 				{
