@@ -266,7 +266,7 @@ public class MailComposer : SubView
                     sentenceImage.enabled = true;
                     sentenceImage.sprite = t.ToSprite();
 
-                    float aspectRatio = (float)t.width / (float)t.height;
+                    float aspectRatio = (float)t.width / t.height;
 
                     sentenceImage.GetComponent<AspectRatioFitter>().aspectRatio = aspectRatio;
                 }

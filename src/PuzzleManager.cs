@@ -80,8 +80,8 @@ public class PuzzleManager : MonoBehaviour
         sCol = columns;
         sRow = rows;
 
-        float sCell = (float)myTexture.width / (float)columns;
-        float fCell = (float)myTexture.height / (float)rows;
+        float sCell = (float)myTexture.width / columns;
+        float fCell = (float)myTexture.height / rows;
 
         int ID = 0;
 

@@ -35,7 +35,7 @@ public class StaticElements : MonoBehaviour
         {
             if (instance == null)
             {
-                instance = (StaticElements)Resources.FindObjectsOfTypeAll(typeof(StaticElements))[0] as StaticElements;
+                instance = (StaticElements)Resources.FindObjectsOfTypeAll(typeof(StaticElements))[0];
             }
             return instance;
         }

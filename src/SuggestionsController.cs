@@ -18,7 +18,7 @@ public class SuggestionsController : MonoBehaviour
         {
             if (instance == null)
             {
-                instance = (SuggestionsController)Resources.FindObjectsOfTypeAll(typeof(SuggestionsController))[0] as SuggestionsController;
+                instance = (SuggestionsController)Resources.FindObjectsOfTypeAll(typeof(SuggestionsController))[0];
             }
             return instance;
         }

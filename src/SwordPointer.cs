@@ -11,7 +11,7 @@ public class SwordPointer : MonoBehaviour
         {
             if (instance == null)
             {
-                instance = (SwordPointer)Resources.FindObjectsOfTypeAll(typeof(SwordPointer))[0] as SwordPointer;
+                instance = (SwordPointer)Resources.FindObjectsOfTypeAll(typeof(SwordPointer))[0];
             }
             return instance;
         }
