@@ -313,30 +313,30 @@ public class SentenceController : MonoBehaviour
         }
 
         //Check in lists
-        List<int> listOf = new List<int>();
+        List<int> ids = new List<int>();
         foreach (GameObject g in content)
         {
             ContainerElement cont = g.GetComponent<ContainerElement>();
 
             // cont.pictogram.id is stored here, not the ID of pictogramElement.
-            listOf.Add(cont.pictogram.id);
+            ids.Add(cont.pictogram.id);
         }
 
-        if (listOf.Count > 0)
+        if (ids.Count > 0)
         {
-            bool add = false;
-            foreach (List<int> fa in UserConfig.favourites)
+            bool exists = false;
+            foreach (List<int> favourite in UserConfig.favourites)
             {
-                if (fa.GetContent() == listOf.GetContent())
+                if (favourite.GetContent() == ids.GetContent())
                 {
-                    add = true;
+                    exists = true;
                     break;
                 }
             }
 
-            if (!add)
+            if (!exists)
             {
-                UserConfig.favourites.Add(listOf);
+                UserConfig.favourites.Add(ids);
                 UserConfig.SaveFavourites();
 
                 UI.Dialogs.Information.Create(Lang.Get("information"), "Dodano do ulubionych!");
@@ -463,20 +463,20 @@ public class SentenceController : MonoBehaviour
             if (hasPrevious && sentence.Count > 0)
                 sentence.RemoveAt(sentence.Count - 1);
 
-            string s1 = "";
-            string s2 = "";
+            string name1 = "";
+            string name2 = "";
 
             if (pElement1.IsPictogram())
-                s1 = (pElement1 as Pictogram).GetName();
+                name1 = (pElement1 as Pictogram).GetName();
             else
-                s1 = (pElement1 as PictogramReference).GetName();
+                name1 = (pElement1 as PictogramReference).GetName();
             if (pElement2.IsPictogram())
-                s2 = (pElement2 as Pictogram).GetName();
+                name2 = (pElement2 as Pictogram).GetName();
             else
-                s2 = (pElement2 as PictogramReference).GetName();
+                name2 = (pElement2 as PictogramReference).GetName();
 
-            sentence.Add(s1);
-            sentence.Add(s2);
+            sentence.Add(name1);
+            sentence.Add(name2);
         }
         else
         {
@@ -484,28 +484,28 @@ public class SentenceController : MonoBehaviour
             // text, so the custom wording is kept and no inflection is applied.
             if (!pElement2.IsPictogram() || !pElement1.IsPictogram())
             {
-                bool hbc1 = !pElement1.IsPictogram() && (pElement1 as PictogramReference).GetName() != Data.pictograms[(pElement1 as PictogramReference).pictogramID].GetName();
-                bool hbc2 = !pElement2.IsPictogram() && (pElement2 as PictogramReference).GetName() != Data.pictograms[(pElement2 as PictogramReference).pictogramID].GetName();
-                if (hbc1 || hbc2)
+                bool customName1 = !pElement1.IsPictogram() && (pElement1 as PictogramReference).GetName() != Data.pictograms[(pElement1 as PictogramReference).pictogramID].GetName();
+                bool customName2 = !pElement2.IsPictogram() && (pElement2 as PictogramReference).GetName() != Data.pictograms[(pElement2 as PictogramReference).pictogramID].GetName();
+                if (customName1 || customName2)
                 {
-                    string s1 = "";
-                    string s2 = "";
+                    string name1 = "";
+                    string name2 = "";
 
                     if (pElement1.IsPictogram())
-                        s1 = (pElement1 as Pictogram).GetName();
+                        name1 = (pElement1 as Pictogram).GetName();
                     else
-                        s1 = (pElement1 as PictogramReference).GetName();
+                        name1 = (pElement1 as PictogramReference).GetName();
                     if (pElement2.IsPictogram())
-                        s2 = (pElement2 as Pictogram).GetName();
+                        name2 = (pElement2 as Pictogram).GetName();
                     else
-                        s2 = (pElement2 as PictogramReference).GetName();
+                        name2 = (pElement2 as PictogramReference).GetName();
 
                     //usuwamy "category"
                     if (hasPrevious && sentence.Count > 0)
                         sentence.RemoveAt(sentence.Count - 1);
 
-                    sentence.Add(s1);
-                    sentence.Add(s2);
+                    sentence.Add(name1);
+                    sentence.Add(name2);
                     return;
                 }
             }
