@@ -157,17 +157,17 @@ public class Pictogram : IPictogramElement, IInitData
 
 	public long GetResourceSize()
 	{
-		string imag = GetImage();
+		string imageName = GetImage();
 		long size = 0;
 
-		string imagePath = ImageUtility.GetImagePath(imag, ImageUtility.ImageSize._50);
+		string imagePath = ImageUtility.GetImagePath(imageName, ImageUtility.ImageSize._50);
 
 		if (imagePath != null)
 		{
 			FileInfo imageFile = new FileInfo(imagePath);
 			size += imageFile.Length;
 
-			imagePath = ImageUtility.GetBestImagePath(imag, ImageUtility.ImageSize._1000);
+			imagePath = ImageUtility.GetBestImagePath(imageName, ImageUtility.ImageSize._1000);
 
 			if (imagePath != null)
 			{
@@ -636,22 +636,22 @@ public class Pictogram : IPictogramElement, IInitData
 		{
 			version = CommonManager.GetUniqueString();
 
-			bool con = Synonyms.Remove(synonym);
+			bool removed = Synonyms.Remove(synonym);
 			Data.Save();
-			if (!con) Debug.Log("Wrong in list");
+			if (!removed) Debug.Log("Wrong in list");
 
-			return con;
+			return removed;
 		}
 		else
 		{
 			Debug.Log("NULL!!");
 			if (Data.customData.changes.ContainsKey(id))
 			{
-				bool con = Data.customData.changes[id].Synonyms.Remove(synonym);
+				bool removed = Data.customData.changes[id].Synonyms.Remove(synonym);
 				CheckChangesRemove();
 				Data.Save();
 
-				return con;
+				return removed;
 			}
 		}
 
@@ -794,7 +794,7 @@ public class Pictogram : IPictogramElement, IInitData
 		return Copy(newID, withChildren, withParents);
 	}
 
-	private Pictogram Copy(int withid, bool withChildren = false, bool withParents = false, bool copyImageFile = true)
+	private Pictogram Copy(int newID, bool withChildren = false, bool withParents = false, bool copyImageFile = true)
 	{
 		Pictogram result = new Pictogram();
 
@@ -808,7 +808,7 @@ public class Pictogram : IPictogramElement, IInitData
 			result.imagesizes = GetImagesizes();
 		}
 
-		result.SetOryginalID(withid);
+		result.SetOryginalID(newID);
 		result.visible = true;
 		result.type = type;
 		if (withParents)
@@ -936,21 +936,21 @@ public class Pictogram : IPictogramElement, IInitData
 
 	public List<int> GetImagesizes()
 	{
-		List<int> imb = null;
+		List<int> sizes = null;
 		if (imagesizes != null)
 		{
-			imb = new List<int>(imagesizes.Count);
+			sizes = new List<int>(imagesizes.Count);
 			foreach (int i in imagesizes)
 			{
-				imb.Add(i);
+				sizes.Add(i);
 			}
 		}
 		else if (altImagePic != null && Data.pictograms.ContainsKey((int) altImagePic))
 		{
-			imb = Data.pictograms[(int) altImagePic].GetImagesizes();
+			sizes = Data.pictograms[(int) altImagePic].GetImagesizes();
 		}
 
-		return imb;
+		return sizes;
 	}
 
 	/// <summary>
@@ -1004,22 +1004,22 @@ public class Pictogram : IPictogramElement, IInitData
 
 	public void ChangeOrder(int id1, int id2)
 	{
-		int I1_Index  = Children.FindIndex(o => o == id1);
+		int id1_Index = Children.FindIndex(o => o == id1);
 		int id2_Index = Children.FindIndex(o => o == id2);
 
-		if (I1_Index < id2_Index)
+		if (id1_Index < id2_Index)
 		{
 			Children.RemoveAt(id2_Index);
-			Children.RemoveAt(I1_Index);
-			Children.Insert(I1_Index, id2);
+			Children.RemoveAt(id1_Index);
+			Children.Insert(id1_Index, id2);
 			Children.Insert(id2_Index, id1);
 		}
 		else
 		{
-			Children.RemoveAt(I1_Index);
+			Children.RemoveAt(id1_Index);
 			Children.RemoveAt(id2_Index);
 			Children.Insert(id2_Index, id1);
-			Children.Insert(I1_Index, id2);
+			Children.Insert(id1_Index, id2);
 		}
 
 		if (!Data.customData.order.ContainsKey(id))
