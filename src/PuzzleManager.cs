@@ -80,8 +80,8 @@ public class PuzzleManager : MonoBehaviour
         sCol = columns;
         sRow = rows;
 
-        float sCell = (float)myTexture.width / columns;
-        float fCell = (float)myTexture.height / rows;
+        float cellWidth = (float)myTexture.width / columns;
+        float cellHeight = (float)myTexture.height / rows;
 
         int ID = 0;
 
@@ -111,7 +111,7 @@ public class PuzzleManager : MonoBehaviour
                 piece.myRow = rows - r - 1;
                 puzzles.Add(g);
 
-                Sprite subSprite = Sprite.Create(myTexture, new Rect(c * sCell, r * fCell, sCell - 1, fCell - 1), new Vector2(0, 0));
+                Sprite subSprite = Sprite.Create(myTexture, new Rect(c * cellWidth, r * cellHeight, cellWidth - 1, cellHeight - 1), new Vector2(0, 0));
                 piece._image.overrideSprite = subSprite;
                 ID++;
             }
@@ -170,17 +170,17 @@ public class PuzzleManager : MonoBehaviour
 
     public void CheckResult()
     {
-        int i = 0;
+        int piecesInPlace = 0;
         foreach (GameObject g in puzzles)
         {
             PuzzlePiece p = g.GetComponent<PuzzlePiece>();
             if (p.myPlace != null)
             {
                 if (p.myColumn == p.myPlace.myColumn && p.myRow == p.myPlace.myRow)
-                    i++;
+                    piecesInPlace++;
             }
         }
-        if (i == sCol * sRow)
+        if (piecesInPlace == sCol * sRow)
         {
             StartCoroutine(EndGame(true));
         }

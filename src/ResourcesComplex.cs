@@ -17,9 +17,9 @@ public class ResourcesComplex
 
 	public void Resume()
 	{
-		foreach (var VARIABLE in objects.Keys)
+		foreach (var key in objects.Keys)
 		{
-			Extensions.Log(VARIABLE,"");
+			Extensions.Log(key,"");
 		}
 	}
 }

@@ -12,7 +12,7 @@ public class SentenceDeleteButton : MonoBehaviour
 
     float timer;
 
-    bool doIt = false;
+    bool countingDown = false;
 
     void Start()
     {
@@ -21,13 +21,13 @@ public class SentenceDeleteButton : MonoBehaviour
 
     void Update()
     {
-        if(doIt)
+        if(countingDown)
         {
             timer -= Time.deltaTime;
             if (timer < 0)
             {
                 View_Main.Instance.sentenceBar.Clear();
-                doIt = false;
+                countingDown = false;
             }
         }
     }
@@ -39,13 +39,13 @@ public class SentenceDeleteButton : MonoBehaviour
 
     public void Up()
     {
-        doIt = false;
+        countingDown = false;
         timer = deleteTime;
     }
 
     public void Down()
     {
-        doIt = true;
+        countingDown = true;
         timer = deleteTime;
     }
 }

@@ -16,18 +16,18 @@ public class SkinController : MonoBehaviour
     public static void AddToList(Image img)
     {
         img.color = Instance.skinColor;
-        var o = img.GetComponent<Outline>();
-        if (o != null)
-            o.enabled = Instance.turnOnOutline;
+        var outline = img.GetComponent<Outline>();
+        if (outline != null)
+            outline.enabled = Instance.turnOnOutline;
 
         list.Add(img);
     }
 
     public static void ChangeColor(Color c)
     {
-        list.ForEach(o =>
+        list.ForEach(image =>
         {
-            o.color = c;
+            image.color = c;
         });
     }
 

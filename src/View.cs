@@ -39,12 +39,12 @@ public class View : PELVIREX.MonoBehaviourPELVIREX
 
         if (VirtualMouse.IfSwitch())
         {
-            var s = GetComponentsInChildren<Button>();
-            foreach (var VARIABLE in s)
+            var buttons = GetComponentsInChildren<Button>();
+            foreach (var button in buttons)
             {
-                if (VARIABLE != null && VARIABLE.gameObject.activeInHierarchy &&
-                    VARIABLE.transform.tag == "selectableButton")
-                    list.Add(VARIABLE.gameObject);
+                if (button != null && button.gameObject.activeInHierarchy &&
+                    button.transform.tag == "selectableButton")
+                    list.Add(button.gameObject);
             }
         }
         
