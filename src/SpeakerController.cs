@@ -11,7 +11,7 @@ using Voice = Crosstales.RTVoice.Model.Voice;
 
 public class SpeakerController : MonoBehaviour
 {
-    private static Wrapper wrapp;
+    private static Wrapper wrapper;
     public SpeakerSettings speakerSettings;
     public GameObject adnroidButtonPrefab;
     private static bool isReading = false;
@@ -91,16 +91,16 @@ public class SpeakerController : MonoBehaviour
         {
             names.Add(voice.Name + " (" + voice.Culture + ")");
         }
-        VariantsObj obj = Settings.GetVariantsObj("voices");
-        if (obj != null)
+        VariantsObj voices = Settings.GetVariantsObj("voices");
+        if (voices != null)
         {
-            int currentId = obj.current;
+            int currentId = voices.current;
             Voice currentVoice = GetVoiceById(currentId);
             if (currentVoice != null)
             {
-                if (obj.variants.Count > currentId)
+                if (voices.variants.Count > currentId)
                 {
-                    string oldFullName = obj.variants[currentId];
+                    string oldFullName = voices.variants[currentId];
                     string newCurrentFullName = currentVoice.Name + " (" + currentVoice.Culture + ")";
 
                     if (newCurrentFullName != oldFullName)
@@ -286,9 +286,9 @@ public class SpeakerController : MonoBehaviour
         }
         while (!Settings.self.instances.ContainsKey("voices"));
 
-        GameObject obj = Instantiate(adnroidButtonPrefab);
-        obj.transform.SetParent(Settings.self.instances["voices"].transform);
-        RectTransform rect = obj.GetComponent<RectTransform>();
+        GameObject button = Instantiate(adnroidButtonPrefab);
+        button.transform.SetParent(Settings.self.instances["voices"].transform);
+        RectTransform rect = button.GetComponent<RectTransform>();
         rect.localScale = Vector3.one;
         rect.offsetMin = new Vector2(15, 10);
         rect.offsetMax = new Vector2(-15, -10);
@@ -329,7 +329,7 @@ public class SpeakerController : MonoBehaviour
         if (isReady)
         {
             speakerSettings.Initialize();
-            wrapp = new Wrapper("",Speaker.Voices[PELVIREX.Settings.GetVariantsObj("voices").current],speakerSettings.rate,1,speakerSettings.volume, aSource);
+            wrapper = new Wrapper("",Speaker.Voices[PELVIREX.Settings.GetVariantsObj("voices").current],speakerSettings.rate,1,speakerSettings.volume, aSource);
         }
         else
         {
@@ -349,10 +349,10 @@ public class SpeakerController : MonoBehaviour
 
     public static float GetSpeakTime(string text)
     {
-        return Speaker.ApproximateSpeechLength(text,wrapp.Rate, 175, 0.9f);
+        return Speaker.ApproximateSpeechLength(text,wrapper.Rate, 175, 0.9f);
     }
 
-    public static void Read(string ttr, bool stopIfTheSame=true)
+    public static void Read(string text, bool stopIfTheSame=true)
     {
         int audioId = 1;
         if (PELVIREX.Settings.GetVariantsObj("audio") != null)
@@ -364,14 +364,14 @@ public class SpeakerController : MonoBehaviour
         {
             if (isReady)
             {
-                if (string.IsNullOrEmpty(ttr) == false)
+                if (string.IsNullOrEmpty(text) == false)
                 {
                     if (IsReading())
                     {
-                        if (ttr != wrapp.Text)
+                        if (text != wrapper.Text)
                         {
                             Silencio();
-                            wrapp.Text = ttr;
+                            wrapper.Text = text;
                             isReading = true;
                             TryToSpeak();
                         }
@@ -387,7 +387,7 @@ public class SpeakerController : MonoBehaviour
                     {
                         Silencio();
                         isReading = true;
-                        wrapp.Text = ttr;
+                        wrapper.Text = text;
                         TryToSpeak();
                     }
 
@@ -429,13 +429,13 @@ public class SpeakerController : MonoBehaviour
     {
         try
         {
-            Speaker.SpeakNative(wrapp);
+            Speaker.SpeakNative(wrapper);
         }
         catch (System.Exception)
         {
             try
             {
-                Speaker.Speak(wrapp);
+                Speaker.Speak(wrapper);
             }
             catch (System.Exception)
             {
