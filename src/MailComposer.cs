@@ -245,11 +245,11 @@ public class MailComposer : SubView
             currentSentence,
             (o) =>
             {
-                List<int> _temp = o as List<int>;
-                if (_temp != null)
+                List<int> picked = o as List<int>;
+                if (picked != null)
                 {
-                    currentSentence = new List<int>(_temp);
-                    sentenceList = _temp;
+                    currentSentence = new List<int>(picked);
+                    sentenceList = picked;
                 }
             }, multiselect: true, showMainCatalog: false, allowEditAndDelete: false, title: "Wybierz wyrażenie (max. 10 piktogramów)", catalogMode: true, pictogramMode: true, addCatalogs: false, 10
             );

@@ -14,8 +14,8 @@ public class MessageUnit : MonoBehaviour, IClear
     public void Initialize(JSONObject j, bool received)
     {
 
-        DateTime _temp = DateTime.ParseExact(j["date"].str, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-        date.text = _temp.ToString("MMMM dd, yyyy HH:mm:ss") + ".";
+        DateTime sentAt = DateTime.ParseExact(j["date"].str, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+        date.text = sentAt.ToString("MMMM dd, yyyy HH:mm:ss") + ".";
 
         message.text = j["content"].str;
         message.text = message.text.Replace("\\n", "\n");

@@ -24,8 +24,8 @@ public class MessageUnit_Table : MonoBehaviour, IClear
     public void Initialize(JSONObject j, bool received)
     {
         this.received = received;
-        DateTime _temp = DateTime.ParseExact(j["date"].str, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
-        date.text = _temp.ToString("MMMM dd, yyyy HH:mm:ss") + ".";
+        DateTime sentAt = DateTime.ParseExact(j["date"].str, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+        date.text = sentAt.ToString("MMMM dd, yyyy HH:mm:ss") + ".";
 
         command = new CommandView(j["content"]);
         imageID = ImageUtility.AddImage(Data.pictograms[command.commands[0].pictogramID], image, null, ImageUtility.ImageSize._150);

@@ -153,9 +153,9 @@ public class MessangerService : MonoBehaviour
     {
         if (receivedMessages.Count > 0)
         {
-            var temp = new List<string>(receivedMessages.Values);
-            temp.Sort((x, y) => int.Parse(y).CompareTo(int.Parse(x)));
-            return int.Parse(temp[0]);
+            var ids = new List<string>(receivedMessages.Values);
+            ids.Sort((x, y) => int.Parse(y).CompareTo(int.Parse(x)));
+            return int.Parse(ids[0]);
         }
 
         return 0;

@@ -119,9 +119,9 @@ public class Sub_Mailer : SubView
     }
 
 
-    void ActualizeTitlebar(string s)
+    void ActualizeTitlebar(string client)
     {
-        titleBar.text = TextTranslationModule.GetWord("Rozmowa z") + ": " + s;
+        titleBar.text = TextTranslationModule.GetWord("Rozmowa z") + ": " + client;
     }
 
     public void Clear()

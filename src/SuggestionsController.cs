@@ -25,7 +25,7 @@ public class SuggestionsController : MonoBehaviour
     }
 
 
-    public void Reload(Dictionary<int,int> list)
+    public void Reload(Dictionary<int,int> suggestions)
     {
         if(Settings.GetVariantsObj("show_hints").current == 0)
         {
@@ -36,32 +36,32 @@ public class SuggestionsController : MonoBehaviour
 
         LayoutRebuilder.ForceRebuildLayoutImmediate(container.GetComponent<RectTransform>());
 
-        if (list.Count > 0)
+        if (suggestions.Count > 0)
         {
-            foreach (int id in list.Keys)
+            foreach (int id in suggestions.Keys)
             {
                 if (Data.pictograms.ContainsKey(id))
                 {
-                    GameObject o;
+                    GameObject tile;
                     if(Data.pictograms[id].GetImage() != "")
                     {
-                        o = Instantiate(PictogramTypes.Instance.onlyImage);
+                        tile = Instantiate(PictogramTypes.Instance.onlyImage);
                     }
                     else
                     {
-                        o = Instantiate(PictogramTypes.Instance.onlyImage);
+                        tile = Instantiate(PictogramTypes.Instance.onlyImage);
                     }                  
 
 
-                    o.GetComponent<ContainerElement>().textIsHidden = true;
-                    o.GetComponent<ContainerElement>().respectHierarchy = false;
-                    o.GetComponent<ContainerElement>().Init(Data.pictograms[id],null,OnClickMethod);
+                    tile.GetComponent<ContainerElement>().textIsHidden = true;
+                    tile.GetComponent<ContainerElement>().respectHierarchy = false;
+                    tile.GetComponent<ContainerElement>().Init(Data.pictograms[id],null,OnClickMethod);
 
 
-                    o.AddComponent<CanvasGroup>().alpha = 0.6f;
+                    tile.AddComponent<CanvasGroup>().alpha = 0.6f;
 
-                    o.transform.SetParent(container, false);
-                    content.Add(o);
+                    tile.transform.SetParent(container, false);
+                    content.Add(tile);
                  }
             }
         }
