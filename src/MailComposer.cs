@@ -119,7 +119,7 @@ public class MailComposer : SubView
                 if (result.GetField("Data").IsArray)
                 {
                     List<JSONObject> answers = result.GetField("Data").list;
-                    List<object> os = new List<object>();
+                    List<object> rows = new List<object>();
                     foreach (JSONObject item in answers)
                     {
                         GameObject go = Instantiate(View_EditElement.Instance.listVerticalPrefab);
@@ -147,10 +147,10 @@ public class MailComposer : SubView
                             (o as ListVerticalTextElement).listController.Clear();
                         }, item);
 
-                        os.Add(go);
+                        rows.Add(go);
                     }
 
-                    ListController.Create("Kontakty", os);
+                    ListController.Create("Kontakty", rows);
                 }
                 else
                 {
@@ -353,7 +353,7 @@ public class MailComposer : SubView
                 ServerAnswer sa = new ServerAnswer(data.ToString());
                 if (sa.code == 100 && sa.data.IsArray)
                 {
-                    List<object> os = new List<object>();
+                    List<object> rows = new List<object>();
                     foreach (JSONObject item in sa.data.list)
                     {
                         ServerResource sr = new ServerResource(item);
@@ -381,10 +381,10 @@ public class MailComposer : SubView
                             (o as ListVerticalTextElement).listController.Clear();
                         }, item);
 
-                        os.Add(go);
+                        rows.Add(go);
                     }
 
-                    ListController.Create("Zasoby w chmurze", os);
+                    ListController.Create("Zasoby w chmurze", rows);
                 }
             }
             else

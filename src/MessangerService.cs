@@ -165,12 +165,12 @@ public class MessangerService : MonoBehaviour
     {
         
         JSONObject j = new JSONObject();
-        foreach (var item in receivedMessages.Keys)
+        foreach (var client in receivedMessages.Keys)
         {
-            JSONObject newJ = new JSONObject();
-            newJ.AddField("client", item);
-            newJ.AddField("value", receivedMessages[item]);
-            j.Add(newJ);
+            JSONObject entry = new JSONObject();
+            entry.AddField("client", client);
+            entry.AddField("value", receivedMessages[client]);
+            j.Add(entry);
         }
 
         IO.SaveToFile(UserConfig.receivedMessagesPath, j.ToString());
