@@ -3,31 +3,31 @@ using UnityEngine.UI;
 
 public class OutlineObject : MonoBehaviour, PELVIREX.IClear
 {
-    GameObject img;
+    GameObject outlineImage;
     Outline outline;
     void Start()
     {
-        img = new GameObject();
+        outlineImage = new GameObject();
 
-        img.transform.SetParent(transform);
+        outlineImage.transform.SetParent(transform);
         
-        img.name = "outline_image";
+        outlineImage.name = "outline_image";
 
-        img.transform.SetAsLastSibling();
+        outlineImage.transform.SetAsLastSibling();
 
-        img.transform.localScale = Vector3.one * 1;
+        outlineImage.transform.localScale = Vector3.one * 1;
 
-        var image = img.AddComponent<Image>();
+        var image = outlineImage.AddComponent<Image>();
         image.sprite = TimeButtonsSelector.Instance.outlineSprite;
         image.fillCenter = false;
         image.color = GetColorFromSettings();
         image.type = Image.Type.Sliced;
 
-        var layout = img.AddComponent<LayoutElement>();
+        var layout = outlineImage.AddComponent<LayoutElement>();
 
         layout.ignoreLayout = true;
 
-        var outline = img.AddComponent<Outline>();
+        var outline = outlineImage.AddComponent<Outline>();
         outline.effectColor = GetColorFromSettings();
 
         switch (PELVIREX.Settings
@@ -44,14 +44,14 @@ public class OutlineObject : MonoBehaviour, PELVIREX.IClear
                 break;
         }
 
-        img.GetComponent<RectTransform>().ResetPositionsFit();
+        outlineImage.GetComponent<RectTransform>().ResetPositionsFit();
     }
 
     public void Clear()
     {
-        if (img != null)
+        if (outlineImage != null)
         {
-            Destroy(img);
+            Destroy(outlineImage);
         }
 
         if (outline != null)

@@ -21,11 +21,11 @@ public class TablePrefab : GridElement, IGridElement
 
 
         bool isInitialized = false;
-        foreach(CommandPictogram com in myView.commands)
+        foreach(CommandPictogram command in myView.commands)
         {
-            if(Data.pictograms.ContainsKey(com.pictogramID) && Data.pictograms[com.pictogramID].GetImage() != null)
+            if(Data.pictograms.ContainsKey(command.pictogramID) && Data.pictograms[command.pictogramID].GetImage() != null)
             {
-                ID = ImageUtility.AddImage(container, Data.pictograms[com.pictogramID], image, null,imageSize);
+                ID = ImageUtility.AddImage(container, Data.pictograms[command.pictogramID], image, null,imageSize);
                 isInitialized = true;
                 break;
             }
