@@ -153,9 +153,9 @@ public class MessangerService : MonoBehaviour
     {
         if (receivedMessages.Count > 0)
         {
-            var temp = new List<string>(receivedMessages.Values);
-            temp.Sort((x, y) => int.Parse(y).CompareTo(int.Parse(x)));
-            return int.Parse(temp[0]);
+            var ids = new List<string>(receivedMessages.Values);
+            ids.Sort((x, y) => int.Parse(y).CompareTo(int.Parse(x)));
+            return int.Parse(ids[0]);
         }
 
         return 0;
@@ -165,12 +165,12 @@ public class MessangerService : MonoBehaviour
     {
         
         JSONObject j = new JSONObject();
-        foreach (var item in receivedMessages.Keys)
+        foreach (var client in receivedMessages.Keys)
         {
-            JSONObject newJ = new JSONObject();
-            newJ.AddField("client", item);
-            newJ.AddField("value", receivedMessages[item]);
-            j.Add(newJ);
+            JSONObject entry = new JSONObject();
+            entry.AddField("client", client);
+            entry.AddField("value", receivedMessages[client]);
+            j.Add(entry);
         }
 
         IO.SaveToFile(UserConfig.receivedMessagesPath, j.ToString());
