@@ -539,29 +539,29 @@ namespace PELVIREX
 
         private int FindPageWithElement(int ID)
         {
-            int num = 0;
+            int elementNumber = 0;
 
             for (int i = 0; i < initList.Count; i++)
             {
-                if (((IInitData)initList[i]).GetID() == ID) { num = i + 1; break; }
+                if (((IInitData)initList[i]).GetID() == ID) { elementNumber = i + 1; break; }
             }
             float fPerPage = perPage - (backBtnAsElement.activeSelf ? 1 : 0);
-            return Mathf.CeilToInt(num / fPerPage);
+            return Mathf.CeilToInt(elementNumber / fPerPage);
         }
 
         private float FindPartWithElement(int ID)
         {
-            int num = 0;
+            int elementNumber = 0;
 
             for (int i = 0; i < initList.Count; i++)
             {
-                if (((IInitData)initList[i]).GetID() == ID) { num = i + 1; break; }
+                if (((IInitData)initList[i]).GetID() == ID) { elementNumber = i + 1; break; }
             }
             float axisLength = horizontal ? rows : cols;
 
             float lastLine = Mathf.Ceil(initList.Count / axisLength) - 1;
             if (lastLine <= 0) return 0;
-            return (Mathf.Ceil(num / axisLength) - 1) / lastLine;
+            return (Mathf.Ceil(elementNumber / axisLength) - 1) / lastLine;
         }
 
         public void SetBackwards(List<BackParams> backwards)

@@ -64,9 +64,9 @@ namespace PELVIREX
                 delta = this.rowPrefab.GetComponent<RectTransform>().sizeDelta.y + this.layout.spacing;
 
 
-				RectTransform component = this.content.parent.GetComponent<RectTransform>();
+				RectTransform viewportRect = this.content.parent.GetComponent<RectTransform>();
 
-				this.rowsPerScreen = Mathf.CeilToInt(component.rect.height / this.delta);
+				this.rowsPerScreen = Mathf.CeilToInt(viewportRect.rect.height / this.delta);
 				this.maxRowsNumber = this.rowsPerScreen + 3;
 				this.firstLine = 0;
 				this.firstID = 0;
@@ -214,32 +214,32 @@ namespace PELVIREX
 
 		public void InsertRows(HierarchyContainerRow row)
 		{
-			int num = this.FindMyInitPos(GetInitObjectID(row.Element.initObject));
-			List<object> intObj;
+			int initPos = this.FindMyInitPos(GetInitObjectID(row.Element.initObject));
+			List<object> childInits;
 			if (jsonMode)
 			{
 				if (initsFilter != null)
 				{
-					intObj = initsFilter(GetInitObjectChildrenFromJson(row.Element.initObject));
+					childInits = initsFilter(GetInitObjectChildrenFromJson(row.Element.initObject));
 				}
 				else
 				{
-					intObj = GetInitObjectChildrenFromJson(row.Element.initObject);
+					childInits = GetInitObjectChildrenFromJson(row.Element.initObject);
 				}
 			}
 			else
 			{
 				if (initsFilter != null)
 				{
-					intObj = initsFilter(((IInitData)row.Element.initObject).GetChildrenInits(true));
+					childInits = initsFilter(((IInitData)row.Element.initObject).GetChildrenInits(true));
 				}
 				else
 				{
-					intObj = ((IInitData)row.Element.initObject).GetChildrenInits(true);
+					childInits = ((IInitData)row.Element.initObject).GetChildrenInits(true);
 				}
 			}
-			int id = num + 1;
-			this.InsertRows(id, intObj, row.Level + 1);
+			int id = initPos + 1;
+			this.InsertRows(id, childInits, row.Level + 1);
 			this.Refresh();
 		}
 
@@ -258,27 +258,27 @@ namespace PELVIREX
 
 		public void RemoveRows(HierarchyContainerRow row)
 		{
-			int num = this.FindMyInitPos(GetInitObjectID(row.Element.initObject));
-			int num2 = row.Children.Count;
-			for (int i = num + 1 + num2; i < this.currentInitList.Count; i++)
+			int initPos = this.FindMyInitPos(GetInitObjectID(row.Element.initObject));
+			int removedCount = row.Children.Count;
+			for (int i = initPos + 1 + removedCount; i < this.currentInitList.Count; i++)
 			{
 				if (row.Level >= this.levels[i])
 				{
 					break;
 				}
-				num2++;
+				removedCount++;
 			}
 
-			this.levels.RemoveRange(num + 1, num2);
-			this.currentInitList.RemoveRange(num + 1, num2);
+			this.levels.RemoveRange(initPos + 1, removedCount);
+			this.currentInitList.RemoveRange(initPos + 1, removedCount);
 			this.Refresh();
 		}
 
 		public void RefreshContainerSize()
 		{
-			RectTransform component = this.content.GetComponent<RectTransform>();
-			RectTransform component2 = this.content.parent.GetComponent<RectTransform>();
-			component.sizeDelta = new Vector2(component2.sizeDelta.x, this.delta * this.currentInitList.Count + this.layout.spacing);
+			RectTransform contentRect = this.content.GetComponent<RectTransform>();
+			RectTransform viewportRect = this.content.parent.GetComponent<RectTransform>();
+			contentRect.sizeDelta = new Vector2(viewportRect.sizeDelta.x, this.delta * this.currentInitList.Count + this.layout.spacing);
 		}
 
 
@@ -286,8 +286,8 @@ namespace PELVIREX
 		{
 			if (!this.refreshing)
 			{
-				int num = CalculateFirstLine(value.y);
-				this.Move(num - this.firstLine);
+				int newFirstLine = CalculateFirstLine(value.y);
+				this.Move(newFirstLine - this.firstLine);
 			}
 		}
 
@@ -316,7 +316,7 @@ namespace PELVIREX
 
 		private void Move(int moved)
 		{
-			int num = 0;
+			int shifted = 0;
 			if (moved != 0)
 			{
 				if (moved > 0)
@@ -329,7 +329,7 @@ namespace PELVIREX
 						}
 						this.lastID++;
 						this.firstID++;
-						num++;
+						shifted++;
 						this.ReinitRow(this.currentInitList[this.lastID], this.rowsList.Count - 1, this.levels[this.lastID], false);
 					}
 				}
@@ -343,14 +343,14 @@ namespace PELVIREX
                         }
 						this.lastID--;
 						this.firstID--;
-						num--;
+						shifted--;
 						this.ReinitRow(this.currentInitList[this.firstID], 0, this.levels[this.firstID], true);
 					}
 				}
 			}
-			if (num != 0)
+			if (shifted != 0)
             {
-				this.firstLine += num;
+				this.firstLine += shifted;
 
 				UpdateHeight(firstLine);
             }
@@ -408,15 +408,15 @@ namespace PELVIREX
 			if (((JSONObject)o)["children"] != null && ((JSONObject)o)["children"].list != null)
 			{
 				List<JSONObject> list = ((JSONObject)o)["children"].list;
-				List<object> list2 = new List<object>(list.Count);
+				List<object> children = new List<object>(list.Count);
 				for (int i = 0; i < list.Count; i++)
 				{
 					if (list[i] != null)
 					{
-						list2.Add(list[i]);
+						children.Add(list[i]);
 					}
 				}
-				return list2;
+				return children;
 			}
 			return new List<object>();
 		}

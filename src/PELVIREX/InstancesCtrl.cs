@@ -24,7 +24,7 @@ namespace PELVIREX
 
 		private int rowsPerScreen;
 		private int maxRowsNumber;
-		private float h;
+		private float rowHeight;
 
 		private LayoutGroup layout;
 		private bool ready;
@@ -50,18 +50,18 @@ namespace PELVIREX
 
 		private IEnumerator InitCo()
 		{
-			GameObject a = Inst(0);
+			GameObject first = Inst(0);
 
 			yield return null;
 			yield return null;
 
 
-			delta = a.GetComponent<RectTransform>().sizeDelta.y + spacing;
-			RectTransform component = this.content.parent.GetComponent<RectTransform>();
+			delta = first.GetComponent<RectTransform>().sizeDelta.y + spacing;
+			RectTransform viewportRect = this.content.parent.GetComponent<RectTransform>();
 
-			this.rowsPerScreen = Mathf.CeilToInt(component.rect.height / delta);
+			this.rowsPerScreen = Mathf.CeilToInt(viewportRect.rect.height / delta);
 			this.maxRowsNumber = rowsPerScreen + 3;
-			h = a.GetComponent<RectTransform>().rect.height;
+			rowHeight = first.GetComponent<RectTransform>().rect.height;
 
 			for (int i = 1; i < this.maxRowsNumber; i++)
 			{
@@ -80,14 +80,14 @@ namespace PELVIREX
 
 		private void RefreshPads()
         {
-			float v1 = firstID;
-			float v2 = instList.Count - lastID - 1;
+			float topPad = firstID;
+			float bottomPad = instList.Count - lastID - 1;
 
-			v1 *= h + spacing;
-			v2 *= h + spacing;
+			topPad *= rowHeight + spacing;
+			bottomPad *= rowHeight + spacing;
 
-			layout.padding.top = (int)v1;
-			layout.padding.bottom = (int)v2;
+			layout.padding.top = (int)topPad;
+			layout.padding.bottom = (int)bottomPad;
 
 
 		}
@@ -97,18 +97,18 @@ namespace PELVIREX
 			if (ready)
 			{
 
-				int num = CalculateFirstLine(value.y);
-				int num2 = num - firstLine;
-				if (Mathf.Abs(num2) > maxRowsNumber)
+				int newFirstLine = CalculateFirstLine(value.y);
+				int shift = newFirstLine - firstLine;
+				if (Mathf.Abs(shift) > maxRowsNumber)
 				{
 					for (int i = firstID; i <= lastID; i++)
                     {
 						Destruct(i);
 					}
-					firstLine = num;
-					firstID = num;
-					lastID = num;
-					for (int i = num; i < maxRowsNumber + num; i++)
+					firstLine = newFirstLine;
+					firstID = newFirstLine;
+					lastID = newFirstLine;
+					for (int i = newFirstLine; i < maxRowsNumber + newFirstLine; i++)
 					{
 						if (i >= this.instList.Count)
 						{
@@ -124,7 +124,7 @@ namespace PELVIREX
 				}
 				else
 				{
-					Move(num2);
+					Move(shift);
 				}
 				RefreshPads();
 			}
@@ -134,16 +134,16 @@ namespace PELVIREX
 
 		private GameObject InstLast(int i)
 		{
-			GameObject a = Inst(i);
-			a.transform.SetAsLastSibling();
-			return a;
+			GameObject row = Inst(i);
+			row.transform.SetAsLastSibling();
+			return row;
 		}
 
 		private GameObject InstFirst(int i)
 		{
-			GameObject a = Inst(i);
-			a.transform.SetAsFirstSibling();
-			return a;
+			GameObject row = Inst(i);
+			row.transform.SetAsFirstSibling();
+			return row;
 		}
 
 		private GameObject Inst(int i)
@@ -168,10 +168,10 @@ namespace PELVIREX
         {
 			if (elements[i] != null)
 			{
-				IClear a = elements[i].GetComponent<IClear>();
-				if (a != null)
+				IClear clearable = elements[i].GetComponent<IClear>();
+				if (clearable != null)
 				{
-					a.Clear();
+					clearable.Clear();
 				}
 				Destroy(elements[i]);
 			}
@@ -208,7 +208,7 @@ namespace PELVIREX
 
 		private void Move(int moved)
 		{
-			int num = 0;
+			int shifted = 0;
 			if (moved != 0)
 			{
 				if (moved > 0)
@@ -222,7 +222,7 @@ namespace PELVIREX
 						Destruct(firstID);
 						this.lastID++;
 						this.firstID++;
-						num++;
+						shifted++;
 						InstLast(lastID);
 					}
 				}
@@ -237,14 +237,14 @@ namespace PELVIREX
 						Destruct(lastID);
 						this.lastID--;
 						this.firstID--;
-						num--;
+						shifted--;
 						InstFirst(firstID);
 					}
 				}
 			}
-			if (num != 0)
+			if (shifted != 0)
 			{
-				this.firstLine += num;
+				this.firstLine += shifted;
 			}
 		}
 	}

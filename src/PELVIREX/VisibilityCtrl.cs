@@ -37,9 +37,9 @@ namespace PELVIREX
 
 
 			delta = list[0].GetComponent<RectTransform>().sizeDelta.y + spacing;
-			RectTransform component = this.content.parent.GetComponent<RectTransform>();
+			RectTransform viewportRect = this.content.parent.GetComponent<RectTransform>();
 
-			this.rowsPerScreen = Mathf.CeilToInt(component.rect.height / delta);
+			this.rowsPerScreen = Mathf.CeilToInt(viewportRect.rect.height / delta);
 			this.maxRowsNumber = rowsPerScreen + 3;
 			this.firstLine = 0;
 			this.firstID = 0;
@@ -58,18 +58,18 @@ namespace PELVIREX
 
 		public void CheckHeight(float value)
 		{
-			int num = CalculateFirstLine(value);
-			int num2 = num - firstLine;
-			if (Mathf.Abs(num2) > maxRowsNumber)
+			int newFirstLine = CalculateFirstLine(value);
+			int shift = newFirstLine - firstLine;
+			if (Mathf.Abs(shift) > maxRowsNumber)
 			{
 				for (int i = firstID; i <= lastID; i++)
 				{
 					list[i].GetComponent<IDynamicList>().Invisible();
 				}
-				firstLine = num;
-				firstID = num;
-				lastID = num;
-				for (int i = num; i < maxRowsNumber + num; i++)
+				firstLine = newFirstLine;
+				firstID = newFirstLine;
+				lastID = newFirstLine;
+				for (int i = newFirstLine; i < maxRowsNumber + newFirstLine; i++)
 				{
 					if (i >= this.list.Count)
 					{
@@ -81,7 +81,7 @@ namespace PELVIREX
 			}
 			else
 			{
-				Move(num2);
+				Move(shift);
 			}
 		}
 
@@ -104,7 +104,7 @@ namespace PELVIREX
 
 		private void Move(int moved)
 		{
-			int num = 0;
+			int shifted = 0;
 			if (moved != 0)
 			{
 				if (moved > 0)
@@ -118,7 +118,7 @@ namespace PELVIREX
 						list[firstID].GetComponent<IDynamicList>().Invisible();
 						this.lastID++;
 						this.firstID++;
-						num++;
+						shifted++;
 						list[lastID].GetComponent<IDynamicList>().Visible();
 					}
 				}
@@ -133,14 +133,14 @@ namespace PELVIREX
 						list[lastID].GetComponent<IDynamicList>().Invisible();
 						this.lastID--;
 						this.firstID--;
-						num--;
+						shifted--;
 						list[firstID].GetComponent<IDynamicList>().Visible();
 					}
 				}
 			}
-			if (num != 0)
+			if (shifted != 0)
 			{
-				this.firstLine += num;
+				this.firstLine += shifted;
 			}
 		}
 	}
