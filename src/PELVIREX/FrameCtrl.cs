@@ -94,8 +94,8 @@ namespace PELVIREX{
             var rc = Instantiate(rendererPrefab);
             var render = rc.GetComponent<RenderCanvas>();
 		    var rtNew = render.CopyRectTransformNoChildren(frame.GetComponent<RectTransform>());
-		    var r2 = render.CopyRectTransform(sheet.parent.GetComponent<RectTransform>(), rtNew, (sheet.parent.position - frame.transform.position));
-		 	render.RectTransformChildrenOptions(r2, new[]{new RenderCanvasOption("E", whiteBackground ? RenderCanvasOption.Option.existNewBackground : RenderCanvasOption.Option.existCaptureBackground), new RenderCanvasOption("D", RenderCanvasOption.Option.destroyGameObject)});
+		    var sheetCopy = render.CopyRectTransform(sheet.parent.GetComponent<RectTransform>(), rtNew, (sheet.parent.position - frame.transform.position));
+		 	render.RectTransformChildrenOptions(sheetCopy, new[]{new RenderCanvasOption("E", whiteBackground ? RenderCanvasOption.Option.existNewBackground : RenderCanvasOption.Option.existCaptureBackground), new RenderCanvasOption("D", RenderCanvasOption.Option.destroyGameObject)});
  	        rtNew.transform.SetParent(rc.transform);
  	        rtNew.transform.localPosition = Vector3.zero;
         	render.Render(RenderCanvas.Dimension.Height, 1000, Callback, rtNew);

@@ -156,10 +156,10 @@ namespace PELVIREX{
 		}
 		public void RenderCurrent(Texture2DMethod callback) {
 			int maxSize = Mathf.Max(tex.width, tex.height);
-			int maxSize2 = maxSize;
+			int texMaxSize = maxSize;
 			for(int i = 0; i < layers.Count; i++) {
-				ImageLayer a = layers[i];
-				Image img = a.GetComponent<Image>();
+				ImageLayer layer = layers[i];
+				Image img = layer.GetComponent<Image>();
 				if(img != null) {
 					if(img.sprite != null) {
 						if(img.sprite.texture != null) {
@@ -169,7 +169,7 @@ namespace PELVIREX{
 				}
 			}
 			maxSize = Mathf.Min(maxSize, int.Parse(ImageUtility.ImageSizesPaths[ImageUtility.ImageSizesPaths.Length - 1]));
-			if(maxSize > maxSize2) {
+			if(maxSize > texMaxSize) {
 				Vector2 size = UICalc.MatchAspectUpTo(img.texture.width, img.texture.height, maxSize, maxSize);
 				LoadBar.Run(MyExtensions.LangGet("scaling", Lang.CaseType.original));
 				CommonManager.Coroutine(delegate () {
