@@ -56,32 +56,32 @@ namespace PELVIREX{
             }
         }
         void FillOnTextureDirY(int x0, int y0, Color32 oldColor, Color32 newColor){
-            int temp0 = x0;
+            int x = x0;
             
-            int temp1 = y0 + 1;
-            while (temp1 < fo.height && fo.FillFFC (temp0, temp1, newColor, oldColor)){
-                fo.dirX.Enqueue (new Vector2int (temp0, temp1));
-                temp1++;
+            int y = y0 + 1;
+            while (y < fo.height && fo.FillFFC (x, y, newColor, oldColor)){
+                fo.dirX.Enqueue (new Vector2int (x, y));
+                y++;
             }
-            temp0 = x0;
-            temp1 = y0 - 1;
-            while (temp1 >= 0 && fo.FillFFC (temp0, temp1, newColor, oldColor)){
-                fo.dirX.Enqueue (new Vector2int (temp0, temp1));
-                temp1--;
+            x = x0;
+            y = y0 - 1;
+            while (y >= 0 && fo.FillFFC (x, y, newColor, oldColor)){
+                fo.dirX.Enqueue (new Vector2int (x, y));
+                y--;
             }
         }
         void FillOnTextureDirX(int x0, int y0, Color32 oldColor, Color32 newColor){
-            int temp0 = x0 + 1;
-            int temp1 = y0;
-            while (temp0 < fo.width && fo.FillFFC (temp0, temp1, newColor, oldColor)){
-                fo.dirY.Enqueue (new Vector2int (temp0, temp1));
-                temp0++;
+            int x = x0 + 1;
+            int y = y0;
+            while (x < fo.width && fo.FillFFC (x, y, newColor, oldColor)){
+                fo.dirY.Enqueue (new Vector2int (x, y));
+                x++;
             }
-            temp0 = x0 - 1;
-            temp1 = y0;
-            while (temp0 >= 0 && fo.FillFFC (temp0, temp1, newColor, oldColor)){
-                fo.dirY.Enqueue (new Vector2int (temp0, temp1));
-                temp0--;
+            x = x0 - 1;
+            y = y0;
+            while (x >= 0 && fo.FillFFC (x, y, newColor, oldColor)){
+                fo.dirY.Enqueue (new Vector2int (x, y));
+                x--;
             }
         }
     }

@@ -51,14 +51,14 @@ namespace PELVIREX{
 						ImageLayer iL = layers[j];
 						layers[j-1] = iL;
 						layers[j] = giL;
-						int id = giL.transform.GetSiblingIndex();
-						int id2 = iL.transform.GetSiblingIndex();
-						giL.transform.SetSiblingIndex(id2);
-						iL.transform.SetSiblingIndex(id);
-						id = giL.listElement.transform.GetSiblingIndex();
-						id2 = iL.listElement.transform.GetSiblingIndex();
-						giL.listElement.transform.SetSiblingIndex(id2);
-						iL.listElement.transform.SetSiblingIndex(id);
+						int belowIndex = giL.transform.GetSiblingIndex();
+						int ownIndex = iL.transform.GetSiblingIndex();
+						giL.transform.SetSiblingIndex(ownIndex);
+						iL.transform.SetSiblingIndex(belowIndex);
+						belowIndex = giL.listElement.transform.GetSiblingIndex();
+						ownIndex = iL.listElement.transform.GetSiblingIndex();
+						giL.listElement.transform.SetSiblingIndex(ownIndex);
+						iL.listElement.transform.SetSiblingIndex(belowIndex);
 						return;
 					}else{ break; }
 				}
@@ -73,14 +73,14 @@ namespace PELVIREX{
 						ImageLayer giL = layers[j+1];
 						layers[j] = giL;
 						layers[j+1] = iL;
-						int id = iL.transform.GetSiblingIndex();
-						int id2 = giL.transform.GetSiblingIndex();
-						iL.transform.SetSiblingIndex(id2);
-						giL.transform.SetSiblingIndex(id);
-						id = iL.listElement.transform.GetSiblingIndex();
-						id2 = giL.listElement.transform.GetSiblingIndex();
-						iL.listElement.transform.SetSiblingIndex(id2);
-						giL.listElement.transform.SetSiblingIndex(id);
+						int ownIndex = iL.transform.GetSiblingIndex();
+						int aboveIndex = giL.transform.GetSiblingIndex();
+						iL.transform.SetSiblingIndex(aboveIndex);
+						giL.transform.SetSiblingIndex(ownIndex);
+						ownIndex = iL.listElement.transform.GetSiblingIndex();
+						aboveIndex = giL.listElement.transform.GetSiblingIndex();
+						iL.listElement.transform.SetSiblingIndex(aboveIndex);
+						giL.listElement.transform.SetSiblingIndex(ownIndex);
 						return;
 					}else{ break; }
 				}

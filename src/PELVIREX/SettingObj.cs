@@ -59,8 +59,8 @@ namespace PELVIREX {
             if (json.HasField("parents")) {
                 if (json["parents"].list != null) {
                     parents = new List<ExpectedParent>();
-                    foreach (var json1 in json["parents"].list) {
-                        parents.Add(new ExpectedParent(json1.ToString()));
+                    foreach (var parentJson in json["parents"].list) {
+                        parents.Add(new ExpectedParent(parentJson.ToString()));
                     }
                 }
             }

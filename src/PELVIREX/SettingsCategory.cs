@@ -17,8 +17,8 @@ namespace PELVIREX {
             if (json.HasField("list")) {
                 var ls = json["list"].list;
                 if (ls != null) {
-                    foreach (var json1 in ls) {
-                        list.Add(new SettingsOrder(json1.ToString()));
+                    foreach (var orderJson in ls) {
+                        list.Add(new SettingsOrder(orderJson.ToString()));
                     }
                 }
             }
