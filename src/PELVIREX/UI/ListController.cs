@@ -32,14 +32,14 @@ namespace PELVIREX.UI
                 UniversalElements.ResetElementInCanvas(go.GetComponent<RectTransform>());
                 List<object> list = new List<object>();
 
-                foreach (var i in elements)
+                foreach (var element in elements)
                 {
                     GameObject lineObj = Instantiate(View_EditElement.Instance.listVerticalPrefab);
-                    lineObj.GetComponent<ListVerticalTextElement>().Initialize(i.title, (o) =>
+                    lineObj.GetComponent<ListVerticalTextElement>().Initialize(element.title, (o) =>
                     {
-                        if (i.callback != null)
+                        if (element.callback != null)
                         {
-                            i.callback();
+                            element.callback();
                         }
                     }, true);
                     list.Add(lineObj);
@@ -82,20 +82,20 @@ namespace PELVIREX.UI
             go.GetComponent<LayoutElement>().preferredHeight = elementsHeight;
             myList.Add(go);
 
-            IListControllerChanger i = go.GetComponent<IListControllerChanger>();
+            IListControllerChanger changer = go.GetComponent<IListControllerChanger>();
 
-            if (i != null)
+            if (changer != null)
             {
-                i.SetList(this);
+                changer.SetList(this);
             }
 
             if (nestedScroll)
             {
-                IScrollNested n = go.GetComponent<IScrollNested>();
+                IScrollNested nested = go.GetComponent<IScrollNested>();
 
-                if (n != null)
+                if (nested != null)
                 {
-                    n.SetNestedContainer(container.parent.GetComponent<ScrollRect>());
+                    nested.SetNestedContainer(container.parent.GetComponent<ScrollRect>());
                 }
 
                 else

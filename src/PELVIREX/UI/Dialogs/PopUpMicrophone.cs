@@ -11,7 +11,7 @@ namespace PELVIREX.UI.Dialogs
         public int recordingTime = 10;
         public int audioFrequence = 10000;
         string actualDevice;
-        AudioClip ac;
+        AudioClip recording;
         public string fileName;
         public GameObject playGO;
         public GameObject recordGO;
@@ -76,7 +76,7 @@ namespace PELVIREX.UI.Dialogs
 
         public void Play()
         {
-            audioSource.clip = ac;
+            audioSource.clip = recording;
             audioSource.Play();
         }
 
@@ -94,7 +94,7 @@ namespace PELVIREX.UI.Dialogs
                 if (!Microphone.IsRecording(devices[0]))
                 {
                     actualDevice = devices[0];
-                    ac = Microphone.Start(actualDevice, false, recordingTime, audioFrequence);
+                    recording = Microphone.Start(actualDevice, false, recordingTime, audioFrequence);
                 }
             }
         }
@@ -104,7 +104,7 @@ namespace PELVIREX.UI.Dialogs
             Microphone.End(actualDevice);
             StopCoroutine("EndOfRecording");
             tempName = Path.Combine(Path.Combine(Application.persistentDataPath, "Audios"), CommonManager.GetUniqueString() + ".wav");
-            AudioRecorder.Save(tempName, ac);
+            AudioRecorder.Save(tempName, recording);
         }
 
         public void Disable()
@@ -117,7 +117,7 @@ namespace PELVIREX.UI.Dialogs
             }
 
             acceptCallback(tempName);
-            Destroy(ac);
+            Destroy(recording);
             Destroy(gameObject);
             View_LeftMenu.Instance.SetReturnMethod(null);
         }
