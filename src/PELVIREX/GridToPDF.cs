@@ -176,7 +176,7 @@ namespace PELVIREX
 			perpage = rows * cols;
 			// Rounds up so a partial last page still counts: 60 items at 4 rows by 5 cols gives 20
 			// per page and 3 pages, while 61 items give 4.
-			pagesNumber = Mathf.CeilToInt ((float)initList.Count / (float)perpage);
+			pagesNumber = Mathf.CeilToInt ((float)initList.Count / perpage);
 			pagesTxt.text = pagesNumber.ToString ();
 		}
 
@@ -194,7 +194,7 @@ namespace PELVIREX
 			}
 			// The render area is pixels high and as wide as the screen's aspect allows: 1920 by
 			// 1080 with 720 pixels gives 1280.
-			float aspectPDFHor = ((float)Screen.width / (float)Screen.height) * pixels;
+			float aspectPDFHor = ((float)Screen.width / Screen.height) * pixels;
 			Vector2 pageSize = UICalc.MatchAspectUpTo (samplePage.rect.width, samplePage.rect.height, aspectPDFHor, pixels);
 			// Centers the fitted page inside the render area.
 			rect = new Rect ((aspectPDFHor - pageSize.x) / 2, (pixels - pageSize.y) / 2, pageSize.x, pageSize.y);
@@ -205,16 +205,16 @@ namespace PELVIREX
 			float min = Mathf.Min ((pageSize.y) / rows, (pageSize.x) / cols);
 			Debug.Log ("min: " + min);
 			int[] sizes = { 50, 150, 400, 700, 1000 };
-			int iterator = 0;
+			int nearest = 0;
 			int minDist = (int)Mathf.Abs (sizes [0] - min);
 			for (int i = 1; i < sizes.Length; i++) {
 				int tempMinDist = (int)Mathf.Abs (sizes [i] - min);
 				if (tempMinDist < minDist) {
-					iterator = i;
+					nearest = i;
 					minDist = tempMinDist;
 				}
 			}
-			ImageUtility.ImageSize printedSize = (ImageUtility.ImageSize)iterator;
+			ImageUtility.ImageSize printedSize = (ImageUtility.ImageSize)nearest;
 			Debug.Log ("PRINTED SIZE: " + printedSize.ToString ());
 
 			for (int t = 0; t < pagesNumber; t++) {
@@ -231,8 +231,8 @@ namespace PELVIREX
 				RenderCanvas rendererScript = render.GetComponent<RenderCanvas> ();
 				// The collector gets the page's card count and page index t, which CreatePDF later
 				// sorts by.
-				GridPagePrintElementsCollector colllect = new GridPagePrintElementsCollector (rendererScript, (finishIndex - startIndex), this, t);
-				collectors.Add (colllect);
+				GridPagePrintElementsCollector collector = new GridPagePrintElementsCollector (rendererScript, (finishIndex - startIndex), this, t);
+				collectors.Add (collector);
 
 				nrTxt.text = (t + 1).ToString () + "/" + pagesNumber.ToString ();
 				//Set sample page
@@ -250,7 +250,7 @@ namespace PELVIREX
 					var obj = Instantiate<GameObject> (elementPrefab);
 					IGridElement script = obj.GetComponent<IGridElement> ();
 					obj.GetComponent<GridElement> ().imageSize = printedSize;
-					obj.GetComponent<GridElement> ().loaded.AddListener (colllect.Increment);
+					obj.GetComponent<GridElement> ().loaded.AddListener (collector.Increment);
 					obj.SetActive (true);
 					script.Init (initList [i], null, null);
 					obj.transform.SetParent (layoutsTF [j].transform, false);
