@@ -893,13 +893,13 @@ namespace PELVIREX
         }
         private int GetLength(float n)
         {
-            int cp = 0;
+            int digits = 0;
             while (n >= 1)
             {
                 n /= 10;
-                cp++;
+                digits++;
             }
-            return cp;
+            return digits;
         }
         public int GetCurrentID()
         {
@@ -1247,14 +1247,14 @@ namespace PELVIREX
                     if (list[i] != null)
                     {
                         IGridElement iGridElement = list[i].GetComponent<IGridElement>();
-                        int someID = iGridElement.GetID();
-                        int channelInd = container.initList.FindIndex(x => ((IInitData)x).GetID() == someID);
-                        int sl = (initListID - channelInd) + i;
-                        if (sl < 0 || sl >= list.Count)
+                        int elementID = iGridElement.GetID();
+                        int initIndex = container.initList.FindIndex(x => ((IInitData)x).GetID() == elementID);
+                        int listIndex = (initListID - initIndex) + i;
+                        if (listIndex < 0 || listIndex >= list.Count)
                         {
                             break;
                         }
-                        return sl;
+                        return listIndex;
                     }
                 }
                 return -1;

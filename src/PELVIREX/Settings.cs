@@ -733,22 +733,22 @@ namespace PELVIREX {
         public void InstantiateCategory(string name) {
             if (name != "hidden" && !catPanels.ContainsKey(name)) {
                 // utwórz panel
-                GameObject instatiate = Instantiate(categoryPrefab);
-                CatPanel panel = instatiate.GetComponent<CatPanel>();
+                GameObject instance = Instantiate(categoryPrefab);
+                CatPanel panel = instance.GetComponent<CatPanel>();
                 catPanels.Add(name, panel);
-                instatiate.transform.SetParent(categoriesParent, false);
-                RectTransform rt = instatiate.GetComponent<RectTransform>();
+                instance.transform.SetParent(categoriesParent, false);
+                RectTransform rt = instance.GetComponent<RectTransform>();
                 rt.offsetMax = Vector2.zero;
                 rt.offsetMin = Vector2.zero;
-                instatiate.SetActive(false);
+                instance.SetActive(false);
 
                 //utwórz listę przycisków
-                instatiate = Instantiate(categoryBtn);
-                CatBtn btn = instatiate.GetComponent<CatBtn>();
+                instance = Instantiate(categoryBtn);
+                CatBtn btn = instance.GetComponent<CatBtn>();
                 btn.Init(name);
                 catBtns.Add(name, btn);
-                instatiate.transform.SetParent(catBtnsParent, false);
-                instatiate.transform.SetAsLastSibling();
+                instance.transform.SetParent(catBtnsParent, false);
+                instance.transform.SetAsLastSibling();
 
                 //dodaj do listy i zaktualizuj kolor
                 btn.SetImageColor(self.disabledColor);
