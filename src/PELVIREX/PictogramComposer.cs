@@ -118,10 +118,10 @@ namespace PELVIREX{
 			Destroy(texture);
 			ClearLayers();
 			SetMerged(true);
-			Color32[] co = tex.GetPixels32();
-			Texture2D t = new Texture2D(tex.width, tex.height);
-			t.SetPixels32(co);
-			Callback(t, nameField.text);
+			Color32[] pixels = tex.GetPixels32();
+			Texture2D copy = new Texture2D(tex.width, tex.height);
+			copy.SetPixels32(pixels);
+			Callback(copy, nameField.text);
 			Close();
 		}
 		public void Cancel() {
@@ -274,21 +274,21 @@ namespace PELVIREX{
 			Color32[] targetColors = new Color32[colors.Length];
 			int w = tex.width;
 			int h = tex.height;
-			int x, y;
+			int targetIndex, sourceIndex;
 			if(clockwise) {
 				for(int i = 0; i < h; i++) {
 					for(int j = 0; j < w; j++) {
-						x = (j + 1) * h - i - 1;
-						y = (colors.Length-1) - (i * w + j);
-						targetColors[x] = colors[y];
+						targetIndex = (j + 1) * h - i - 1;
+						sourceIndex = (colors.Length-1) - (i * w + j);
+						targetColors[targetIndex] = colors[sourceIndex];
 					}
 				}
 			} else{
 				for(int i = 0; i < h; i++) {
 					for(int j = 0; j < w; j++) {
-						x = (j + 1) * h - i - 1;
-						y = i * w + j;
-						targetColors[x] = colors[y];
+						targetIndex = (j + 1) * h - i - 1;
+						sourceIndex = i * w + j;
+						targetColors[targetIndex] = colors[sourceIndex];
 					}
 				}
 			}
@@ -304,11 +304,11 @@ namespace PELVIREX{
 			int w = tex.width;
 			int h = tex.height;
 			if(horizontally) {
-				int t;
+				int rowStart;
 				for(int i = 0; i < h; i++) {
-					t = i * w;
+					rowStart = i * w;
 					for(int j = 0; j < w; j++) {
-						targetColors[(w-j-1) + t] = colors[j + t];
+						targetColors[(w-j-1) + rowStart] = colors[j + rowStart];
 					}
 				}
 			} else{
