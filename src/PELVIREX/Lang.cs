@@ -459,16 +459,16 @@ namespace PELVIREX
             bool error = false;
             for (int i = 0; i < names.Length; i++)
             {
-                string tmp = "";
+                string missingIn = "";
                 foreach (KeyValuePair<string, Language> item in self.languages)
                 {
                     if (!item.Value.HasKey(names[i]))
-                        tmp += " " + item.Key;
+                        missingIn += " " + item.Key;
                 }
-                if (!string.IsNullOrEmpty(tmp))
+                if (!string.IsNullOrEmpty(missingIn))
                 {
                     error = true;
-                    Debug.LogError("There is no " + names[i] + " in dictionaries:" + tmp);
+                    Debug.LogError("There is no " + names[i] + " in dictionaries:" + missingIn);
                 }
             }
             return error;
@@ -594,13 +594,13 @@ namespace PELVIREX
         /// </summary>
         public Dictionary<string, string> GetAll()
         {
-            Dictionary<string, string> tmp = new Dictionary<string, string>();
+            Dictionary<string, string> sorted = new Dictionary<string, string>();
             var ord = from kvp in sentences orderby kvp.Key select kvp;
             foreach (KeyValuePair<string, string> item in ord)
             {
-                tmp.Add(item.Key, item.Value);
+                sorted.Add(item.Key, item.Value);
             }
-            return tmp;
+            return sorted;
         }
 
         /// <summary>

@@ -182,9 +182,9 @@ namespace PELVIREX{
 			drops.Clear();
 		}
 		string GetTimeFromFloat(float timer) {
-			int i = (int)timer / 60;
-			int j = (int)timer % 60;
-			return i.ToString("00") + ":" + j.ToString("00");
+			int minutes = (int)timer / 60;
+			int seconds = (int)timer % 60;
+			return minutes.ToString("00") + ":" + seconds.ToString("00");
 		}
 
 		public void EndGame(bool result) {
@@ -211,10 +211,10 @@ namespace PELVIREX{
 		}
 		void ResumeBonuses(){
 			StopCoroutine("ClearBonuses");
-			float f = cutLogs[0].time;
+			float lastCutTime = cutLogs[0].time;
 			int i = -1;
 			foreach(CutLog g in cutLogs){
-				if((f - g.time) < bonusDelay){ i++; }
+				if((lastCutTime - g.time) < bonusDelay){ i++; }
 			}
 			if(i > 0){
 				GenerateBonus(cutLogs[0].position, i+1);
