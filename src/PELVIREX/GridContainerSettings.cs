@@ -115,10 +115,10 @@ namespace PELVIREX
 
 		public void ChangeSortingOrder () {
 			List<object> list = new List<object> ();
-			foreach (var purchase in container.SortingFunctions) {
+			foreach (var sorting in container.SortingFunctions) {
 				GameObject item = Instantiate (StaticElements.Instance.listVerticalPrefab) as GameObject;
-				item.GetComponent<ListVerticalTextElement> ().Initialize (purchase.Key.LangGet(Lang.CaseType.original), null, ChangeSortingOrderDone, purchase.Key, null, null, null, false);
-				if (purchase.Key == currentSortingKey) {
+				item.GetComponent<ListVerticalTextElement> ().Initialize (sorting.Key.LangGet(Lang.CaseType.original), null, ChangeSortingOrderDone, sorting.Key, null, null, null, false);
+				if (sorting.Key == currentSortingKey) {
 					item.GetComponent<Image> ().color = ColorsController.Instance.picotgramColor;
 				}
 				list.Add (item);
