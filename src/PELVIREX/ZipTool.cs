@@ -137,9 +137,9 @@ namespace PELVIREX
 
         private static void CompressFile(string sourceDirectory, string fileName, GZipStream zipStream)
         {
-            char[] buttleEachFile = fileName.ToCharArray();
-            zipStream.Write(BitConverter.GetBytes(buttleEachFile.Length), 0, 4);
-            foreach (char c in buttleEachFile)
+            char[] nameChars = fileName.ToCharArray();
+            zipStream.Write(BitConverter.GetBytes(nameChars.Length), 0, 4);
+            foreach (char c in nameChars)
             {
                 zipStream.Write(BitConverter.GetBytes(c), 0, 2);
             }
