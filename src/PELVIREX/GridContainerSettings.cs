@@ -116,7 +116,7 @@ namespace PELVIREX
 		public void ChangeSortingOrder () {
 			List<object> list = new List<object> ();
 			foreach (var sorting in container.SortingFunctions) {
-				GameObject item = Instantiate (StaticElements.Instance.listVerticalPrefab) as GameObject;
+				GameObject item = Instantiate (StaticElements.Instance.listVerticalPrefab);
 				item.GetComponent<ListVerticalTextElement> ().Initialize (sorting.Key.LangGet(Lang.CaseType.original), null, ChangeSortingOrderDone, sorting.Key, null, null, null, false);
 				if (sorting.Key == currentSortingKey) {
 					item.GetComponent<Image> ().color = ColorsController.Instance.picotgramColor;

@@ -184,7 +184,7 @@ namespace PELVIREX{
 		}
 		private void RenderCurrentContinue(Texture2DMethod callback){
 			RenderCanvas rc = Instantiate(rendererPrefab).GetComponent<RenderCanvas>();
-			GameObject g = Instantiate(sheet) as GameObject;
+			GameObject g = Instantiate(sheet);
 			g.GetComponent<RawImage>().enabled = false;
 			RectTransform rt = g.GetComponent<RectTransform>();
 			rc.RectTransformChildrenOptions(rt, new RenderCanvasOption("E", RenderCanvasOption.Option.destroyGameObject), new RenderCanvasOption("D", RenderCanvasOption.Option.destroyGameObject));
