@@ -539,29 +539,29 @@ namespace PELVIREX
 
         private int FindPageWithElement(int ID)
         {
-            int num = 0;
+            int elementNumber = 0;
 
             for (int i = 0; i < initList.Count; i++)
             {
-                if (((IInitData)initList[i]).GetID() == ID) { num = i + 1; break; }
+                if (((IInitData)initList[i]).GetID() == ID) { elementNumber = i + 1; break; }
             }
             float fPerPage = perPage - (backBtnAsElement.activeSelf ? 1 : 0);
-            return Mathf.CeilToInt(num / fPerPage);
+            return Mathf.CeilToInt(elementNumber / fPerPage);
         }
 
         private float FindPartWithElement(int ID)
         {
-            int num = 0;
+            int elementNumber = 0;
 
             for (int i = 0; i < initList.Count; i++)
             {
-                if (((IInitData)initList[i]).GetID() == ID) { num = i + 1; break; }
+                if (((IInitData)initList[i]).GetID() == ID) { elementNumber = i + 1; break; }
             }
             float axisLength = horizontal ? rows : cols;
 
             float lastLine = Mathf.Ceil(initList.Count / axisLength) - 1;
             if (lastLine <= 0) return 0;
-            return (Mathf.Ceil(num / axisLength) - 1) / lastLine;
+            return (Mathf.Ceil(elementNumber / axisLength) - 1) / lastLine;
         }
 
         public void SetBackwards(List<BackParams> backwards)
@@ -893,13 +893,13 @@ namespace PELVIREX
         }
         private int GetLength(float n)
         {
-            int cp = 0;
+            int digits = 0;
             while (n >= 1)
             {
                 n /= 10;
-                cp++;
+                digits++;
             }
-            return cp;
+            return digits;
         }
         public int GetCurrentID()
         {
@@ -1247,14 +1247,14 @@ namespace PELVIREX
                     if (list[i] != null)
                     {
                         IGridElement iGridElement = list[i].GetComponent<IGridElement>();
-                        int someID = iGridElement.GetID();
-                        int channelInd = container.initList.FindIndex(x => ((IInitData)x).GetID() == someID);
-                        int sl = (initListID - channelInd) + i;
-                        if (sl < 0 || sl >= list.Count)
+                        int elementID = iGridElement.GetID();
+                        int initIndex = container.initList.FindIndex(x => ((IInitData)x).GetID() == elementID);
+                        int listIndex = (initListID - initIndex) + i;
+                        if (listIndex < 0 || listIndex >= list.Count)
                         {
                             break;
                         }
-                        return sl;
+                        return listIndex;
                     }
                 }
                 return -1;

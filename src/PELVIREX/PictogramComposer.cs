@@ -51,14 +51,14 @@ namespace PELVIREX{
 						ImageLayer iL = layers[j];
 						layers[j-1] = iL;
 						layers[j] = giL;
-						int id = giL.transform.GetSiblingIndex();
-						int id2 = iL.transform.GetSiblingIndex();
-						giL.transform.SetSiblingIndex(id2);
-						iL.transform.SetSiblingIndex(id);
-						id = giL.listElement.transform.GetSiblingIndex();
-						id2 = iL.listElement.transform.GetSiblingIndex();
-						giL.listElement.transform.SetSiblingIndex(id2);
-						iL.listElement.transform.SetSiblingIndex(id);
+						int belowIndex = giL.transform.GetSiblingIndex();
+						int ownIndex = iL.transform.GetSiblingIndex();
+						giL.transform.SetSiblingIndex(ownIndex);
+						iL.transform.SetSiblingIndex(belowIndex);
+						belowIndex = giL.listElement.transform.GetSiblingIndex();
+						ownIndex = iL.listElement.transform.GetSiblingIndex();
+						giL.listElement.transform.SetSiblingIndex(ownIndex);
+						iL.listElement.transform.SetSiblingIndex(belowIndex);
 						return;
 					}else{ break; }
 				}
@@ -73,14 +73,14 @@ namespace PELVIREX{
 						ImageLayer giL = layers[j+1];
 						layers[j] = giL;
 						layers[j+1] = iL;
-						int id = iL.transform.GetSiblingIndex();
-						int id2 = giL.transform.GetSiblingIndex();
-						iL.transform.SetSiblingIndex(id2);
-						giL.transform.SetSiblingIndex(id);
-						id = iL.listElement.transform.GetSiblingIndex();
-						id2 = giL.listElement.transform.GetSiblingIndex();
-						iL.listElement.transform.SetSiblingIndex(id2);
-						giL.listElement.transform.SetSiblingIndex(id);
+						int ownIndex = iL.transform.GetSiblingIndex();
+						int aboveIndex = giL.transform.GetSiblingIndex();
+						iL.transform.SetSiblingIndex(aboveIndex);
+						giL.transform.SetSiblingIndex(ownIndex);
+						ownIndex = iL.listElement.transform.GetSiblingIndex();
+						aboveIndex = giL.listElement.transform.GetSiblingIndex();
+						iL.listElement.transform.SetSiblingIndex(aboveIndex);
+						giL.listElement.transform.SetSiblingIndex(ownIndex);
 						return;
 					}else{ break; }
 				}
@@ -118,10 +118,10 @@ namespace PELVIREX{
 			Destroy(texture);
 			ClearLayers();
 			SetMerged(true);
-			Color32[] co = tex.GetPixels32();
-			Texture2D t = new Texture2D(tex.width, tex.height);
-			t.SetPixels32(co);
-			Callback(t, nameField.text);
+			Color32[] pixels = tex.GetPixels32();
+			Texture2D copy = new Texture2D(tex.width, tex.height);
+			copy.SetPixels32(pixels);
+			Callback(copy, nameField.text);
 			Close();
 		}
 		public void Cancel() {
@@ -156,10 +156,10 @@ namespace PELVIREX{
 		}
 		public void RenderCurrent(Texture2DMethod callback) {
 			int maxSize = Mathf.Max(tex.width, tex.height);
-			int maxSize2 = maxSize;
+			int texMaxSize = maxSize;
 			for(int i = 0; i < layers.Count; i++) {
-				ImageLayer a = layers[i];
-				Image img = a.GetComponent<Image>();
+				ImageLayer layer = layers[i];
+				Image img = layer.GetComponent<Image>();
 				if(img != null) {
 					if(img.sprite != null) {
 						if(img.sprite.texture != null) {
@@ -169,7 +169,7 @@ namespace PELVIREX{
 				}
 			}
 			maxSize = Mathf.Min(maxSize, int.Parse(ImageUtility.ImageSizesPaths[ImageUtility.ImageSizesPaths.Length - 1]));
-			if(maxSize > maxSize2) {
+			if(maxSize > texMaxSize) {
 				Vector2 size = UICalc.MatchAspectUpTo(img.texture.width, img.texture.height, maxSize, maxSize);
 				LoadBar.Run(MyExtensions.LangGet("scaling", Lang.CaseType.original));
 				CommonManager.Coroutine(delegate () {
@@ -184,7 +184,7 @@ namespace PELVIREX{
 		}
 		private void RenderCurrentContinue(Texture2DMethod callback){
 			RenderCanvas rc = Instantiate(rendererPrefab).GetComponent<RenderCanvas>();
-			GameObject g = Instantiate(sheet) as GameObject;
+			GameObject g = Instantiate(sheet);
 			g.GetComponent<RawImage>().enabled = false;
 			RectTransform rt = g.GetComponent<RectTransform>();
 			rc.RectTransformChildrenOptions(rt, new RenderCanvasOption("E", RenderCanvasOption.Option.destroyGameObject), new RenderCanvasOption("D", RenderCanvasOption.Option.destroyGameObject));
@@ -274,21 +274,21 @@ namespace PELVIREX{
 			Color32[] targetColors = new Color32[colors.Length];
 			int w = tex.width;
 			int h = tex.height;
-			int x, y;
+			int targetIndex, sourceIndex;
 			if(clockwise) {
 				for(int i = 0; i < h; i++) {
 					for(int j = 0; j < w; j++) {
-						x = (j + 1) * h - i - 1;
-						y = (colors.Length-1) - (i * w + j);
-						targetColors[x] = colors[y];
+						targetIndex = (j + 1) * h - i - 1;
+						sourceIndex = (colors.Length-1) - (i * w + j);
+						targetColors[targetIndex] = colors[sourceIndex];
 					}
 				}
 			} else{
 				for(int i = 0; i < h; i++) {
 					for(int j = 0; j < w; j++) {
-						x = (j + 1) * h - i - 1;
-						y = i * w + j;
-						targetColors[x] = colors[y];
+						targetIndex = (j + 1) * h - i - 1;
+						sourceIndex = i * w + j;
+						targetColors[targetIndex] = colors[sourceIndex];
 					}
 				}
 			}
@@ -304,11 +304,11 @@ namespace PELVIREX{
 			int w = tex.width;
 			int h = tex.height;
 			if(horizontally) {
-				int t;
+				int rowStart;
 				for(int i = 0; i < h; i++) {
-					t = i * w;
+					rowStart = i * w;
 					for(int j = 0; j < w; j++) {
-						targetColors[(w-j-1) + t] = colors[j + t];
+						targetColors[(w-j-1) + rowStart] = colors[j + rowStart];
 					}
 				}
 			} else{
