@@ -27,7 +27,7 @@ public static partial class Scene
         Messenger();
     }
 
-    /// <summary>The managers every job needs, the main canvas and the event system.</summary>
+    /// <summary>The managers every screen needs, the main canvas and the event system.</summary>
     public static void Core(bool demo)
     {
         Dialogs();
