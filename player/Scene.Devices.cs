@@ -52,8 +52,8 @@ public static partial class Scene
             k.textfield = Ui.Text("Text", go.transform);
             k.textfield.raycastTarget = false;
             EventTrigger trigger = go.AddComponent<EventTrigger>();
-            trigger.triggers.Add(KeyTrigger(EventTriggerType.PointerDown, k.MouseDown));
-            trigger.triggers.Add(KeyTrigger(EventTriggerType.PointerUp, k.MouseUp));
+            trigger.triggers.Add(Trigger(EventTriggerType.PointerDown, k.MouseDown));
+            trigger.triggers.Add(Trigger(EventTriggerType.PointerUp, k.MouseUp));
             UnityEventTools.AddPersistentListener(k.clickEvent, k.Click);
         });
 
@@ -78,12 +78,5 @@ public static partial class Scene
             keyboard.additionalkeyboard = additional;
             my.keyboard = keyboard;
         });
-    }
-
-    static EventTrigger.Entry KeyTrigger(EventTriggerType type, UnityEngine.Events.UnityAction action)
-    {
-        EventTrigger.Entry entry = new EventTrigger.Entry() { eventID = type };
-        UnityEventTools.AddVoidPersistentListener(entry.callback, action);
-        return entry;
     }
 }
