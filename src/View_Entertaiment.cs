@@ -77,7 +77,7 @@ public class View_Entertaiment : View {
             }
         }
         playBtn.interactable = false;
-        TrunOffPositions();
+        TurnOffPositions();
     }
 
     void Awake()
@@ -127,7 +127,7 @@ public class View_Entertaiment : View {
         }
     }
 
-    void TrunOffPositions()
+    void TurnOffPositions()
     {
         for (int i = 0; i < positions.Count; i++)
         {
@@ -193,7 +193,7 @@ public class View_Entertaiment : View {
                   j.AddField("unit", unit);
                   if (save != null)
                   {
-                      bool flag = false;
+                      bool inserted = false;
                       if (asc)
                       {
                           for (int i = 0; i < json.list.Count; i++)
@@ -201,7 +201,7 @@ public class View_Entertaiment : View {
                               if(float.Parse(json.list[i]["points"].str) < value)
                               {
                                   json.list.Insert(i, j);
-                                  flag = true;
+                                  inserted = true;
                                   break;
                               }
                           }
@@ -213,12 +213,12 @@ public class View_Entertaiment : View {
                               if (float.Parse(json.list[i]["points"].str) > value)
                               {
                                   json.list.Insert(i, j);
-                                  flag = true;
+                                  inserted = true;
                                   break;
                               }
                           }
                       }
-                      if (!flag && json.list.Count < 10)
+                      if (!inserted && json.list.Count < 10)
                       {
                           json.Add(j);
                       }
