@@ -313,9 +313,9 @@ public class View_Menu : View
     /// Callback for an avatar download. On success it loads the file the same way LoadAvatar does,
     /// and only if no sprite is set yet.
     /// </summary>
-    void ul(bool b)
+    void AvatarDownloadCallback(bool success)
     {
-        if (b)
+        if (success)
         {
             Extensions.Log("AV:Downloaded successfully");
             
