@@ -25,29 +25,29 @@ public class View_Statistics : View
         
         string s = "<b>Używane piktogramy.</b> ";
 
-        List<int> s_to_remove = new List<int>();
-        foreach (var VARIABLE in UserConfig.statistics.Keys)
+        List<int> idsToRemove = new List<int>();
+        foreach (var pictogramID in UserConfig.statistics.Keys)
         {
-            if (!Data.pictograms.ContainsKey(VARIABLE))
+            if (!Data.pictograms.ContainsKey(pictogramID))
             {
-                s_to_remove.Add(VARIABLE);
+                idsToRemove.Add(pictogramID);
             }
         }
 
-        foreach (var VARIABLE in s_to_remove)
+        foreach (var pictogramID in idsToRemove)
         {
-            UserConfig.statistics.Remove(VARIABLE);
+            UserConfig.statistics.Remove(pictogramID);
         }
 
         UserConfig.SaveStatistics();
         
         s += "\n\n<b>Wybierane do układania wyrażeń:</b> ";
-        foreach (var VARIABLE in UserConfig.statistics.Keys)
+        foreach (var pictogramID in UserConfig.statistics.Keys)
         {
-            int a = UserConfig.statistics[VARIABLE].FindAll((obj) => obj.source == 1).Count;
-            if (a > 0 && Data.pictograms.ContainsKey(VARIABLE))
+            int count = UserConfig.statistics[pictogramID].FindAll((statistic) => statistic.source == 1).Count;
+            if (count > 0 && Data.pictograms.ContainsKey(pictogramID))
             {
-                s += "\n - " + Data.pictograms[VARIABLE].GetName() + " ("+a+" x razy), ";
+                s += "\n - " + Data.pictograms[pictogramID].GetName() + " ("+count+" x razy), ";
                 index++;
             }
         }
@@ -55,12 +55,12 @@ public class View_Statistics : View
         index = 0;
         
         s += "\n\n<b>Wybierane do tablic komunikacyjnych:</b> ";
-        foreach (var VARIABLE in UserConfig.statistics.Keys)
+        foreach (var pictogramID in UserConfig.statistics.Keys)
         {
-            int a = UserConfig.statistics[VARIABLE].FindAll((obj) => obj.source == 2).Count;
-            if (a > 0 && Data.pictograms.ContainsKey(VARIABLE))
+            int count = UserConfig.statistics[pictogramID].FindAll((statistic) => statistic.source == 2).Count;
+            if (count > 0 && Data.pictograms.ContainsKey(pictogramID))
             {
-                s += "\n - " + Data.pictograms[VARIABLE].GetName() + " ("+a+" x razy), ";
+                s += "\n - " + Data.pictograms[pictogramID].GetName() + " ("+count+" x razy), ";
                 index++;
             }
         }
@@ -68,12 +68,12 @@ public class View_Statistics : View
         index = 0;
         
         s += "\n\n<b>Wybierane do gier:</b> ";
-        foreach (var VARIABLE in UserConfig.statistics.Keys)
+        foreach (var pictogramID in UserConfig.statistics.Keys)
         {
-            int a = UserConfig.statistics[VARIABLE].FindAll((obj) => obj.source == 3).Count;
-            if (a > 0 && Data.pictograms.ContainsKey(VARIABLE))
+            int count = UserConfig.statistics[pictogramID].FindAll((statistic) => statistic.source == 3).Count;
+            if (count > 0 && Data.pictograms.ContainsKey(pictogramID))
             {
-                s += "\n - " + Data.pictograms[VARIABLE].GetName() + " ("+a+" x razy), ";
+                s += "\n - " + Data.pictograms[pictogramID].GetName() + " ("+count+" x razy), ";
                 index++;
             }
         }
