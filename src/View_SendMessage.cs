@@ -40,16 +40,16 @@ public class View_SendMessage : View
             "http://www.server.example/api/get?method=GetAllClients", false, GetClientsCallback);
     }
 
-    public void GetClientsCallback(bool b, object s1)
+    public void GetClientsCallback(bool success, object response)
     {
-        Extensions.Log(s1.ToString());
-        if (!b)
+        Extensions.Log(response.ToString());
+        if (!success)
         {
-            Information.Create("Błąd", s1.ToString());
+            Information.Create("Błąd", response.ToString());
             return;
         }
 
-        JSONObject j = new JSONObject(s1.ToString());
+        JSONObject j = new JSONObject(response.ToString());
         if (j["Code"].i != 100)
         {
             Information.Create("Błąd", j["Message"].str);
@@ -58,10 +58,10 @@ public class View_SendMessage : View
 
         List<object> buttons = new List<object>();
         
-        foreach (var VARIABLE in j.GetField("Data").list)
+        foreach (var client in j.GetField("Data").list)
         {
             var go = Instantiate(View_EditElement.Instance.listVerticalPrefab);
-            go.GetComponent<ListVerticalTextElement>().Initialize(VARIABLE.GetField("name").str, null, SendMessage, VARIABLE["id"].str);
+            go.GetComponent<ListVerticalTextElement>().Initialize(client.GetField("name").str, null, SendMessage, client["id"].str);
             buttons.Add(go);
         }
         
