@@ -60,9 +60,9 @@ public class View_TaskManager : View
 
     public void ChangeCategory(int containerID)
     {
-        foreach (var VARIABLE in categoriesButton)
+        foreach (var button in categoriesButton)
         {
-            VARIABLE.image.color = ColorsController.Instance.unselectedButton;
+            button.image.color = ColorsController.Instance.unselectedButton;
         }
         categoriesButton[containerID].image.color = ColorsController.Instance.selectedButton;
 
@@ -94,9 +94,9 @@ public class View_TaskManager : View
             JSONObject jsonObject = new JSONObject(json);
             if (jsonObject.list != null)
             {
-                foreach (var VARIABLE in jsonObject.list)
+                foreach (var templateJson in jsonObject.list)
                 {
-                    var t = new Task(VARIABLE);
+                    var t = new Task(templateJson);
                         templates.Add(t);
                 }
             }
@@ -108,20 +108,20 @@ public class View_TaskManager : View
             JSONObject jsonObject = new JSONObject(json);
             if (jsonObject.list != null)
             {
-                foreach (var VARIABLE in jsonObject.list)
+                foreach (var taskJson in jsonObject.list)
                 {
-                    var t = new Task(VARIABLE);
+                    var t = new Task(taskJson);
                     tasks.Add(t);
                 }
             }
         }
 
-        foreach (var VARIABLE in templates)
+        foreach (var template in templates)
         {
-            if (VARIABLE.currentDay != (DateTime.Today - DateTime.MinValue).Days)
+            if (template.currentDay != (DateTime.Today - DateTime.MinValue).Days)
             {
-                VARIABLE.currentDay = (DateTime.Today - DateTime.MinValue).Days;
-                VARIABLE.ResetTask();
+                template.currentDay = (DateTime.Today - DateTime.MinValue).Days;
+                template.ResetTask();
             }
         }
         
@@ -131,18 +131,18 @@ public class View_TaskManager : View
     public void SaveToFile(bool first = false)
     {
         JSONObject jsonObject = new JSONObject();
-        foreach (var VARIABLE in templates)
+        foreach (var template in templates)
         {
-            jsonObject.Add(VARIABLE.GetJson());
+            jsonObject.Add(template.GetJson());
         }
         PELVIREX.IO.SaveToFile(Application.persistentDataPath + templatesPath, jsonObject.ToString());
         
-        JSONObject jsonObject2 = new JSONObject();
-        foreach (var VARIABLE2 in tasks)
+        JSONObject tasksJson = new JSONObject();
+        foreach (var task in tasks)
         {
-            jsonObject2.Add(VARIABLE2.GetJson());
+            tasksJson.Add(task.GetJson());
         }
-        PELVIREX.IO.SaveToFile(Application.persistentDataPath + tasksPath, jsonObject2.ToString());
+        PELVIREX.IO.SaveToFile(Application.persistentDataPath + tasksPath, tasksJson.ToString());
 
         if(!first)
             Config_CYRORIX.MarkChanges();
@@ -190,12 +190,12 @@ public class Task
             registerID = (int)jo.GetField("registerID").f;
         if (jo.GetField("pictograms").list != null)
         {
-            foreach (var VARIABLE in jo.GetField("pictograms").list)
+            foreach (var pictogramJson in jo.GetField("pictograms").list)
             {
-                if (Data.pictograms.ContainsKey((int) VARIABLE.GetField("pictogram").f))
+                if (Data.pictograms.ContainsKey((int) pictogramJson.GetField("pictogram").f))
                 {
-                    pictograms.Add(new TaskPictogram(Data.pictograms[(int) VARIABLE.GetField("pictogram").f],
-                        VARIABLE.GetField("isDone").b));
+                    pictograms.Add(new TaskPictogram(Data.pictograms[(int) pictogramJson.GetField("pictogram").f],
+                        pictogramJson.GetField("isDone").b));
                 }
                 else
                 {
@@ -223,13 +223,13 @@ public class Task
         jsonObject.AddField("currentDay", currentDay);
         jsonObject.AddField("registerID", registerID);
         JSONObject pictograms = new JSONObject();
-        foreach (var VARIABLE in this.pictograms)
+        foreach (var taskPictogram in this.pictograms)
         {
-            if (Data.pictograms.ContainsKey(VARIABLE.pictogram.GetPictogramID()))
+            if (Data.pictograms.ContainsKey(taskPictogram.pictogram.GetPictogramID()))
             {
                 JSONObject j = new JSONObject();
-                j.AddField("isDone", VARIABLE.isDone);
-                j.AddField("pictogram", VARIABLE.pictogram.GetPictogramID());
+                j.AddField("isDone", taskPictogram.isDone);
+                j.AddField("pictogram", taskPictogram.pictogram.GetPictogramID());
                 pictograms.Add(j);
             }
         }
@@ -258,9 +258,9 @@ public class Task
 
     public bool IsDone()
     {
-        foreach (var VARIABLE in pictograms)
+        foreach (var taskPictogram in pictograms)
         {
-            if (!VARIABLE.isDone)
+            if (!taskPictogram.isDone)
             {
                 return false;
             }
@@ -271,17 +271,17 @@ public class Task
     public void ResetTask()
     {
         registerID = -1;
-        foreach (var VARIABLE in pictograms)
+        foreach (var taskPictogram in pictograms)
         {
-            VARIABLE.isDone = false;
+            taskPictogram.isDone = false;
         }
     }
 
     public bool IsScheduled()
     {
-        foreach (var VARIABLE in days)
+        foreach (var day in days)
         {
-            if (VARIABLE) return true;
+            if (day) return true;
         }
 
         return false;
@@ -307,13 +307,13 @@ public class Task
             {
                 if (shortNames)
                 {
-                    string text2 = TextTranslationModule.GetWord(longDays[i]);
+                    string dayName = TextTranslationModule.GetWord(longDays[i]);
                     int j = 3;
-                    if (j > text2.Length - 1)
+                    if (j > dayName.Length - 1)
                     {
-                        j = text2.Length - 1;
+                        j = dayName.Length - 1;
                     }
-                    text = text + text2.Substring(0, j) + ". | ";
+                    text = text + dayName.Substring(0, j) + ". | ";
                 }
                 else
                 {
