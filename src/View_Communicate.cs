@@ -314,17 +314,17 @@ public class View_Communicate : ViewContainer
 
 	public void OnCheckmarkClick(GridElement ce)
 	{
-		CommandPictogram pp = (CommandPictogram)ce.myObject;
+		CommandPictogram commandPictogram = (CommandPictogram)ce.myObject;
 		if (inEditMode)
 		{
-			if (selected.Contains(pp))
+			if (selected.Contains(commandPictogram))
 			{
 				ce.UnMark();
-				selected.Remove(pp);
+				selected.Remove(commandPictogram);
 			}
 			else
 			{
-				selected.Add(pp);
+				selected.Add(commandPictogram);
 				ce.Mark();
 			}
 			ActualizeEditMenuObjects();
@@ -333,10 +333,10 @@ public class View_Communicate : ViewContainer
 	private void OnElementClick(object o)
 	{
 		GridElement ge = o as GridElement;
-		CommandPictogram ss = (CommandPictogram)ge.myObject;
+		CommandPictogram commandPictogram = (CommandPictogram)ge.myObject;
 		ge.PulseAnimation();
-		UserConfig.AddStatistic(ss.GetPictogramID(), 2);
-		ReadElement(ss);
+		UserConfig.AddStatistic(commandPictogram.GetPictogramID(), 2);
+		ReadElement(commandPictogram);
 	}
 	#endregion
 
@@ -492,10 +492,10 @@ public class View_Communicate : ViewContainer
 	{
 		foreach (CommandPictogram cp in GetCurrentView().commands)
 		{
-			int ii = GetCurrentView().commands.IndexOf(cp);
-			if (container.Elements.Count > ii)
+			int index = GetCurrentView().commands.IndexOf(cp);
+			if (container.Elements.Count > index)
 			{
-				container.Elements[ii].GetComponent<PCommand>().PulseAnimation();
+				container.Elements[index].GetComponent<PCommand>().PulseAnimation();
 			}
 			SpeakerController.Read(cp.command, true);
 			while (SpeakerController.IsReading())
@@ -548,13 +548,13 @@ public class View_Communicate : ViewContainer
 		foreach (CommandView cv in views)
 		{
 			GameObject go = Instantiate(View_EditElement.Instance.listVerticalPrefab);
-			ObjectMethod m = delegate (object o)
+			ObjectMethod moveUp = delegate (object o)
 			{
 				ListVerticalTextElement il = (o as ListVerticalTextElement);
-				int ii = (int)il.data;
-				if (ii > 0)
+				int index = (int)il.data;
+				if (index > 0)
 				{
-					views.Replace(views[ii], views[ii - 1]);
+					views.Replace(views[index], views[index - 1]);
 					UserConfig.SaveCommunicationTables(views);
 					ShowView(currentView);
 				}
@@ -563,15 +563,15 @@ public class View_Communicate : ViewContainer
 			};
 			if (views.IndexOf(cv) == 0)
 			{
-				m = null;
+				moveUp = null;
 			}
-			ObjectMethod m1 = delegate (object o)
+			ObjectMethod moveDown = delegate (object o)
 			{
 				ListVerticalTextElement il = (o as ListVerticalTextElement);
-				int ii = (int)il.data;
-				if (ii < views.Count - 1)
+				int index = (int)il.data;
+				if (index < views.Count - 1)
 				{
-					views.Replace(views[ii], views[ii + 1]);
+					views.Replace(views[index], views[index + 1]);
 					UserConfig.SaveCommunicationTables(views);
 					ShowView(currentView);
 				}
@@ -580,9 +580,9 @@ public class View_Communicate : ViewContainer
 			};
 			if (views.IndexOf(cv) == views.Count - 1)
 			{
-				m1 = null;
+				moveDown = null;
 			}
-			go.GetComponent<ListVerticalTextElement>().Initialize(cv.name, new ObjectMethod(DeleteCallback), new ObjectMethod(ClickCattegoryCallback), views.IndexOf(cv), m, m1,
+			go.GetComponent<ListVerticalTextElement>().Initialize(cv.name, new ObjectMethod(DeleteCallback), new ObjectMethod(ClickCattegoryCallback), views.IndexOf(cv), moveUp, moveDown,
 			new ObjectMethod(delegate (object o)
 			{
 				ListVerticalTextElement il = o as ListVerticalTextElement;
@@ -798,25 +798,25 @@ public class View_Communicate : ViewContainer
 		}
 		else
 		{
-			List<object> cpss = new List<object>();
+			List<object> commands = new List<object>();
 			foreach (CommandPictogram cp in views[currentView].commands)
 			{
 				if (Data.pictograms.ContainsKey(cp.pictogramID))
 				{
-					cpss.Add(cp);
+					commands.Add(cp);
 				}
 			}
 			GameObject go = Instantiate(container.elementPrefab);
 			go.GetComponent<PCommand>().respectEditMode = false;
-			View_PlacePicker.Instance.EnableWithCustom(cpss, go, "Wstaw element przed: (wybierz element)", delegate (object o)
+			View_PlacePicker.Instance.EnableWithCustom(commands, go, "Wstaw element przed: (wybierz element)", delegate (object o)
 			{
 				if (o != null)
 				{
 					GridElement cGe = o as GridElement;
 					CommandPictogram cp = (CommandPictogram)cGe.myObject;
-					foreach (CommandPictogram cp2 in selected)
+					foreach (CommandPictogram selectedCommand in selected)
 					{
-						views[currentView].commands.InsertOnPlace(cp2, views[currentView].commands.IndexOf(cp));
+						views[currentView].commands.InsertOnPlace(selectedCommand, views[currentView].commands.IndexOf(cp));
 					}
 					selected.Clear();
 					ShowView(currentView);
