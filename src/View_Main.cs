@@ -69,11 +69,11 @@ public class View_Main : ViewContainer
 
             if (o != null)
             {
-                List<int> o1 = o as List<int>;
+                List<int> chosen = o as List<int>;
 
-                if (o1.Count > 0)
+                if (chosen.Count > 0)
                 {
-                    sentenceBar.AddToBar(Data.pictograms[o1[0]]);
+                    sentenceBar.AddToBar(Data.pictograms[chosen[0]]);
                 }
             }
         }),false,false,false,"Wybierz piktogram",false,true,true,-1);
@@ -624,7 +624,7 @@ public class View_Main : ViewContainer
         viewTitleTextSpecial.text = Data.GetCurrentView().Name;
         viewImageSpecial.enabled = true;
 
-        bool checker = false;
+        bool hasImage = false;
         if (Data.GetCurrentView().references.Count > 0)
         {
             foreach (var item in Data.GetCurrentView().references.Values)
@@ -633,7 +633,7 @@ public class View_Main : ViewContainer
                 {
                     if (Data.pictograms[item.pictogramID].GetImage() != null)
                     {
-                        checker = true;
+                        hasImage = true;
                         RemoveImageFromUlong(ref centerImage);
 
                         if (viewImageSpecial.gameObject.activeInHierarchy)
@@ -652,7 +652,7 @@ public class View_Main : ViewContainer
             }
         }
 
-        if (!checker)
+        if (!hasImage)
         {
             RemoveImageFromUlong(ref centerImage);
 
@@ -681,7 +681,7 @@ public class View_Main : ViewContainer
 
         viewTitleSpecial_left.text = Data.GetView(Data.GetViewsIDs()[prevBook]).Name;
 
-        checker = false;
+        hasImage = false;
 
         if (Data.GetView(Data.GetViewsIDs()[prevBook]).references.Count > 0)
         {
@@ -693,7 +693,7 @@ public class View_Main : ViewContainer
                     {
                         if (Data.pictograms[item.pictogramID].GetImage() != null)
                         {
-                            checker = true;
+                            hasImage = true;
                             RemoveImageFromUlong(ref leftImage);
 
                             if (viewImageSpecial_left.gameObject.activeInHierarchy)
@@ -709,7 +709,7 @@ public class View_Main : ViewContainer
             }
         }
 
-        if (!checker)
+        if (!hasImage)
         {
             RemoveImageFromUlong(ref leftImage);
 
@@ -724,7 +724,7 @@ public class View_Main : ViewContainer
 
         viewTitleSpecial_right.text = Data.GetView(Data.GetViewsIDs()[nextBook]).Name;
 
-        checker = false;
+        hasImage = false;
 
         if (Data.GetView(Data.GetViewsIDs()[nextBook]).references.Count > 0)
         {
@@ -736,7 +736,7 @@ public class View_Main : ViewContainer
                     {
                         if (Data.pictograms[item.pictogramID].GetImage() != null)
                         {
-                            checker = true;
+                            hasImage = true;
                             RemoveImageFromUlong(ref rightImage);
 
                             if (viewImageSpecial_right.gameObject.activeInHierarchy)
@@ -750,7 +750,7 @@ public class View_Main : ViewContainer
             }
         }
 
-        if (!checker)
+        if (!hasImage)
         {
             RemoveImageFromUlong(ref rightImage);
 
@@ -993,10 +993,10 @@ public class View_Main : ViewContainer
         UI.Dialogs.PopUpText.Create("Podaj treść...", "Podaj treść...", null, (s) => {
             if (!string.IsNullOrEmpty(s))
             {
-                PictogramReference t = new PictogramReference(0, 0, null);
-                t.Rename(s);
+                PictogramReference reference = new PictogramReference(0, 0, null);
+                reference.Rename(s);
 
-                sentenceBar.AddToBar(t, true);
+                sentenceBar.AddToBar(reference, true);
             }
         }, "", 0, 200);
     }
@@ -1094,9 +1094,9 @@ public class View_Main : ViewContainer
         UI.Dialogs.PopUpText.Create("Przekształć tekst na piktogramy", "Wyrażenie...", null,(text) => {
 
 
-            string[] the = text.Split(' ');
+            string[] words = text.Split(' ');
 
-            var result = SentenceMakerModuleInitialize(the);
+            var result = SentenceMakerModuleInitialize(words);
 
             if(result.All(r => r.Count == 0))
             {
@@ -1111,17 +1111,17 @@ public class View_Main : ViewContainer
         }, "", 0, 100);
     }
 
-    public List<List<PictogramCompareResult>> SentenceMakerModuleInitialize(string[] array)
+    public List<List<PictogramCompareResult>> SentenceMakerModuleInitialize(string[] words)
     {
           List<List<PictogramCompareResult>> result = new List<List<PictogramCompareResult>>();
 
         Extensions.SetCellSize(container.content.GetComponent<UnityEngine.UI.GridLayoutGroup>(), 5, 1);
 
-        foreach (var item in array)
+        foreach (var word in words)
         {
             List<PictogramCompareResult> results = new List<PictogramCompareResult>();
 
-            if(item.Length <= ignoreWordsShorterThan)
+            if(word.Length <= ignoreWordsShorterThan)
             {
                 continue;
             }
@@ -1135,9 +1135,9 @@ public class View_Main : ViewContainer
 
                 if(compareWithSynonims)
                 {
-                    foreach (var iitem in pictogram.GetSynonyms())
+                    foreach (var synonym in pictogram.GetSynonyms())
                     {
-                        float result_level = StringCompare(item.ToLower(), iitem.ToLower());
+                        float result_level = StringCompare(word.ToLower(), synonym.ToLower());
 
                         if (result_level >= compareBorder)
                         {
@@ -1155,9 +1155,9 @@ public class View_Main : ViewContainer
 
                 if(compareWithConjugations)
                 {
-                    foreach (var iitem in pictogram.GetConjugations().Values)
+                    foreach (var conjugation in pictogram.GetConjugations().Values)
                     {
-                        float result_level = StringCompare(item.ToLower(), iitem.ToLower());
+                        float result_level = StringCompare(word.ToLower(), conjugation.ToLower());
 
                         if (result_level >= compareBorder)
                         {
@@ -1174,7 +1174,7 @@ public class View_Main : ViewContainer
                 }
 
 
-                float name_level = StringCompare(item.ToLower(), pictogram.GetName().ToLower());
+                float name_level = StringCompare(word.ToLower(), pictogram.GetName().ToLower());
 
                 if (name_level >= compareBorder || conj || synonims)
                 {
