@@ -286,11 +286,11 @@ public class View_Backups : MonoBehaviourPELVIREX
                 Archivizer.UnpackArchive(filePath, Application.persistentDataPath, LoadProgress, Loaded,
                     delegate (Dictionary<string, object> parameters)
                     {
-                        bool amIthisPackageOwner = parameters.ContainsKey("USER_ID") && 
+                        bool fromAnotherUser = parameters.ContainsKey("USER_ID") && 
                             parameters["USER_ID"].ToString() != userID;
-                        Debug.Log("Am I this package owner? : " + amIthisPackageOwner);
+                        Debug.Log("Am I this package owner? : " + fromAnotherUser);
                         
-                        return amIthisPackageOwner;
+                        return fromAnotherUser;
                     });
         }
     }
