@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 public class View_PickElements : ViewContainer {
    
-    private List<GameObject> trash = new List<GameObject>();
+    private List<GameObject> switchButtons = new List<GameObject>();
     public GameObject switchButtonsContainer;
     public GameObject switchButtonPrefab;
 
@@ -83,9 +83,9 @@ public class View_PickElements : ViewContainer {
             g.SetActive(true);
             g.GetComponent<Button>().onClick.AddListener(() => SwitchCategory(categories.IndexOf(p)));
             g.transform.SetParent(switchButtonsContainer.transform, false);
-            trash.Add(g);
+            switchButtons.Add(g);
         }
-        trash[0].GetComponent<Button>().image.color = categories[0].activeColor;
+        switchButtons[0].GetComponent<Button>().image.color = categories[0].activeColor;
         currentCategory = 0;
 
         searchInput.text = string.Empty;
@@ -134,8 +134,8 @@ public class View_PickElements : ViewContainer {
             PELVIREX.UI.Dialogs.PopUpText.Create("Dodaj nowy piktogram", "Podaj nazwę...", null, text => {
                 lastInsertedID = Data.AddPictogram(container.GetCurrentID());
                 Data.pictograms[lastInsertedID].name = text;
-                ImageEditor.SetImageFromGallery(Data.pictograms[lastInsertedID], b => {
-                    if (!b) {
+                ImageEditor.SetImageFromGallery(Data.pictograms[lastInsertedID], success => {
+                    if (!success) {
                         if (Data.pictograms.ContainsKey(lastInsertedID)) {
                             Data.RemovePictogram(lastInsertedID);
                         }
@@ -158,8 +158,8 @@ public class View_PickElements : ViewContainer {
                 lastInsertedID = Data.AddPictogram(container.GetCurrentID());
                 Data.pictograms[lastInsertedID].name = text;
 
-                ImageEditor.SetImageFromCamera(Data.pictograms[lastInsertedID], b => {
-                    if (!b) {
+                ImageEditor.SetImageFromCamera(Data.pictograms[lastInsertedID], success => {
+                    if (!success) {
                         if (Data.pictograms.ContainsKey(lastInsertedID)) {
                             Data.RemovePictogram(lastInsertedID);
                         }
@@ -273,8 +273,8 @@ public class View_PickElements : ViewContainer {
 
     public void SwitchCategory(int i) {
         if (currentCategory != i) {
-            trash.ForEach(ChangeButtonColor);
-            trash[i].GetComponent<Button>().image.color = categories[i].activeColor;
+            switchButtons.ForEach(ChangeButtonColor);
+            switchButtons[i].GetComponent<Button>().image.color = categories[i].activeColor;
             currentCategory = i;
             container.Clear();
             Initialize(categories[i].myGroup);
@@ -327,7 +327,7 @@ public class View_PickElements : ViewContainer {
     public override void Disable() {
         switchButtonPrefab.GetComponent<Button>().image.color = Color.white;
         switchButtonPrefab.SetActive(false);
-        trash.CompleteClear(false);
+        switchButtons.CompleteClear(false);
         ClearGOs();
         base.Disable();
     }
