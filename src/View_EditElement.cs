@@ -50,9 +50,9 @@ public class View_EditElement : View
         ImageEditor.SetImageFromGallery(currentPictogram, GetCallback, false);
     }
 
-    void GetCallback(bool b)
+    void GetCallback(bool success)
     {
-        if (b)
+        if (success)
         {
             Disable();
             Enable(currentPictogram);
@@ -154,7 +154,7 @@ public class View_EditElement : View
 
     public void EditDuplicate()
     {
-        int newPictogramInt;
+        int newPictogramID;
 
         if (CyrorixDemo.IsDemo() && CyrorixDemo.Instance.customPictogramsLimit <= Data.customData.customPictograms.Count)
         {
@@ -162,50 +162,50 @@ public class View_EditElement : View
             return;
         }
 
-        int cID = 0;
+        int containerID = 0;
         if (parentContainer != null)
         {
-            cID = parentContainer.GetCurrentID();
+            containerID = parentContainer.GetCurrentID();
         }
         if (currentPictogram.Children.Count > 0)
         {
             PELVIREX.UI.Dialogs.PopUpYesNo.Create("Skopiować z zawartością?", () =>
             {
-                newPictogramInt = currentPictogram.DuplicatePictogram(cID, false, true);
+                newPictogramID = currentPictogram.DuplicatePictogram(containerID, false, true);
                 CommonManager.Coroutine(() =>
                 {
                     if (LoadBar.IsActive())
                         return true;
-                    Data.pictograms[newPictogramInt].name = TextTranslationModule.GetWord("Nowy") + " " + Data.pictograms[newPictogramInt].GetName();
+                    Data.pictograms[newPictogramID].name = TextTranslationModule.GetWord("Nowy") + " " + Data.pictograms[newPictogramID].GetName();
                     Data.Save();
-                    Enable(Data.pictograms[newPictogramInt]);
+                    Enable(Data.pictograms[newPictogramID]);
                     return false;
                 });
             },
 () =>
 {
-    newPictogramInt = currentPictogram.DuplicatePictogram(cID, true, true);
+    newPictogramID = currentPictogram.DuplicatePictogram(containerID, true, true);
     CommonManager.Coroutine(() =>
     {
         if (LoadBar.IsActive())
             return true;
-        Data.pictograms[newPictogramInt].name = TextTranslationModule.GetWord("Nowy") + " " + Data.pictograms[newPictogramInt].GetName();
+        Data.pictograms[newPictogramID].name = TextTranslationModule.GetWord("Nowy") + " " + Data.pictograms[newPictogramID].GetName();
         Data.Save();
-        Enable(Data.pictograms[newPictogramInt]);
+        Enable(Data.pictograms[newPictogramID]);
         return false;
     });
 }, 0);
         }
         else
         {
-            newPictogramInt = currentPictogram.DuplicatePictogram(cID, true, true);
+            newPictogramID = currentPictogram.DuplicatePictogram(containerID, true, true);
             CommonManager.Coroutine(() =>
             {
                 if (LoadBar.IsActive())
                     return true;
-                Data.pictograms[newPictogramInt].name = "Nowy " + Data.pictograms[newPictogramInt].GetName();
+                Data.pictograms[newPictogramID].name = "Nowy " + Data.pictograms[newPictogramID].GetName();
                 Data.Save();
-                Enable(Data.pictograms[newPictogramInt]);
+                Enable(Data.pictograms[newPictogramID]);
                 return false;
             });
         }
