@@ -263,8 +263,8 @@ public class View_Passport : View
         go.GetComponent<ContainerElement>().textIsHidden = true;
         go.GetComponent<ContainerElement>().respectHierarchy = false;
         go.GetComponent<ContainerElement>().Init(su, null, OnClickLikeMethod);
-        var lVG = go.AddComponent<LayoutElement>();
-        lVG.preferredWidth = containerLike.GetComponent<RectTransform>().rect.height;
+        var layoutElement = go.AddComponent<LayoutElement>();
+        layoutElement.preferredWidth = containerLike.GetComponent<RectTransform>().rect.height;
         contentLike.Add(go);
     }
 
@@ -276,8 +276,8 @@ public class View_Passport : View
         go.GetComponent<ContainerElement>().textIsHidden = true;
         go.GetComponent<ContainerElement>().respectHierarchy = false;
         go.GetComponent<ContainerElement>().Init(su, null, OnClickNotLikeMethod);
-        var lVG = go.AddComponent<LayoutElement>();
-        lVG.preferredWidth = containerNotLike.GetComponent<RectTransform>().rect.height;
+        var layoutElement = go.AddComponent<LayoutElement>();
+        layoutElement.preferredWidth = containerNotLike.GetComponent<RectTransform>().rect.height;
         contentNotLike.Add(go);
     }
 
