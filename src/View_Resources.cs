@@ -86,7 +86,7 @@ public class View_Resources : View
         }
     }
 
-    public void DownloadResourceFromServer(ServerResource resource, BoolMethod b)
+    public void DownloadResourceFromServer(ServerResource resource, BoolMethod callback)
     {
         switch (resource.type)
         {
@@ -113,7 +113,7 @@ public class View_Resources : View
                                         else
                                         {
                                             File.Delete(path);
-                                            if(b != null) b(success);
+                                            if(callback != null) callback(success);
                                         }
                                         LoadBar.Stop(hash);
                                     }, LoadBar.LogOperation, true);
@@ -122,7 +122,7 @@ public class View_Resources : View
                                 {
                                     LoadBar.Stop(hash);
                                     Data.AddNewView(new JSONObject(data.ToObjectDeserialize().ToString()),resource.name,Data.GetViewsCategories()[0]);
-                                    if(b != null) b(success);
+                                    if(callback != null) callback(success);
                                 }
                             }
                             else
@@ -156,7 +156,7 @@ public class View_Resources : View
                                         else
                                         {
                                             File.Delete(path);
-                                            if(b != null) b(success);
+                                            if(callback != null) callback(success);
                                         }
                                         LoadBar.Stop(hash);
                                     }, LoadBar.LogOperation, false);
@@ -165,7 +165,7 @@ public class View_Resources : View
                                 {
                                     LoadBar.Stop(hash);
                                     View_Communicate.Instance.AddNewViewAndSave(new JSONObject(data.ToObjectDeserialize().ToString()));
-                                    if(b != null) b(success);
+                                    if(callback != null) callback(success);
                                 }
                             }
                             else
@@ -196,7 +196,7 @@ public class View_Resources : View
                                     Extensions.Log("error", "");
                                 }
 
-                                if(b != null) b(success);
+                                if(callback != null) callback(success);
                             }, null, "cloud");
                     }
                 });
@@ -246,7 +246,7 @@ public class View_Resources : View
                                     {
                                         Extensions.Log("not enough data", "");
                                     }
-                                    if(b != null) b(success);
+                                    if(callback != null) callback(success);
                                 }
                             }, null, "cloud");
                         }
