@@ -46,9 +46,9 @@ public class View_PlacePicker : ViewContainer {
                 if (string.IsNullOrEmpty(searchInput.text)) {
                     l.Add(o);
                 } else {
-                    var o2 = o as PELVIREX.IInitData;
-                    if (o2 != null) {
-                        if (o2.GetName().ToLower().Contains(searchInput.text.ToLower())) {
+                    var initData = o as PELVIREX.IInitData;
+                    if (initData != null) {
+                        if (initData.GetName().ToLower().Contains(searchInput.text.ToLower())) {
                             l.Add(o);
                         }
                     } else {
@@ -80,16 +80,16 @@ public class View_PlacePicker : ViewContainer {
 
             if (pictogramsType) {
                 var children = new List<int>(Data.pictograms[i].Children);
-                var children2 = children.ConvertAll<IPictogramElement>(o => { return Data.pictograms[o]; });
+                var childElements = children.ConvertAll<IPictogramElement>(o => { return Data.pictograms[o]; });
 
-                foreach (var c in children2) {
+                foreach (var c in childElements) {
                     l.Add(c);
                 }
             } else {
                 var children = new List<int>(Data.GetCurrentView().references[i].Children);
-                var children2 = children.ConvertAll<IPictogramElement>(o => { return Data.GetCurrentView().references[o]; });
+                var childElements = children.ConvertAll<IPictogramElement>(o => { return Data.GetCurrentView().references[o]; });
 
-                foreach (var c in children2) {
+                foreach (var c in childElements) {
                     l.Add(c);
                 }
             }
