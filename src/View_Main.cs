@@ -786,9 +786,9 @@ public class View_Main : ViewContainer
             tempList.Add(c);
         }
 
-        GameObject go1 = Instantiate(bookPrefab);
+        GameObject bookTemplate = Instantiate(bookPrefab);
 
-        View_PlacePicker.Instance.EnableWithCustom(tempList,go1, "Książka komunikacyjna", (o) =>
+        View_PlacePicker.Instance.EnableWithCustom(tempList,bookTemplate, "Książka komunikacyjna", (o) =>
         {
 
             if (o != null)
@@ -801,7 +801,7 @@ public class View_Main : ViewContainer
                 Initialize(true);
             }
 
-            Destroy(go1);
+            Destroy(bookTemplate);
         
         });
 
