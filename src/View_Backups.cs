@@ -288,7 +288,7 @@ public class View_Backups : MonoBehaviourPELVIREX
                     {
                         bool fromAnotherUser = parameters.ContainsKey("USER_ID") && 
                             parameters["USER_ID"].ToString() != userID;
-                        Debug.Log("Am I this package owner? : " + fromAnotherUser);
+                        Debug.Log("Package from another user? : " + fromAnotherUser);
                         
                         return fromAnotherUser;
                     });
