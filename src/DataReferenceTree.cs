@@ -227,7 +227,6 @@ public class DataReferenceTree : IInitData
 		{			
             if (r.Value.pictogramID != 0 && Data.pictograms.ContainsKey(r.Value.pictogramID))
             {
-                var p = Data.pictograms[r.Value.pictogramID];
                 if (onlyVisibles)
                 {
                     if (r.Value.visible)
@@ -563,7 +562,6 @@ public class PictogramReference : IPictogramElement, IInitData
                 var reference = drt.references[Children[i]];
                 if (Data.pictograms.ContainsKey(reference.pictogramID))
                 {
-                    var p = Data.pictograms[reference.pictogramID];
                     if (onlyVisibles)
                     {
                         if (reference.visible)

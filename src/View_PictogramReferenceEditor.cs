@@ -106,7 +106,6 @@ public class View_PictogramReferenceEditor : MonoBehaviour {
         if (colorsSymbols_buttons.Count > currentBackgroundColorID) {
             colorsSymbols_buttons[currentBackgroundColorID].image.sprite = buttonSelected;
             pictogramBackground_image.color = ColorsController.Instance.colors[currentBackgroundColorID];
-            Shadow s = pictogramBackground_image.GetComponent<Shadow>();
 
             if (pictogramShadow_shadow != null) {
                 pictogramShadow_shadow.effectColor = ColorsController.Instance.colors[currentBackgroundColorID];

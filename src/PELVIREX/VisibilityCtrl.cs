@@ -25,7 +25,6 @@ namespace PELVIREX
 			{
 				this.list = list;
 				this.spacing = spacing;
-				this.rowsPerScreen = rowsPerScreen;
 				StartCoroutine(InitCo());
 			}
 		}
