@@ -58,12 +58,12 @@ public class CustomData
     {
         // Delete All Folders
         File.Delete(Path.Combine(Application.persistentDataPath, "CustomAppStruct"));
-        if (Directory.Exists(Path.Combine(Application.persistentDataPath, "CustomImages")))
-            Directory.Delete(Path.Combine(Application.persistentDataPath, "CustomImages"), true);
-        if (Directory.Exists(Path.Combine(Application.persistentDataPath, "GridsConfig")))
-            Directory.Delete(Path.Combine(Application.persistentDataPath, "GridsConfig"), true);
-        if (Directory.Exists(Path.Combine(Application.persistentDataPath, "Views")))
-            Directory.Delete(Path.Combine(Application.persistentDataPath, "Views"), true);
+        foreach (string folder in new[] { "CustomImages", "GridsConfig", "Views" })
+        {
+            string path = Path.Combine(Application.persistentDataPath, folder);
+            if (Directory.Exists(path))
+                Directory.Delete(path, true);
+        }
 
         // Reload data
         Config_CYRORIX.ReloadScene();
